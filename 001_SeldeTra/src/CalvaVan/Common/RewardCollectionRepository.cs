@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using GalnoRex.Content;
+
+namespace CalvaVan.Common
+{
+    /// <summary>
+    /// Holds the reward collections.
+    /// </summary>
+    public sealed class RewardCollectionRepository : BaseRepository<RewardCollectionVO>
+    {
+        private System.Collections.Generic.HashSet<RewardCollection> _chests = new System.Collections.Generic.HashSet<RewardCollection>();
+
+        [Zenject.Inject]
+        public RewardCollectionRepository(GalnoRex.Content.ContentManager contentManager) : base(GalnoRex.Content.ContentType.reward_collection, contentManager)
+        {
+            InitialContentSync();
+        }
+
+
+        public IEnumerable<RewardCollection> GetAllRewardCollections() => _chests;
+
+        /// <summary>
+        /// The set is not cleared first, so a repeat sync adds to the entries from earlier syncs.
+        /// </summary>
+        protected override void OnAddContentData(System.Collections.Generic.IEnumerable<RewardCollectionVO> content)
+        {
+            foreach (RewardCollectionVO vo in content)
+            {
+                _chests.Add(new RewardCollection(vo));
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Zenject;
+
+namespace CalvaVan.Common.Signals
+{
+    /// <summary>
+    /// Payload is the started adventure job id.
+    /// </summary>
+    public class AdventureJobStartedSignal : Signal<uint>
+    {
+        public class Trigger : TriggerBase { }
+    }
+}

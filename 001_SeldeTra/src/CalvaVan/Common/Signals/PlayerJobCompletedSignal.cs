@@ -1,0 +1,12 @@
+using Zenject;
+
+namespace CalvaVan.Common.Signals
+{
+    /// <summary>
+    /// Payload is the completed player job id.
+    /// </summary>
+    public class PlayerJobCompletedSignal : Signal<uint>
+    {
+        public class Trigger : TriggerBase { }
+    }
+}

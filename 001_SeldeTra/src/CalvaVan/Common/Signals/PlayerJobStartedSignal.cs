@@ -1,0 +1,12 @@
+using Zenject;
+
+namespace CalvaVan.Common.Signals
+{
+    /// <summary>
+    /// Payload is the player job id.
+    /// </summary>
+    public class PlayerJobStartedSignal : Signal<uint>
+    {
+        public class Trigger : TriggerBase { }
+    }
+}

@@ -1,0 +1,12 @@
+using Zenject;
+
+namespace CalvaVan.Common.Signals
+{
+    /// <summary>
+    /// Fired with no payload.
+    /// </summary>
+    public class PlayerJobsUpdatedSignal : Signal
+    {
+        public class Trigger : TriggerBase { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CalvaVan.Common
+{
+    /// <summary>
+    /// Carries the sword chosen at a choice point back to the episode.
+    /// </summary>
+    public class VideoSequenceArgs
+    {
+        public uint SwordId;
+    }
+}

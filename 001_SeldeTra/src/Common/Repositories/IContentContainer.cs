@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using GalnoRex.Content;
+
+namespace Common.Repositories
+{
+	public interface IContentContainer
+	{
+		/// <summary>
+		/// An IEnumerable gives no count, so callers should not assume a list.
+		/// </summary>
+		IEnumerable<IContentItemVO> GetAllContent();
+	}
+}

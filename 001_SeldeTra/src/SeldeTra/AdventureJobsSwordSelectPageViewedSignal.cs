@@ -1,0 +1,12 @@
+using UnityEngine;
+using Zenject;
+
+namespace SeldeTra {
+    /// <summary>
+    /// Has no payload; only the page view itself is recorded.
+    /// </summary>
+    public class AdventureJobsSwordSelectPageViewedSignal : Signal {
+        public class Trigger : TriggerBase {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using Zenject;
+
+namespace SeldeTra {
+    /// <summary>
+    /// Has no payload; only the view itself is recorded.
+    /// </summary>
+    public class SetDisplayNameViewedSignal : Signal {
+        public class Trigger : TriggerBase {
+        }
+    }
+}

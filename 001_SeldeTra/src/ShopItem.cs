@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Id is never set by the constructor, so it always stays 0.
+/// </summary>
+public class ShopItem
+{
+    public readonly uint Id;
+    public readonly string Name;
+    public readonly int Price;
+    public readonly Uri ImageUri;
+
+    public ShopItem(string name, int price, Uri imageUri)
+    {
+        Name = name;
+        Price = price;
+        ImageUri = imageUri;
+    }
+}
