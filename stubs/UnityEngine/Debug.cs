@@ -1,0 +1,136 @@
+// Stand-in for UnityEngine.Debug and its logger: log lines to standard output with a level prefix.
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public interface ILogHandler
+    {
+        void LogFormat(LogType logType, Object context, string format, params object[] args);
+        void LogException(Exception exception, Object context);
+    }
+
+    public interface ILogger : ILogHandler
+    {
+        bool logEnabled { get; set; }
+        LogType filterLogType { get; set; }
+        void Log(object message);
+    }
+
+    public class Logger : ILogger
+    {
+        public Logger(ILogHandler logHandler)
+        {
+            this.logHandler = logHandler;
+        }
+
+        public ILogHandler logHandler { get; set; }
+        public bool logEnabled { get; set; } = true;
+        public LogType filterLogType { get; set; } = LogType.Log;
+
+        public void Log(object message)
+        {
+            if (logEnabled)
+            {
+                logHandler.LogFormat(LogType.Log, null, "{0}", message);
+            }
+        }
+
+        public void LogFormat(LogType logType, Object context, string format, params object[] args)
+        {
+            if (logEnabled)
+            {
+                logHandler.LogFormat(logType, context, format, args);
+            }
+        }
+
+        public void LogException(Exception exception, Object context)
+        {
+            if (logEnabled)
+            {
+                logHandler.LogException(exception, context);
+            }
+        }
+    }
+
+    public static class Debug
+    {
+        static readonly object _lock = new object();
+
+        sealed class ConsoleHandler : ILogHandler
+        {
+            public void LogFormat(LogType logType, Object context, string format, params object[] args)
+            {
+                Write(logType, args == null || args.Length == 0 ? format : string.Format(format, args), null);
+            }
+
+            public void LogException(Exception exception, Object context)
+            {
+                Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+            }
+        }
+
+        public static ILogger unityLogger { get; } = new Logger(new ConsoleHandler());
+        public static ILogger logger => unityLogger;
+
+        internal static void Write(LogType type, string message, string stack)
+        {
+            string prefix;
+            switch (type)
+            {
+                case LogType.Error: prefix = "[Error] "; break;
+                case LogType.Assert: prefix = "[Assert] "; break;
+                case LogType.Warning: prefix = "[Warning] "; break;
+                case LogType.Exception: prefix = "[Exception] "; break;
+                default: prefix = "[Log] "; break;
+            }
+            string line = prefix + (message ?? "Null").Replace("\r", "").Replace("\n", " | ");
+            lock (_lock)
+            {
+                Console.Out.WriteLine(line);
+                Console.Out.Flush();
+            }
+            Application.RaiseLog(message ?? "Null", stack ?? "", type);
+        }
+
+        static string Str(object message)
+        {
+            return message == null ? "Null" : message.ToString();
+        }
+
+        public static void Log(object message) { Write(LogType.Log, Str(message), null); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+        public static void LogFormat(Object context, string format, params object[] args) { LogFormat(format, args); }
+        public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+        public static void LogError(object message) { Write(LogType.Error, Str(message), null); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { LogErrorFormat(format, args); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        public static void LogAssertion(object message) { Write(LogType.Assert, Str(message), null); }
+
+        public static void Assert(bool condition)
+        {
+            if (!condition)
+            {
+                Write(LogType.Assert, "Assertion failed", null);
+            }
+        }
+
+        public static void Assert(bool condition, object message)
+        {
+            if (!condition)
+            {
+                Write(LogType.Assert, Str(message), null);
+            }
+        }
+
+        public static void Assert(bool condition, object message, Object context) { Assert(condition, message); }
+
+    }
+}

@@ -1,0 +1,392 @@
+// Stand-in for UnityEngine's Animator, ParticleSystem, AudioSource and UnityEngine.Audio.AudioMixerGroup:
+// plain state holders whose "playing" state follows Time (no drawing, no sound output).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+
+    public struct AnimatorStateInfo
+    {
+        internal int _nameHash;
+        internal float _normalizedTime;
+        internal float _length;
+        internal float _speed;
+
+        public bool IsName(string name) => Animator.StringToHash(name) == _nameHash || name.EndsWith("." + _name) || name == _name;
+        internal string _name;
+        public int shortNameHash => _nameHash;
+        public float normalizedTime => _normalizedTime;
+        public float length => _length;
+        public float speed => _speed;
+    }
+
+    public sealed class Animator : Behaviour
+    {
+        readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
+        readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
+        readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
+        readonly HashSet<int> _triggers = new HashSet<int>();
+        readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
+        string _state = "Entry";
+        float _stateStart;
+        float _stateOffset;
+
+        public static int StringToHash(string name)
+        {
+            // Stable across runs (string.GetHashCode is randomised per process).
+            unchecked
+            {
+                int h = (int)2166136261;
+                foreach (char c in name ?? "")
+                {
+                    h = (h ^ c) * 16777619;
+                }
+                return h;
+            }
+        }
+
+        public float speed { get; set; } = 1f;
+        public bool isInitialized => gameObject != null && gameObject.activeInHierarchy;
+
+        public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
+        public void SetFloat(int id, float value) { _floats[id] = value; }
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => _floats.TryGetValue(id, out float v) ? v : 0f;
+        public void SetInteger(string name, int value) { _ints[StringToHash(name)] = value; }
+        public void SetInteger(int id, int value) { _ints[id] = value; }
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => _ints.TryGetValue(id, out int v) ? v : 0;
+        public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
+        public void SetBool(int id, bool value) { _bools[id] = value; }
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => _bools.TryGetValue(id, out bool v) && v;
+        public void SetTrigger(string name) { _triggers.Add(StringToHash(name)); }
+        public void SetTrigger(int id) { _triggers.Add(id); }
+        public void ResetTrigger(string name) { _triggers.Remove(StringToHash(name)); }
+        public void ResetTrigger(int id) { _triggers.Remove(id); }
+
+        public void Play(string stateName) { Play(stateName, -1, 0f); }
+        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            _state = stateName;
+            _stateStart = Time.time;
+            _stateOffset = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+        }
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            Play(stateNameHash.ToString(), layer, normalizedTime);
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo
+            {
+                _name = _state,
+                _nameHash = StringToHash(_state),
+                _length = 1f,
+                _speed = speed,
+                _normalizedTime = _stateOffset + (Time.time - _stateStart) * speed
+            };
+        }
+
+        public void Rebind()
+        {
+            _floats.Clear();
+            _ints.Clear();
+            _bools.Clear();
+            _triggers.Clear();
+            Play("Entry");
+        }
+
+        public void Update(float deltaTime)
+        {
+            _stateStart -= deltaTime;
+        }
+
+    }
+
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
+    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+
+    public sealed class ParticleSystem : Component
+    {
+        float _playStart = -1f;
+        bool _paused;
+        int _emitted;
+
+        [Serializable]
+        public struct MinMaxCurve
+        {
+            public MinMaxCurve(float constant)
+            {
+                constantMin = constantMax = constant;
+                mode = ParticleSystemCurveMode.Constant;
+            }
+
+            public MinMaxCurve(float min, float max)
+            {
+                constantMin = min;
+                constantMax = max;
+                mode = ParticleSystemCurveMode.TwoConstants;
+            }
+
+            public ParticleSystemCurveMode mode { get; set; }
+            public float constantMin { get; set; }
+            public float constantMax { get; set; }
+            public float constant { get { return constantMax; } set { constantMin = constantMax = value; } }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        [Serializable]
+        public struct MinMaxGradient
+        {
+            public MinMaxGradient(Color color)
+            {
+                colorMin = colorMax = color;
+            }
+
+            public MinMaxGradient(Color min, Color max)
+            {
+                colorMin = min;
+                colorMax = max;
+            }
+
+            public Color color { get { return colorMax; } set { colorMin = colorMax = value; } }
+            public Color colorMin { get; set; }
+            public Color colorMax { get; set; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+
+        internal sealed class Settings
+        {
+            public float Duration = 5f;
+            public bool Loop = true;
+            public bool PlayOnAwake = true;
+            public MinMaxCurve StartLifetime = 5f;
+            public MinMaxCurve StartSpeed = 5f;
+            public MinMaxCurve StartSize = 1f;
+            public MinMaxCurve StartDelay = 0f;
+            public MinMaxGradient StartColor = Color.white;
+            public float SimulationSpeed = 1f;
+            public int MaxParticles = 1000;
+            public ParticleSystemSimulationSpace SimulationSpace;
+            public bool EmissionEnabled = true;
+            public MinMaxCurve RateOverTime = 10f;
+        }
+
+        internal readonly Settings _settings = new Settings();
+
+        public struct MainModule
+        {
+            internal Settings s;
+            public float duration { get { return s.Duration; } set { s.Duration = value; } }
+            public bool loop { get { return s.Loop; } set { s.Loop = value; } }
+            public bool playOnAwake { get { return s.PlayOnAwake; } set { s.PlayOnAwake = value; } }
+            public MinMaxCurve startLifetime { get { return s.StartLifetime; } set { s.StartLifetime = value; } }
+            public MinMaxCurve startSpeed { get { return s.StartSpeed; } set { s.StartSpeed = value; } }
+            public MinMaxCurve startSize { get { return s.StartSize; } set { s.StartSize = value; } }
+            public MinMaxCurve startDelay { get { return s.StartDelay; } set { s.StartDelay = value; } }
+            public MinMaxGradient startColor { get { return s.StartColor; } set { s.StartColor = value; } }
+            public float simulationSpeed { get { return s.SimulationSpeed; } set { s.SimulationSpeed = value; } }
+            public int maxParticles { get { return s.MaxParticles; } set { s.MaxParticles = value; } }
+            public ParticleSystemSimulationSpace simulationSpace { get { return s.SimulationSpace; } set { s.SimulationSpace = value; } }
+        }
+
+        public struct EmissionModule
+        {
+            internal Settings s;
+            public bool enabled { get { return s.EmissionEnabled; } set { s.EmissionEnabled = value; } }
+            public MinMaxCurve rateOverTime { get { return s.RateOverTime; } set { s.RateOverTime = value; } }
+            public float rateOverTimeMultiplier { get { return s.RateOverTime.constantMax; } set { s.RateOverTime = value; } }
+        }
+
+        public MainModule main => new MainModule { s = _settings };
+        public EmissionModule emission => new EmissionModule { s = _settings };
+        public float duration => _settings.Duration;
+        [Obsolete] public bool loop { get { return _settings.Loop; } set { _settings.Loop = value; } }
+        [Obsolete] public float startLifetime { get { return _settings.StartLifetime.constantMax; } set { _settings.StartLifetime = value; } }
+        [Obsolete] public float startDelay { get { return _settings.StartDelay.constantMax; } set { _settings.StartDelay = value; } }
+        [Obsolete] public Color startColor { get { return _settings.StartColor.color; } set { _settings.StartColor = value; } }
+        [Obsolete] public float playbackSpeed { get { return _settings.SimulationSpeed; } set { _settings.SimulationSpeed = value; } }
+        [Obsolete] public bool enableEmission { get { return _settings.EmissionEnabled; } set { _settings.EmissionEnabled = value; } }
+
+        float Elapsed => _playStart < 0f ? 0f : (Time.time - _playStart) * _settings.SimulationSpeed;
+
+        public float time
+        {
+            get { return _playStart < 0f ? 0f : _settings.Loop ? Elapsed % Math.Max(0.0001f, _settings.Duration) : Math.Min(Elapsed, _settings.Duration); }
+            set { _playStart = Time.time - value / Math.Max(0.0001f, _settings.SimulationSpeed); }
+        }
+
+        public bool isPlaying => _playStart >= 0f && !_paused && (_settings.Loop || Elapsed < _settings.Duration + _settings.StartLifetime.constantMax);
+        public bool isEmitting => isPlaying && _settings.EmissionEnabled && (_settings.Loop || Elapsed < _settings.Duration);
+        public bool isPaused => _paused;
+        public bool isStopped => !isPlaying && !_paused;
+        public bool IsAlive() => IsAlive(true);
+        public bool IsAlive(bool withChildren) => isPlaying || particleCount > 0;
+
+        public int particleCount
+        {
+            get
+            {
+                int fromRate = isEmitting ? (int)Math.Min(_settings.MaxParticles, _settings.RateOverTime.constantMax * Math.Min(Elapsed, _settings.StartLifetime.constantMax)) : 0;
+                return Math.Min(_settings.MaxParticles, fromRate + _emitted);
+            }
+        }
+
+        IEnumerable<ParticleSystem> Systems(bool withChildren)
+        {
+            return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        }
+
+        public void Play() { Play(true); }
+
+        public void Play(bool withChildren)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                if (p._paused)
+                {
+                    p._paused = false;
+                }
+                else if (!p.isPlaying)
+                {
+                    p._playStart = Time.time;
+                }
+            }
+        }
+
+        public void Stop() { Stop(true); }
+        public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
+
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                p._playStart = -1f;
+                p._paused = false;
+                if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear)
+                {
+                    p._emitted = 0;
+                }
+            }
+        }
+
+        public void Pause() { Pause(true); }
+
+        public void Pause(bool withChildren)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                p._paused = p._playStart >= 0f;
+            }
+        }
+
+        public void Clear() { Clear(true); }
+
+        public void Clear(bool withChildren)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                p._emitted = 0;
+            }
+        }
+
+        public void Emit(int count)
+        {
+            _emitted = Math.Min(_settings.MaxParticles, _emitted + count);
+        }
+
+        public void Simulate(float t) { Simulate(t, true, true); }
+        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
+
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            foreach (ParticleSystem p in Systems(withChildren))
+            {
+                p._playStart = Time.time - t;
+                p._paused = true;
+            }
+        }
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        float _startTime = -1f;
+        float _pausedAt = -1f;
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        float Position => _startTime < 0f ? 0f : ((_pausedAt >= 0f ? _pausedAt : Time.unscaledTime) - _startTime) * Math.Abs(pitch);
+
+        public bool isPlaying => _startTime >= 0f && _pausedAt < 0f && clip != null && (loop || Position < clip.length);
+
+        public float time
+        {
+            get { return clip == null || clip.length <= 0f ? 0f : loop ? Position % clip.length : Math.Min(Position, clip.length); }
+            set { _startTime = (_pausedAt >= 0f ? _pausedAt : Time.unscaledTime) - value / Math.Max(0.0001f, Math.Abs(pitch)); }
+        }
+
+        public void Play()
+        {
+            _startTime = Time.unscaledTime;
+            _pausedAt = -1f;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            PlayOneShot(clip, 1f);
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            LastOneShot = clip;
+        }
+
+        internal AudioClip LastOneShot { get; private set; }
+
+        public void Stop()
+        {
+            _startTime = -1f;
+            _pausedAt = -1f;
+        }
+
+        public void Pause()
+        {
+            if (_startTime >= 0f && _pausedAt < 0f)
+            {
+                _pausedAt = Time.unscaledTime;
+            }
+        }
+
+        public void UnPause()
+        {
+            if (_pausedAt >= 0f)
+            {
+                _startTime += Time.unscaledTime - _pausedAt;
+                _pausedAt = -1f;
+            }
+        }
+
+    }
+
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object
+    {
+    }
+}
