@@ -26,4 +26,14 @@ public static class DictionaryExtensions
 
         return $"dictionary [{ss.Length}]\n{string.Join("\n", ss)}";
 	}
+
+	/// <summary>
+	/// Produces the count and then the items joined by commas, e.g. "[3] 1, 2, 3".
+	/// </summary>
+	public static string ToNiceString<T>(this IEnumerable<T> items)
+	{
+        var ss = items.Select(x => $"{x}").ToArray();
+
+        return $"[{ss.Length}] {string.Join(", ", ss)}";
+	}
 }

@@ -1,6 +1,5 @@
 using SeldeTra.Tutorial;
-using CalvaVan.Common;
-using CalvaVan.Common.Repositories;
+using Common.Repositories;
 using CalvaVan.Utils;
 using Zenject;
 
@@ -19,6 +18,7 @@ public class RepositoryInstaller : ScriptableObjectInstaller
         Container.Bind<CharacterRepository>().AsSingle().NonLazy();
         Container.BindAllAsSingle<RewardCollectionRepository>().NonLazy();
         Container.BindAllAsSingle<RewardCollectionUpgradeRepository>().NonLazy();
+        Container.BindAllAsSingle<RewardCollectionSkinRepository>().NonLazy();
         Container.BindAllAsSingle<DailyRewardRepository>().NonLazy();
         Container.Bind<PlayerJobRepository>().AsSingle().NonLazy();
         Container.Bind<AdventureJobRepository>().AsSingle().NonLazy();

@@ -1,5 +1,7 @@
 using GalnoRex.Content;
 
+namespace Common.Content;
+
 /// <summary>
 /// Read-only view over a chest value object; only Level is writable and is not taken from the value
 /// object.
@@ -23,4 +25,5 @@ public sealed class RewardCollection : IContentItem
     public int Price { get { return _chestVo.price; } }
     public int MarketId { get { return _chestVo.market_id; } }
     public int Level { get; set; }
+    public uint? SkinId { get { return _chestVo.skin_id; } }
 }

@@ -1,5 +1,7 @@
 using GalnoRex.Content;
 
+namespace Common.Content;
+
 /// <summary>
 /// Read-only view over an upgrade value object, including its optional cooldown and translation id.
 /// </summary>

@@ -2,7 +2,7 @@ using System.Linq;
 using Common.Repositories;
 using Common.User;
 using DG.Tweening;
-using GalnoRex.MeResponseVO.State.Jobs;
+using static GalnoRex.MeResponseVO.State.Jobs;
 using SeldeTra.ForHireApp;
 using UnityEngine;
 using UnityEngine.EventSystems;

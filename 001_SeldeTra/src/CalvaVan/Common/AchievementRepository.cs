@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using GalnoRex.Content;
-using CalvaVan.SeldeTra.Achievements;
+using Common.Content;
 using Zenject;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds achievements rebuilt from content data.

@@ -1,6 +1,6 @@
 using GalnoRex.Content;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     public class AcrEpisode : IContentItem
     {

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
-using CalvaVan.SeldeTra.ForHireApp;
+using Common.Content;
 using Zenject;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Handles the data and connects to the content manager.

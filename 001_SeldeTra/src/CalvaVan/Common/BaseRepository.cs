@@ -1,9 +1,10 @@
 using System;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 using RSG;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Base for content stores that load one content type from the content manager and rebuild

@@ -3,7 +3,7 @@ using System.Linq;
 using GalnoRex.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     public sealed class Character : IContentItem
     {

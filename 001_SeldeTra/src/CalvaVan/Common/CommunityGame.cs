@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using GalnoRex.Content;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     public class CommunityGame : IContentItem
     {

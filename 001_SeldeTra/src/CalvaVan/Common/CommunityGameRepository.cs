@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds community games with optional start and end dates. A game counts as current only when

@@ -8,7 +8,7 @@ using GalnoRex.Signals;
 using UnityEngine;
 
 
-namespace CalvaVan.Common
+namespace Common
 {
     /// <summary>
     /// Keeps one countdown per content id, each with its own coroutine, and stores the end times in
@@ -63,8 +63,8 @@ namespace CalvaVan.Common
 
         private void HandleLoggedOutSignal()
         {
-            ClearCooldowns();
             SaveCooldowns();
+            ClearCooldowns();
         }
 
         public void Dispose()
@@ -174,8 +174,7 @@ namespace CalvaVan.Common
 
         private void SaveCooldowns()
         {
-            // Written after every change and also on logout after the clear, so the stored set
-            // ends up empty then.
+            // Written after every change and also on logout before the clear.
             _profileManager.WriteToProfile(_cooldowns, _identifier);
         }
 

@@ -3,7 +3,7 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 
-namespace CalvaVan.Common {
+namespace Common {
     public class CountDown : MonoBehaviour {
 
         [SerializeField] private TMP_Text _hours;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using GalnoRex.Content;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     public class DailyReward : IContentItem
     {

@@ -1,7 +1,8 @@
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the published daily rewards.

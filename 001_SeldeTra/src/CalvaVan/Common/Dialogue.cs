@@ -3,7 +3,7 @@
 using GalnoRex.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     public sealed class Dialogue
     {

@@ -1,7 +1,8 @@
+using System.Collections.Generic;
 using GalnoRex.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     /// <summary>
     /// Read-only view of a game entry; the link is always the Android download link.
@@ -20,5 +21,7 @@ namespace CalvaVan.Common
         public string Name { get { return _vo.name; } }
         public string Image { get { return _vo.image; } }
         public string Url { get { return _vo.downloadLinkAndroid; } }
+        public string Slug { get { return _vo.slug; } }
+        public List<string> AvailableInCountries { get { return _vo.available_in_countries; } }
     }
 }

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the published games and logs their ids after each sync.
@@ -37,5 +38,8 @@ namespace CalvaVan.Common
         /// Returns null for an unknown id or before the sync completes.
         /// </summary>
         public Game GetGameWithId(uint id) => _games.FirstOrDefault(game => game.Id == id);
+
+
+        public Game GetGameWithSlug(string slug) => _games.FirstOrDefault(game => game.Slug == slug);
     }
 }

@@ -1,4 +1,4 @@
-namespace CalvaVan.Common
+namespace SeldeTra.VideoPlayerApp
 {
     /// <summary>
     /// Text and thumbnail shown for a video.

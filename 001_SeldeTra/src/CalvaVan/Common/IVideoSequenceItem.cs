@@ -1,7 +1,7 @@
 using RSG;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace SeldeTra.VideoPlayerApp
 {
     /// <summary>
     /// One link in a chain of videos; check HasNextItem before reading NextItem.

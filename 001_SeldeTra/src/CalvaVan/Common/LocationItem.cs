@@ -1,7 +1,7 @@
 using GalnoRex.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     /// <summary>
     /// Read-only view of a map location item.

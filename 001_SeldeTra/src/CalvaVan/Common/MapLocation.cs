@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using GalnoRex.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     /// <summary>
     /// Read-only wrapper around a MapLocationVO, exposing its fields under app names.

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Keeps location items in a list, so they stay in the order the content service returned them.

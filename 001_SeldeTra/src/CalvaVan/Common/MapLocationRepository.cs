@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the published map locations, which are rebuilt on each sync.

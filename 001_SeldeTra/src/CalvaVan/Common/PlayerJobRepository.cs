@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the jobs and tracks the one flagged as the tutorial.

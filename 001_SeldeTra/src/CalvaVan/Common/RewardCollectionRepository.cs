@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the reward collections.
@@ -18,6 +20,11 @@ namespace CalvaVan.Common
 
 
         public IEnumerable<RewardCollection> GetAllRewardCollections() => _chests;
+
+        /// <summary>
+        /// Returns null for an unknown id or before the content loads.
+        /// </summary>
+        public RewardCollection GetRewardCollectionWithId(uint id) => _chests.FirstOrDefault(c => c.Id == id);
 
         /// <summary>
         /// The set is not cleared first, so a repeat sync adds to the entries from earlier syncs.

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the reward collection upgrades.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
 
-namespace CalvaVan.Common
+namespace Common.Content
 {
     /// <summary>
     /// Read-only view over a SwordVO; name, description and image switch to sponsor text while a

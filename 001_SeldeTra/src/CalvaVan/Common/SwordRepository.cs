@@ -1,22 +1,23 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds all swords and caches two daily picks: up to 5 for the shop and up to 4 for ads.
     /// </summary>
     public sealed class SwordRepository : BaseRepository<SwordVO>
     {
-        private CalvaVan.Common.User.PlayerController _playerController;
+        private Common.User.PlayerController _playerController;
         private System.Collections.Generic.List<Sword> _swords = new System.Collections.Generic.List<Sword>();
 
         private System.Collections.Generic.List<Sword> _shopSwords = new System.Collections.Generic.List<Sword>(5);
         private System.Collections.Generic.List<Sword> _adSwords   = new System.Collections.Generic.List<Sword>(4);
 
         [Zenject.Inject]
-        public SwordRepository(GalnoRex.Content.ContentManager contentManager, CalvaVan.Common.User.PlayerController playerController) : base(GalnoRex.Content.ContentType.sword, contentManager)
+        public SwordRepository(GalnoRex.Content.ContentManager contentManager, Common.User.PlayerController playerController) : base(GalnoRex.Content.ContentType.sword, contentManager)
         {
             _playerController = playerController;
             InitialContentSync();

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using GalnoRex.Content;
-using CalvaVan.SeldeTra.TrophiesApp;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the published trophies.

@@ -1,35 +1,30 @@
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 using System.Collections.Generic;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds the episode videos, which load from the story content type.
     /// </summary>
     public sealed class VideoRepository : BaseRepository<VideoVO>
     {
-        private readonly EpisodeVideo.Factory _episodeVideoFactory;
-
         private readonly System.Collections.Generic.List<EpisodeVideo> _allEpisodes = new System.Collections.Generic.List<EpisodeVideo>();
 
         [Zenject.Inject]
-        public VideoRepository(GalnoRex.Content.ContentManager contentManager, EpisodeVideo.Factory episodeVideoFactory) : base(GalnoRex.Content.ContentType.story, contentManager)
+        public VideoRepository(GalnoRex.Content.ContentManager contentManager) : base(GalnoRex.Content.ContentType.story, contentManager)
         {
-            _episodeVideoFactory = episodeVideoFactory;
             InitialContentSync();
         }
 
 
-        /// <summary>
-        /// Videos are made through the Zenject factory so each one gets its injected dependencies.
-        /// </summary>
         protected override void OnAddContentData(IEnumerable<VideoVO> content)
         {
             _allEpisodes.Clear();
             foreach (VideoVO t in content)
             {
-                EpisodeVideo e = _episodeVideoFactory.Create(t);
+                EpisodeVideo e = new EpisodeVideo(t);
                 _allEpisodes.Add(e);
             }
         }

@@ -1,4 +1,4 @@
-namespace CalvaVan.Common
+namespace SeldeTra.VideoPlayerApp
 {
     /// <summary>
     /// Carries the sword chosen at a choice point back to the episode.

@@ -1,21 +1,19 @@
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common
+namespace Common.Repositories
 {
     /// <summary>
-    /// Holds the character videos, which are made through the injected factory.
+    /// Holds the character videos.
     /// </summary>
     public sealed class VlogRepository : BaseRepository<CharacterVideoVO>
     {
-        private readonly VlogVideo.Factory _vlogFactory;
-
         private System.Collections.Generic.HashSet<VlogVideo> _videos = new System.Collections.Generic.HashSet<VlogVideo>();
 
         [Zenject.Inject]
-        public VlogRepository(VlogVideo.Factory vlogFactory, GalnoRex.Content.ContentManager contentManager) : base(GalnoRex.Content.ContentType.character_video, contentManager)
+        public VlogRepository(GalnoRex.Content.ContentManager contentManager) : base(GalnoRex.Content.ContentType.character_video, contentManager)
         {
-            _vlogFactory = vlogFactory;
             InitialContentSync();
         }
 
@@ -24,7 +22,7 @@ namespace CalvaVan.Common
             _videos.Clear();
             foreach (CharacterVideoVO t in content)
             {
-                VlogVideo e = _vlogFactory.Create(t);
+                VlogVideo e = new VlogVideo(t);
                 _videos.Add(e);
             }
         }

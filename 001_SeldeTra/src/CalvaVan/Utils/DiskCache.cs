@@ -2,10 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using CalvaVan.Utils;
 using RSG;
 using UnityEngine;
 
-namespace CalvaVan.Utils
+namespace Common.Download
 {
     /// <summary>
     /// Each cached item is one flat file under persistentDataPath/cache. Its name is the escaped

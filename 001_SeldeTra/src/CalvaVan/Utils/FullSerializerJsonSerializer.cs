@@ -1,3 +1,4 @@
+using Common.Json;
 using FullSerializer;
 
 namespace CalvaVan.Utils
@@ -32,6 +33,14 @@ namespace CalvaVan.Utils
             fsData data = fsJsonParser.Parse(json);
             _serializer.TryDeserialize(data, ref obj);
             return obj;
+        }
+
+        public T DeserializeTo<T>(string json, T target)
+        {
+            // Fills the given object in place; fields missing from the JSON keep their values.
+            fsData data = fsJsonParser.Parse(json);
+            _serializer.TryDeserialize(data, ref target);
+            return target;
         }
     }
 }

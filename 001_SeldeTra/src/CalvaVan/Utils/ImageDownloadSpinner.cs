@@ -2,7 +2,7 @@ using Temple;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace CalvaVan.Utils
+namespace Common.Download
 {
     /// <summary>
     /// Hides a RawImage and shows a spinner inside it until the texture arrives.

@@ -1,11 +1,10 @@
 using System;
 using RSG;
-using CalvaVan.Common;
+using CalvaVan.Utils;
 using GalnoRex;
 using UnityEngine;
-using Zenject;
 
-namespace CalvaVan.Utils
+namespace Common.Download
 {
     /// <summary>
     /// Loads textures from the disk cache or the web; every failure resolves with the fallback
@@ -13,10 +12,11 @@ namespace CalvaVan.Utils
     /// </summary>
     public sealed class TextureDownloader : IAssetDownloader<Texture2D>
     {
-        /// <summary>
-        /// Zenject binding id that selects which Texture2D is injected as the fallback.
-        /// </summary>
-        public const string FallbackTextureId = "FallbackTextureId";
+        [Serializable]
+        public class Settings
+        {
+            public Texture2D FallbackTexture;
+        }
 
         private readonly UriAssetCache<Promise<Texture2D>> _promiseCache;
         private readonly WWWAdapter _wwwAdapter;
@@ -24,13 +24,13 @@ namespace CalvaVan.Utils
         private readonly BackendService _backendService;
         private readonly Texture2D _fallbackTexture;
 
-        public TextureDownloader(UriAssetCache<Promise<Texture2D>> promiseCache, WWWAdapter wwwAdapter, DiskCache diskCache, BackendService backendService, [Inject(Id = FallbackTextureId)]Texture2D fallbackTexture)
+        public TextureDownloader(UriAssetCache<Promise<Texture2D>> promiseCache, WWWAdapter wwwAdapter, DiskCache diskCache, BackendService backendService, Settings settings)
         {
             _promiseCache = promiseCache;
             _wwwAdapter = wwwAdapter;
             _diskCache = diskCache;
             _backendService = backendService;
-            _fallbackTexture = fallbackTexture;
+            _fallbackTexture = settings.FallbackTexture;
         }
 
         public IPromise<Texture2D> Download(string fileOrUrl)
@@ -47,7 +47,7 @@ namespace CalvaVan.Utils
                 {
                     // Absolute URLs pass through; anything else is treated as a path under the
                     // uploads base URL, e.g. "a.png" becomes base_url_uploads + "a.png".
-                    var url = Uri.IsWellFormedUriString(fileOrUrl, UriKind.Absolute) ? fileOrUrl : cfg.url.base_url_uploads + fileOrUrl;
+                    var url = Uri.IsWellFormedUriString(fileOrUrl, UriKind.Absolute) ? fileOrUrl : cfg.Urls.base_url_uploads + fileOrUrl;
                     var uri = new Uri(url);
                     return Download(uri);
                 })

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using GalnoRex.Signals;
-using CalvaVan.Common;
+using Common;
 using RSG;
 using Zenject;
 using UnityEngine;
@@ -64,7 +64,7 @@ namespace CalvaVan.Utils
                     {
                         // Message combines the friendly text, the raw error and the URL on
                         // separate lines.
-                        _networkErrorTrigger.Fire(www.error, NicyFyError(www.error) + "\n" + www.error + "\n" + url);
+                        _networkErrorTrigger.Fire(www.error, NicyFyError(www.error) + "\n" + www.error + "\n" + url, null);
                     }
                 }
                 else

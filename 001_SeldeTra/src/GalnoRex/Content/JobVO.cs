@@ -7,8 +7,19 @@ namespace GalnoRex.Content
 	/// they use snake case.
 	/// </summary>
 	[System.Serializable]
-	public class JobVO
+	public class JobVO : ContentItem
 	{
+		public enum JobTaskType
+		{
+			view_sword,
+			read_character_bio,
+			visit_map_location,
+			explore_map_location,
+			find_map_location_item,
+			watch_vlog,
+			watch_cyoa
+		}
+
 		[System.Serializable]
 		public class Location
 		{
@@ -30,7 +41,18 @@ namespace GalnoRex.Content
 		public class Task
 		{
 			public string job_task_icon;
-			public string job_task_type;
+			public JobTaskType type;
+			/// <summary>
+			/// The sword, character, map item, vlog or episode the task asks for.
+			/// </summary>
+			public uint content_item_id;
+			public uint map_location_id;
+			/// <summary>
+			/// Where a map item sits in the street view, and whether it stays put there.
+			/// </summary>
+			public bool static_item;
+			public float position_x;
+			public float position_y;
 			public string name;
 			public string hint;
 			public string location;
@@ -44,20 +66,19 @@ namespace GalnoRex.Content
 
 			public override string ToString()
 			{
-				return string.Format("[Task: job_task_icon={0}, job_task_type={1}, name={2}, location={3}, collect_item={4}, job_task_item={5}, dialogues={6}]", job_task_icon, job_task_type, name, location, collect_item, job_task_item, dialogues);
+				return string.Format("[Task: job_task_icon={0}, type={1}, name={2}, location={3}, collect_item={4}, job_task_item={5}, dialogues={6}]", job_task_icon, type, name, location, collect_item, job_task_item, dialogues);
 			}
 		}
 
-		public uint id;
-		public string name;
-		public string description;
-		public string quest_giver;
-		public List<RewardVO> reward;
+		public string image;
+		public uint questGiver;
+		public bool available_in_tutorial;
+		public List<RewardVO> rewards;
 		public List<Task> tasks;
 
 		public override string ToString()
 		{
-			return string.Format("[Job: id={0}, name={1}, description={2}, quest_giver={3}, reward={4}, tasks={5}]", id, name, description, quest_giver, reward, tasks);
+			return string.Format("[Job: id={0}, name={1}, description={2}, questGiver={3}, rewards={4}, tasks={5}]", id, name, description, questGiver, rewards, tasks);
 		}
 	}
 

@@ -13,7 +13,7 @@ using CalvaVan.Utils;
 
 using SeldeTra = CalvaVan.Modules.QuavaVio.Signals;
 
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using GalnoRex.Signals;
 using com.adobe.mobile;
 

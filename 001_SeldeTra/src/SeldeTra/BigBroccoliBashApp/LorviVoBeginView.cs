@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using RSG;
 using UnityEngine;
-using GalnoRex.MeResponseVO;
+using static GalnoRex.MeResponseVO;
 using Localization;
 using Miteza.Analytics;
 

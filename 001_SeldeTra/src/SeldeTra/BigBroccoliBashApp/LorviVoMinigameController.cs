@@ -8,7 +8,7 @@ using HomeOverlay;
 using Localization;
 using GalnoRex;
 using GalnoRex.Content;
-using GalnoRex.MeResponseVO.State;
+using static GalnoRex.MeResponseVO.State;
 using GalnoRex.Signals;
 using RSG;
 using Miteza.Analytics;

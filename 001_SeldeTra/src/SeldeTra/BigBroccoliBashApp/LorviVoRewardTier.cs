@@ -1,4 +1,4 @@
-using GalnoRex.Content.CommunityGameVO;
+using static GalnoRex.Content.CommunityGameVO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

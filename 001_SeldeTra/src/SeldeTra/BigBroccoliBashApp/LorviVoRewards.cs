@@ -5,7 +5,7 @@ namespace SeldeTra.BigBroccoliBashApp
     using Common.Content;
     using Common.Download;
     using Common.Repositories;
-    using GalnoRex.Content.CommunityGameVO;
+    using static GalnoRex.Content.CommunityGameVO;
     using RewardsApp.RewardViews.ChestRewardView;
     using TMPro;
     using UnityEngine;

@@ -4,7 +4,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using GalnoRex;
 using GalnoRex.Content;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using GalnoRex.Signals;
 using CalvaVan.Common;
 using CalvaVan.Common.Signals;

@@ -1,4 +1,4 @@
-using GalnoRex.MeResponseVO;
+using static GalnoRex.MeResponseVO;
 using Temple;
 using TMPro;
 using UnityEngine;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using RSG;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using SeldeTra.RewardsApp.RewardViews;
 using Common.RewardOverlay;
 using Common.User;

@@ -1,7 +1,7 @@
 using System.Linq;
 using DG.Tweening;
 using Localization;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using SeldeTra.RewardsApp.RewardViews;
 using CalvaVan.UI;
 using RSG;
@@ -9,7 +9,7 @@ using UnityEngine;
 using Zenject;
 using Common.RewardOverlay;
 using Common.Signals;
-using GalnoRex.MeResponseVO;
+using static GalnoRex.MeResponseVO;
 using Sword = GalnoRex.MeResponseVO.State.Sword;
 
 namespace SeldeTra.RewardsApp

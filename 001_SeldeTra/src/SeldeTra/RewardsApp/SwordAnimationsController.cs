@@ -3,7 +3,7 @@ using Common.Content;
 using Common.Repositories;
 using Common.Signals;
 using Common.User;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using CalvaVan.Utils;
 using RSG;
 using Temple;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalnoRex.Content;
-using CalvaVan.Common;
 
 namespace SeldeTra.Tutorial
 {

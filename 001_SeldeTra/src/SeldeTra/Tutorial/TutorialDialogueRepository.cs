@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
-using CalvaVan.Common;
+using Common.Content;
+using Common.Repositories;
 using Zenject;
 
 namespace SeldeTra.Tutorial

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
+using Common.Content;
 
-namespace CalvaVan.Common.Repositories
+namespace Common.Repositories
 {
     /// <summary>
     /// Holds episodes that can be looked up by id or by acr code.

@@ -1,7 +1,7 @@
-using CalvaVan.SeldeTra.Achievements;
+using Common.Content;
 using Zenject;
 
-namespace CalvaVan.Common.Signals
+namespace Common.Signals
 {
     /// <summary>
     /// Payload is the completed Achievement.

@@ -1,8 +1,8 @@
+using Common.User;
 using UnityEngine;
 using Zenject;
-using CalvaVan.SeldeTra;
 
-namespace CalvaVan.Common.Signals
+namespace Common.Signals
 {
     /// <summary>
     /// This Signal is called when the game finished initializing
@@ -31,41 +31,6 @@ namespace CalvaVan.Common.Signals
     }
 
     /// <summary>
-    /// This Signal is called when a QuavaVio has requested to launch
-    /// It provides the values the app is initialized with
-    ///
-    /// **Funnel all App launches through here if possible to keep things always relevant and minmize buggines in the future
-    /// </summary>
-    public class QuavaVioWillLaunchSignal : Zenject.Signal<CalvaVan.SeldeTra.SeldeTraettings>
-    {
-        public class Trigger : Zenject.Signal<CalvaVan.SeldeTra.SeldeTraettings>.TriggerBase
-        {
-        }
-    }
-    
-    /// <summary>
-    /// This Signal is called when a QuavaVio has been successfully launched
-    /// It provides the values the app is initialized with
-    /// </summary>
-    public class QuavaVioDidLaunchSignal : Zenject.Signal<CalvaVan.SeldeTra.SeldeTraettings>
-    {
-        public class Trigger : Zenject.Signal<CalvaVan.SeldeTra.SeldeTraettings>.TriggerBase
-        {
-        }
-    }
-
-    /// <summary>
-    /// This Signal is called when an App has successfully laucned with provided Launch Args
-    /// This allows us to address app states and notification from elsewhere in the app by firing the this signal
-    /// </summary>
-    public class QuavaVioDidLaunchWithArgsSignal : Zenject.Signal<QuavaVioLaunchArgs>
-    {
-        public class Trigger : Zenject.Signal<QuavaVioLaunchArgs>.TriggerBase
-        {
-        }
-    }
-
-    /// <summary>
     /// This Signal is called if any broad errors happen in app that we want to address
     /// </summary>
     public class AppErrorSignal : Zenject.Signal<string>
@@ -75,6 +40,33 @@ namespace CalvaVan.Common.Signals
         }
     }
 
+    /// <summary>
+    /// Fired by the UnityBridge when the app goes to the background, returns from it, or quits.
+    /// </summary>
+    public class AppDidPauseSignal : Zenject.Signal
+    {
+        public class Trigger : Zenject.Signal.TriggerBase
+        {
+        }
+    }
+
+    public class AppDidResumeSignal : Zenject.Signal
+    {
+        public class Trigger : Zenject.Signal.TriggerBase
+        {
+        }
+    }
+
+    public class AppWillQuitSignal : Zenject.Signal
+    {
+        public class Trigger : Zenject.Signal.TriggerBase
+        {
+        }
+    }
+}
+
+namespace Common.User
+{
     /// <summary>
     /// This signal calls when we recieve new content for the app
     /// It passes the type as a paramas so we can note which repositories should refresh
@@ -95,7 +87,10 @@ namespace CalvaVan.Common.Signals
         {
         }
     }
+}
 
+namespace Common.Signals
+{
     /// <summary>
     /// Every signal needs both its signal and its Trigger bound, or injecting the Trigger fails.
     /// </summary>
@@ -108,14 +103,16 @@ namespace CalvaVan.Common.Signals
             Container.BindTrigger<AppDidInitializeSignal.Trigger>();
             Container.BindSignal<AppDidStartSignal>();
             Container.BindTrigger<AppDidStartSignal.Trigger>();
-            Container.BindSignal<QuavaVioWillLaunchSignal>();
-            Container.BindTrigger<QuavaVioWillLaunchSignal.Trigger>();
-            Container.BindSignal<QuavaVioDidLaunchSignal>();
-            Container.BindTrigger<QuavaVioDidLaunchSignal.Trigger>();
-            Container.BindSignal<QuavaVioDidLaunchWithArgsSignal>();
-            Container.BindTrigger<QuavaVioDidLaunchWithArgsSignal.Trigger>();
             Container.BindSignal<AppErrorSignal>();
             Container.BindTrigger<AppErrorSignal.Trigger>();
+            Container.BindSignal<AppDidPauseSignal>();
+            Container.BindTrigger<AppDidPauseSignal.Trigger>();
+            Container.BindSignal<AppDidResumeSignal>();
+            Container.BindTrigger<AppDidResumeSignal.Trigger>();
+            Container.BindSignal<AppWillQuitSignal>();
+            Container.BindTrigger<AppWillQuitSignal.Trigger>();
+            Container.BindSignal<CooldownReadySignal>();
+            Container.BindTrigger<CooldownReadySignal.Trigger>();
             Container.BindSignal<ContentUpdatedSignal>();
             Container.BindTrigger<ContentUpdatedSignal.Trigger>();
             Container.BindSignal<PlayerUpdatedSignal>();

@@ -1,6 +1,6 @@
 using Zenject;
 
-namespace CalvaVan.Common.Signals
+namespace Common.Signals
 {
     /// <summary>
     /// Payload is the player job id.

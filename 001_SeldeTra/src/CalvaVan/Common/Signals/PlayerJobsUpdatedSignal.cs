@@ -1,6 +1,6 @@
 using Zenject;
 
-namespace CalvaVan.Common.Signals
+namespace Common.Signals
 {
     /// <summary>
     /// Fired with no payload.

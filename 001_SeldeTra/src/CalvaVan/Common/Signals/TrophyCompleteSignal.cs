@@ -1,7 +1,7 @@
-using CalvaVan.SeldeTra.TrophiesApp;
+using Common.Content;
 using Zenject;
 
-namespace CalvaVan.Common.Signals
+namespace Common.Signals
 {
     /// <summary>
     /// Payload is the completed Trophy.

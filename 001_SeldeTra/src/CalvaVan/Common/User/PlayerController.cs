@@ -1,20 +1,20 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex;
-using GalnoRex.EventsResponseVO.Event;
-using GalnoRex.MeResponseVO;
-using GalnoRex.MeResponseVO.State;
-using GalnoRex.MeResponseVO.State.Jobs;
-using GalnoRex.MeResponseVO.State.TimeGames;
+using static GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.MeResponseVO;
+using static GalnoRex.MeResponseVO.State;
+using static GalnoRex.MeResponseVO.State.Jobs;
+using static GalnoRex.MeResponseVO.State.TimeGames;
 using GalnoRex.Signals;
-using CalvaVan.Common.Signals;
+using Common.Signals;
 using RSG;
 using Dalton;
 using UnityEngine;
 using Zenject;
 using Dalton.Response;
 
-namespace CalvaVan.Common.User
+namespace Common.User
 {
     public class PlayerController
     {
@@ -272,6 +272,15 @@ namespace CalvaVan.Common.User
             return _playerState.jobs.active;
         }
 
+        /// <summary>
+        /// Drops the job from the local state at once, without asking the server.
+        /// </summary>
+        public void CancelJobImmediate(uint jobId)
+        {
+            _playerState.jobs.active.RemoveAll(j => j.id == jobId);
+            _contentUpdatedTrigger.Fire(jobId);
+        }
+
         public IEnumerable<uint> GetCompletedJobs()
         {
             return _playerState.jobs.completed;
@@ -307,6 +316,15 @@ namespace CalvaVan.Common.User
             }
 
             return _playerState.timeGames.active;
+        }
+
+        /// <summary>
+        /// Drops the time game from the local state at once, without asking the server.
+        /// </summary>
+        public void CancelTimeGameImmediate(uint timeGameId)
+        {
+            _playerState.timeGames.active.RemoveAll(g => g.id == timeGameId);
+            _contentUpdatedTrigger.Fire(timeGameId);
         }
 
         public IEnumerable<uint> GetCompletedTimeGames()

@@ -1,6 +1,6 @@
 using GalnoRex.Content;
 
-namespace CalvaVan.SeldeTra.Achievements
+namespace Common.Content
 {
     /// <summary>
     /// Read-only wrapper over an AchievementVO; lock state here is the value it was built with, not

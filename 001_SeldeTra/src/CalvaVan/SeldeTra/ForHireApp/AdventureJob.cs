@@ -3,7 +3,7 @@ using GalnoRex.Content;
 using UnityEngine;
 
 
-namespace CalvaVan.SeldeTra.ForHireApp
+namespace Common.Content
 {
     public sealed class AdventureJob : IContentItem
     {

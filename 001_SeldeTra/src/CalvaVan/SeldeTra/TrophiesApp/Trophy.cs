@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using GalnoRex.Content;
 
-namespace CalvaVan.SeldeTra.TrophiesApp
+namespace Common.Content
 {
     /// <summary>
     /// Read-only wrapper around a trophy record, plus a progress value set from outside.
@@ -48,7 +48,7 @@ namespace CalvaVan.SeldeTra.TrophiesApp
         /// Selects which rule TrophyCondition uses to compute progress; the other fields only
         /// matter for some rules.
         /// </summary>
-        public TrophyCondition.TrophyType Condition
+        public ContentItem.TrophyType Condition
         {
             get { return _vo.type; }
         }

@@ -1,5 +1,5 @@
 using Common.RewardOverlay;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using SeldeTra.RewardsApp.RewardViews;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -1,5 +1,5 @@
 using GalnoRex.Content;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using Common.Download;
 using TMPro;
 using UnityEngine;

@@ -1,0 +1,12 @@
+namespace GalnoRex.Content
+{
+	/// <summary>
+	/// One line a character says.
+	/// </summary>
+	[System.Serializable]
+	public class DialogueVO
+	{
+		public uint characterId;
+		public string message;
+	}
+}
