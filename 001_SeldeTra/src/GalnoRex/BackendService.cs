@@ -116,6 +116,13 @@ namespace GalnoRex
             return Send<JToken>(request).Then(answer => answer.data);
         }
 
+        public IPromise<CountryConfig> GetCountryConfig(string countryCode)
+        {
+            var request = new RestRequest(BackendPaths.CountryConfig, Method.GET);
+            request.AddQueryParameter("country", countryCode);
+            return Send<CountryConfig>(request).Then(answer => answer.data);
+        }
+
         public IPromise<MeResponseVO> Me()
         {
             return Get<MeResponseVO>(BackendPaths.Me);

@@ -7,6 +7,7 @@ namespace GalnoRex.Backbone
     public static class BackendPaths
     {
         public const string Config = "api/v1/config";
+        public const string CountryConfig = "api/v1/country-config";
         public const string Content = "api/v1/content/{type}";
         public const string Me = "api/v1/me";
 

@@ -1,0 +1,9 @@
+using System;
+
+namespace Common
+{
+	[Serializable]
+	public class TermsSettingsOverride : SettingsOverride<TermsAndPrivacyController.Settings>
+	{
+	}
+}
