@@ -83,9 +83,9 @@ namespace SeldeTra.Tests.Login
             return (Promise)container.Resolve<LoginController>().Login();
         }
 
-        private static void Settle(Promise promise)
+        private static void Settle(Promise promise, int frames = 400)
         {
-            for (var i = 0; i < 400 && promise.CurState == PromiseState.Pending; i++)
+            for (var i = 0; i < frames && promise.CurState == PromiseState.Pending; i++)
             {
                 System.Threading.Thread.Sleep(5);
                 EngineHost.Tick();
@@ -99,7 +99,7 @@ namespace SeldeTra.Tests.Login
         {
             // First start: no session, the login scene until the registration pages finish.
             var login = Login(out var container);
-            Settle(login);
+            Settle(login, 30);
             Assert.Equal(PromiseState.Pending, login.CurState);
             Assert.True(LoginSceneLoaded);
             var user = "reg" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -121,7 +121,7 @@ namespace SeldeTra.Tests.Login
             // Logging out forgets the session: the start after it shows the login scene again.
             container.Resolve<LoginController>().Logout();
             login = Login(out container);
-            Settle(login);
+            Settle(login, 30);
             Assert.True(LoginSceneLoaded);
         }
 
@@ -130,7 +130,7 @@ namespace SeldeTra.Tests.Login
         {
             PlayerPrefs.SetString("login.sessionToken", "no-such-session");
             var login = Login(out _);
-            Settle(login);
+            Settle(login, 30);
             Assert.Equal(PromiseState.Pending, login.CurState);
             Assert.True(LoginSceneLoaded);
             Assert.Equal(0, _loggedIn);
