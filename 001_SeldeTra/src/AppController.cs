@@ -230,7 +230,7 @@ public sealed class AppController : IDisposable,
         if (useDailyReward && _tutorialController.HasCompletedTutorialJob && _playerController.IsEligibleForDailyReward() && _currentApp != _settings.DailyRewardApp)
             startApp = _settings.DailyRewardApp;
 
-        _launchAppCommand.Execute(startApp);
+        _launchAppCommand.Execute(startApp, null);
     }
 
     public void RecoverFromError(ErrorMessage error)

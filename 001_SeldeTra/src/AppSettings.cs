@@ -19,6 +19,8 @@ public class AppSettings : ScriptableObject
     [SerializeField, SceneSelect]
     private string _overlayScene;
     [SerializeField, SceneSelect] private string _characterMessageScene;
+    [SerializeField, SceneSelect] private string _browserScene;
+    [SerializeField, SceneSelect] private string _rewardScene;
 
 
     [SerializeField]
@@ -65,6 +67,16 @@ public class AppSettings : ScriptableObject
     public string CharacterMessageScene
     {
         get { return _characterMessageScene; }
+    }
+
+    public string BrowserScene
+    {
+        get { return _browserScene; }
+    }
+
+    public string RewardScene
+    {
+        get { return _rewardScene; }
     }
 
     public float SuspendRefreshThreshold

@@ -1,18 +1,31 @@
 using System.Collections;
 using System.Diagnostics;
 using Common;
+using Common.Download;
+using Common.Json;
 using Common.Login;
+using Common.Signals;
+using Common.User;
+using GalnoRex;
+using GalnoRex.Content;
+using GalnoRex.Signals;
 using HomeOverlay;
 using SeldeTra;
 using SeldeTra.ErrorApp;
 using SeldeTra.SettingsApp;
+using SeldeTra.Tutorial;
 using SeldeTra.VideoPlayerApp;
+#if MM_TESTBUILD
 using CalvaVan.Cheats;
+#endif
 using CalvaVan.UI;
 using CalvaVan.Utils;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityToolbag;
+using RestSharp;
+using RSG;
 using Zenject;
 
 /// <summary>
@@ -47,11 +60,39 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
     [SerializeField]
     private VerificationCodeWindow _verificationCodeWindow;
 
+    [SerializeField]
+    private BackendSettings _backendSettings;
+
+    [SerializeField]
+    private LoginController.Settings _loginSettings;
+
+    [SerializeField]
+    private TermsAndPrivacyController.Settings _termsSettings;
+
+    [SerializeField]
+    private PlayerRank.Settings _playerRankSettings;
+
+    [SerializeField]
+    private TextureDownloader.Settings _textureDownloaderSettings;
+
+    [SerializeField]
+    private ImageDownloadSpinner.Settings _imageDownloadSpinnerSettings;
+
     public override void InstallBindings() {
         //
         // App management
         //
         Container.BindAllAsSingle<AppController>();
+        Container.BindAllAsSingle<SceneLoader>();
+        Container.Bind<IPromiseTimer>().To<PromiseTimer>().AsSingle();
+        Container.BindInstance<ICoroutineProvider>(this);
+        // Made now, not NonLazy: the repositories (installed before this installer) fetch as soon as they
+        // are built, and their answers come back through the dispatcher.
+        var dispatcher = new GameObject("[Dispatcher]");
+        dispatcher.transform.SetParent(transform, false);
+        Container.Bind<Dispatcher>().FromInstance(dispatcher.AddComponent<Dispatcher>());
+        // Sends the engine's pause, resume and quit on as app signals.
+        Container.Bind<UnityBridge>().FromGameObject().WithGameObjectName("[UnityBridge]").AsSingle().NonLazy();
         // Binds the serialized app list as an instance, so every consumer shares this one object.
         Container.BindInstance(_allSeldeTra);
 
@@ -84,6 +125,32 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
         //
         Container.Bind<SettingsController>().AsSingle();
 
+        //
+        // Backend, content and login
+        //
+        Container.Bind<BackendSettings>().FromInstance(_backendSettings);
+        Container.Bind<BackendService>().AsSingle();
+        Container.Bind<ContentManager>().AsSingle();
+        Container.Bind<LoginController>().AsSingle();
+        Container.Bind<LoginController.Settings>().FromInstance(_loginSettings);
+        Container.Bind<CoppaMailController>().AsSingle();
+        Container.Bind<ICountryDetector>().To<CountryDetector>().AsSingle();
+        // CloudFrontService points its own client at the CloudFront base path.
+        Container.Bind<CloudFrontService>().AsSingle();
+        Container.Bind<IRestClient>().FromInstance(new RestClient()).WhenInjectedInto<CloudFrontService>();
+        Container.Bind<CountryHelper>().AsSingle();
+        Container.Bind<TermsAndPrivacyController>().AsSingle();
+        Container.Bind<TermsAndPrivacyController.Settings>().FromInstance(_termsSettings);
+        Container.Bind<IInternetReachabilityChecker>().To<InternetReachabilityChecker>().AsSingle();
+        Container.Bind<IJsonDeserializer>().To<FullSerializerJsonSerializer>().AsSingle();
+        Container.Bind<IJsonSerializer>().To<FullSerializerJsonSerializer>().AsSingle();
+
+        //
+        // Tutorial
+        //
+        Container.Bind<TutorialController>().AsSingle();
+        Container.Bind<TutorialProgress>().AsSingle();
+
         // BindAllAsSingle is used so each interface the controller implements resolves to the same
         // single instance.
         Container.BindAllAsSingle<CharacterMessageController>();
@@ -106,26 +173,47 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
         //
         // Android Back button handling
         //
-        Container.Bind<IAndroidBackButtonController>()
-            .To<AndroidBackButtonController>()
-            .AsSingle();
-
-        // This is a second binding to the same concrete type. Each AsSingle binding here may
-        // produce its own instance, so the ticked one and the injected one should be checked
-        // before the two are merged.
-        Container.Bind<ILateTickable>()
-            .To<AndroidBackButtonController>()
-            .AsSingle();
+        // One instance serves both IAndroidBackButtonController and ILateTickable.
+        Container.BindAllAsSingle<AndroidBackButtonController>();
 
         // Signals are installed before the overlay bindings, which bind further signals and
         // triggers alongside them.
         InstallSignals();
+        InstallUserBindings();
+        InstallWebBindings();
         InstallOverlayBindings();
         InstallVideoPlayerBindings();
     }
 
     private void InstallSignals() {
         Container.Install<SeldeTraignalsInstaller>();
+        Container.Install<AppSignalsInstaller>();
+        Container.Install<InteractionSignalsInstaller>();
+        Container.Install<GalnoRexSignalsInstaller>();
+        Container.Install<Dalton.DaltonInstaller>();
+    }
+
+    private void InstallUserBindings() {
+        Container.Bind<Player>().AsSingle();
+        Container.Bind<PlayerRank>().AsSingle();
+        Container.BindInstance(_playerRankSettings);
+
+        Container.Bind<PlayerController>().AsSingle();
+        Container.Bind<CalvaVan.SeldeTra.SwordCollectionApp.SwordAppController>().AsSingle();
+        Container.BindAllAsSingle<ProfileManager>().NonLazy();
+        Container.BindAllAsSingle<CooldownController>().NonLazy();
+    }
+
+    private void InstallWebBindings() {
+        Container.Bind<IAssetDownloader<Texture2D>>().To<TextureDownloader>().AsSingle();
+        Container.Bind<TextureDownloader.Settings>().FromInstance(_textureDownloaderSettings);
+
+        Container.BindAllInterfacesAndSelf<ImageDownloadSpinner>().To<ImageDownloadSpinner>().AsTransient();
+        Container.Bind<ImageDownloadSpinner.Settings>().FromInstance(_imageDownloadSpinnerSettings);
+
+        Container.Bind<UriAssetCache<Promise<Texture2D>>>().AsSingle().WhenInjectedInto<IAssetDownloader<Texture2D>>();
+        Container.Bind<DiskCache>().AsSingle().NonLazy();
+        Container.Bind<WWWAdapter>().AsSingle();
     }
 
     private void InstallOverlayBindings() {
@@ -153,6 +241,7 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
     /// </summary>
     [Conditional("MM_TESTBUILD")]
     private void InstallTestBuildBindings() {
+#if MM_TESTBUILD
         Container.Bind<DebugConsole>()
             .FromPrefab(_debugConsole)
             .WithGameObjectName("[DebugConsole]")
@@ -162,6 +251,7 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
         Container.Bind<CheatInstaller>()
             .AsSingle()
             .NonLazy();
+#endif
     }
 
     /// <summary>

@@ -1,5 +1,7 @@
 using DG.Tweening;
-using CalvaVan.Common;
+using Common.Content;
+using Common.Download;
+using SeldeTra.VideoPlayerApp;
 using CalvaVan.Utils;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,5 @@
-using CalvaVan.Common;
+using Common.Repositories;
+using SeldeTra.VideoPlayerApp;
 using UnityEngine;
 using Zenject;
 

@@ -1,8 +1,8 @@
-using CalvaVan.Common;
-using CalvaVan.Common.Signals;
-using CalvaVan.SeldeTra;
-using CalvaVan.SeldeTra.Achievements;
-using CalvaVan.SeldeTra.TrophiesApp;
+using Common.Repositories;
+using Common.Signals;
+using SeldeTra;
+using SeldeTra.Achievements;
+using SeldeTra.TrophiesApp;
 using UnityEngine;
 using Zenject;
 using CalvaVan.Utils;

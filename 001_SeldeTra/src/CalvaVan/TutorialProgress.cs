@@ -4,7 +4,7 @@ using Common.User;
 using SeldeTra.Tutorial;
 using Zenject;
 
-namespace CalvaVan
+namespace SeldeTra.Tutorial
 {
 	public sealed class TutorialProgress : IDisposable
 	{

@@ -1,4 +1,3 @@
-using SeldeTra.Common.Extensions;
 using UnityEngine;
 using Zenject;
 using UnityEngine.Serialization;
@@ -11,10 +10,8 @@ using RSG.Promises;
 using SeldeTra;
 using Dalton;
 using Dalton.Response;
-using CalvaVan.Logging;
 using Localization;
 using Temple.Ext;
-using Temple.Logging;
 using UnityEngine.UI.Extensions;
 using DG.Tweening;
 

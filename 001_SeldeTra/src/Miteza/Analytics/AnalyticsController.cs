@@ -11,7 +11,6 @@ using Common.User;
 
 using CalvaVan.Utils;
 
-using SeldeTra = CalvaVan.Modules.QuavaVio.Signals;
 
 using static GalnoRex.EventsResponseVO.Event;
 using GalnoRex.Signals;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common.Analytics.Events;
 using JetBrains.Annotations;
 using GalnoRex;
 using RSG;

@@ -1,0 +1,13 @@
+using System;
+using UnityEngine.Events;
+
+namespace UnityEventExt
+{
+    /// <summary>
+    /// UnityEvent with a string argument, serializable for the inspector.
+    /// </summary>
+    [Serializable]
+    public class StringEvent : UnityEvent<string>
+    {
+    }
+}
