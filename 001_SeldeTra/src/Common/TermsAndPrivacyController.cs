@@ -52,6 +52,7 @@ namespace Common
         public IPromise WaitForTermsAndConditionsAccept()
         {
             if (HasAcceptedTermsAndConditions) return Promise.Resolved();
+            Debug.Log("[TermsAndPrivacyController] waiting for the terms to be accepted");
             return _termsAndConditionsPromise ?? (_termsAndConditionsPromise = new Promise());
         }
     }

@@ -88,7 +88,7 @@ namespace GalnoRex
         /// </summary>
         public IPromise Initialize()
         {
-            return GetBackendConfig().Then(config => { });
+            return GetBackendConfig().Then(config => Debug.Log("[BackendService] initialized, server app version " + config.AppVersion));
         }
 
         /// <summary>

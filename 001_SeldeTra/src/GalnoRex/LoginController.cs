@@ -72,6 +72,7 @@ namespace GalnoRex
             else
             {
                 // A session the service no longer knows is forgotten: the player logs in again.
+                Debug.Log("[LoginController] signing in with the stored session");
                 SignIn(_daltonService.LoginWithToken(token).Catch(ex =>
                 {
                     PlayerPrefs.DeleteKey(SessionTokenKey);
@@ -164,6 +165,7 @@ namespace GalnoRex
         /// </summary>
         private void ShowLoginScene()
         {
+            Debug.Log("[LoginController] no session: loading the login scene");
             _sceneLoader.LoadScene(_settings.LoginScene).Done();
         }
     }

@@ -4,6 +4,7 @@ using Common.Content;
 using Newtonsoft.Json.Linq;
 using RSG;
 using Zenject;
+using UnityEngine;
 
 namespace GalnoRex.Content
 {
@@ -39,6 +40,7 @@ namespace GalnoRex.Content
 
         public IPromise SyncEarlyContent()
         {
+            Debug.Log("[ContentManager] syncing the early content");
             return Promise.All(_earlySyncables.Select(syncable => syncable.SyncContent(this)));
         }
 

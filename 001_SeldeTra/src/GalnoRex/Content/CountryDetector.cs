@@ -1,5 +1,6 @@
 using RSG;
 using Zenject;
+using UnityEngine;
 
 namespace GalnoRex.Content
 {
@@ -18,7 +19,11 @@ namespace GalnoRex.Content
 
         public IPromise<string> DetectCountry()
         {
-            return _cloudFrontService.GetCountryCode();
+            return _cloudFrontService.GetCountryCode().Then(code =>
+            {
+                Debug.Log("[CountryDetector] country " + code);
+                return code;
+            });
         }
     }
 }
