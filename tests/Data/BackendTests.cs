@@ -1,152 +1,107 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
+using Common.Signals;
 using GalnoRex;
 using GalnoRex.Content;
 using GalnoRex.Signals;
 using Localization;
 using RestSharp;
-using RSG;
 using SeldeTra.Stubs.GameServer;
 using UnityEngine;
-using UnityToolbag;
 using Xunit;
-using Zenject;
-using static GalnoRex.EventsResponseVO.Event;
+using static SeldeTra.Tests.App;
 
 namespace SeldeTra.Tests.Data
 {
     public class BackendTests : IDisposable
     {
-        // LanguagePreference joins with the login's CountryHelper in a later issue; this stands where it will be.
-        private class Language : ILanguagePreference
-        {
-            public string CurrentLanguageCode { get; set; } = "es";
-            public string CurrentLanguageCodeOrEmpty => IsCurrentFallbackLanguage ? string.Empty : CurrentLanguageCode;
-            public string PreferredLanguageCode => CurrentLanguageCode.Substring(0, 2).ToUpper();
-            public string FallbackLanguageCode => "en_US";
-            public bool IsCurrentFallbackLanguage => CurrentLanguageCode == FallbackLanguageCode;
-            public void SetLanguage(string languageCode) => CurrentLanguageCode = languageCode;
-        }
-
         private readonly GameServer _server = new GameServer(0);
-        private readonly DiContainer _container = new DiContainer();
-        private readonly BackendService _backend;
 
-        public BackendTests()
+        public BackendTests() => NewDevice();
+
+        public void Dispose()
         {
-            EngineHost.Reset();
-            _server.Start();
-            var settings = Resources.Load<BackendSettings>("BackendSettings");
-            JsonUtility.FromJsonOverwrite("{\"_backendUrl\":\"" + _server.BaseUrl + "\"}", settings);
-
-            // The global bindings (a later issue) as the old CalvaVan GlobalInstaller made them.
-            _container.Install<GalnoRexSignalsInstaller>();
-            _container.BindInstance(settings);
-            _container.Bind<Dispatcher>().ToSelf().FromGameObject().WithGameObjectName("[Dispatcher]").AsSingle();
-            _container.Bind<BackendService>().AsSingle();
-            _container.Bind<ContentManager>().AsSingle();
-            _container.BindAllInterfacesAndSelf<Language>().To<Language>().AsSingle();
-            _container.BindSignal<LanguageDataChangedSignal>();
-            _container.BindTrigger<LanguageDataChangedSignal.Trigger>();
-            _container.Resolve<Dispatcher>();
-            _backend = _container.Resolve<BackendService>();
-        }
-
-        public void Dispose() => _server.Dispose();
-
-        private static T Settle<T>(IPromise<T> promise)
-        {
-            T value = default;
-            Settle(promise.Then(v => { value = v; }));
-            return value;
-        }
-
-        private static void Settle(IPromise promise)
-        {
-            Exception error = null;
-            var done = false;
-            promise.Then(() => done = true).Catch(ex => { error = ex; done = true; });
-            for (var i = 0; i < 1000 && !done; i++)
-            {
-                Thread.Sleep(5);
-                EngineHost.Tick();
-            }
-            Assert.True(done, "the promise did not settle");
-            if (error != null) throw error;
+            Stop();
+            _server.Dispose();
         }
 
         [Fact]
-        public void GetBackendConfig_BeforeInitialize_IsFetchedOnceAndKept()
+        public void GetBackendConfig_FetchedByTheStart_IsKept()
         {
+            _server.Start();
             _server.Config["AppVersion"] = 7;
-            var first = _backend.GetBackendConfig();
-            Assert.Same(first, _backend.GetBackendConfig());
+            var backend = App.Start(_server).Resolve<BackendService>();
+            var first = backend.GetBackendConfig();
 
             var config = Settle(first);
             Assert.Equal(7, config.AppVersion);
             Assert.Equal(_server.BaseUrl + "uploads/", config.Urls.base_url_uploads);
             Assert.Contains(config.AppLanguages, l => l.code == "es");
-            Settle(_backend.Initialize());
-            Assert.Same(first, _backend.GetBackendConfig());
+            Settle(backend.Initialize());
+            Assert.Same(first, backend.GetBackendConfig());
         }
 
         [Fact]
-        public void Me_ReturnsThePlayersState_ForTheAuthToken()
+        public void Me_ReturnsThePlayersState_AnswerEventsReachTheirSignals_BeforeTheCallResolves()
         {
-            _backend.AuthToken = "player-1";
-            _server.Player("player-1").Me.credits = 42;
+            _server.Start();
+            var container = SignedIn(_server, NewUser("me"));
+            var backend = container.Resolve<BackendService>();
+            _server.Player(backend.AuthToken).Me.credits = 420;
 
-            var state = Settle(_backend.Me()).state;
-            Assert.Equal(42, state.credits);
+            var state = Settle(backend.Me()).state;
+            Assert.Equal(420, state.credits);
             Assert.Equal(101u, state.swords.Single().id);
             Assert.Empty(state.jobs.active);
-        }
 
-        [Fact]
-        public void AnswerEvents_ReachTheirSignals_BeforeTheCallResolves()
-        {
-            _backend.AuthToken = "player-1";
             var fired = new List<string>();
-            _container.Resolve<CreditsEventSignal>().Event += c => fired.Add("credits " + c.amount);
-            _container.Resolve<SwordUnlockEventSignal>().Event += s => fired.Add("sword " + s.swordId + " " + s.amount);
-
-            var answer = _backend.BuySword(102).Then(vo => { fired.Add("resolved"); return vo; });
-            var events = Settle(answer).events;
-
+            container.Resolve<CreditsEventSignal>().Event += c => fired.Add("credits " + c.amount);
+            container.Resolve<SwordUnlockEventSignal>().Event += s => fired.Add("sword " + s.swordId + " " + s.amount);
+            var answer = backend.BuySword(102).Then(vo => { fired.Add("resolved"); return vo; });
+            Assert.Equal(2, Settle(answer).events.Count);
             Assert.Equal(new[] { "credits -250", "sword 102 1", "resolved" }, fired);
-            Assert.Equal(2, events.Count);
         }
 
         [Fact]
-        public void Errors_Reject_ServerErrorsFireBackendError_NoAnswerFiresNetworkError()
+        public void Errors_Reject_AFailedConfigIsNotKept_ServerErrorsFireBackendError_NoAnswerFiresNetworkError()
         {
+            // The server is not up yet: the start's calls get no answer.
+            var container = App.Start(_server);
+            var backend = container.Resolve<BackendService>();
             var backendErrors = new List<ErrorResponseVO>();
             var networkErrors = new List<IRestResponse>();
-            _container.Resolve<BackendErrorSignal>().Event += (e, full, r) => backendErrors.Add(e);
-            _container.Resolve<NetworkErrorSignal>().Event += (m, full, r) => networkErrors.Add(r);
+            container.Resolve<BackendErrorSignal>().Event += (e, full, r) => backendErrors.Add(e);
+            container.Resolve<NetworkErrorSignal>().Event += (m, full, r) => networkErrors.Add(r);
+            var config = backend.GetBackendConfig();
+            Assert.ThrowsAny<Exception>(() => Settle(config));
+            Until(() => false, 20);
 
-            // No auth token: the server refuses with its error.
-            Assert.ThrowsAny<Exception>(() => Settle(_backend.JobStart(1)));
+            // Up now: the config is asked again; without a session the server refuses with its error.
+            _server.Start();
+            Assert.NotSame(config, backend.GetBackendConfig());
+            Settle(backend.GetBackendConfig());
+            Assert.ThrowsAny<Exception>(() => Settle(backend.JobStart(1)));
             Assert.Equal("error_not_logged_in", backendErrors.Single().code);
 
-            // The server is gone: no answer, and the failed config is not kept.
+            // Gone again: one call, no answer, one network error.
             _server.Dispose();
-            var config = _backend.GetBackendConfig();
-            Assert.ThrowsAny<Exception>(() => Settle(config));
+            networkErrors.Clear();
+            Assert.ThrowsAny<Exception>(() => Settle(backend.JobStart(1)));
             Assert.Single(networkErrors);
-            Assert.NotSame(config, _backend.GetBackendConfig());
         }
 
         [Fact]
-        public void SyncEarlyContent_LoadsTranslations_CurrentLanguageOverFallback()
+        public void TheStartsEarlyContent_LoadsTranslations_ChosenLanguageOverFallback()
         {
-            var contentManager = _container.Resolve<ContentManager>();
-            var translations = _container.Instantiate<LanguageDataRepository>();
+            _server.Start();
+            PlayerPrefs.SetString("localizer.preferredLanguage", "es");
+            var container = App.Start(_server);
+            var initialized = false;
+            container.Resolve<AppDidInitializeSignal>().Event += () => initialized = true;
+            Until(() => initialized);
 
-            Settle(contentManager.SyncEarlyContent());
-
+            var translations = container.Resolve<LanguageDataRepository>();
             Assert.Equal("Premio del episodio", translations["banked_reward_acr"]);
             Assert.Equal("1 day left", translations["broccolibash_label_day_left"]);
         }
@@ -154,7 +109,8 @@ namespace SeldeTra.Tests.Data
         [Fact]
         public void GetContentData_IsKeptPerTypeAndLanguage_UntilTheCacheIsCleared()
         {
-            var contentManager = _container.Resolve<ContentManager>();
+            _server.Start();
+            var contentManager = App.Start(_server).Resolve<ContentManager>();
             var swords = contentManager.GetContentData<SwordVO>(ContentType.sword);
 
             Assert.Contains(Settle(swords), s => s.id == 102 && s.price == 250);

@@ -1,88 +1,38 @@
 using System;
-using System.Collections;
 using System.IO;
-using CalvaVan.Utils;
-using Common;
+using System.Threading;
 using Common.Download;
 using GalnoRex;
-using GalnoRex.Signals;
 using RSG;
 using SeldeTra.Stubs.GameServer;
 using Temple;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityToolbag;
 using Xunit;
 using Zenject;
+using static SeldeTra.Tests.App;
 
 namespace SeldeTra.Tests.Data
 {
     public class DownloadTests : IDisposable
     {
-        // Stands where the program's GlobalInstaller stands: the coroutine host, with the web bindings of
-        // CalvaVan/Common/GlobalInstaller.cs (InstallWebBindings) and the GalnoRex services they use.
-        private class WebInstaller : MonoInstaller, ICoroutineProvider
-        {
-            public BackendSettings Settings;
-            public Texture2D FallbackTexture;
-            public Spinner SpinnerPrefab;
-
-            public override void InstallBindings()
-            {
-                Container.Bind<ICoroutineProvider>().FromInstance(this);
-                Container.Bind<Dispatcher>().ToSelf().FromGameObject().WithGameObjectName("[Dispatcher]").AsSingle().NonLazy();
-                Container.Install<GalnoRexSignalsInstaller>();
-                Container.Bind<BackendSettings>().FromInstance(Settings);
-                Container.Bind<BackendService>().AsSingle();
-
-                Container.Bind<IAssetDownloader<Texture2D>>().To<TextureDownloader>().AsSingle();
-                Container.Bind<TextureDownloader.Settings>().FromInstance(new TextureDownloader.Settings { FallbackTexture = FallbackTexture });
-                Container.BindAllInterfacesAndSelf<ImageDownloadSpinner>().To<ImageDownloadSpinner>().AsTransient();
-                Container.Bind<ImageDownloadSpinner.Settings>().FromInstance(new ImageDownloadSpinner.Settings { SpinnerPrefab = SpinnerPrefab });
-                Container.Bind<UriAssetCache<Promise<Texture2D>>>().AsSingle().WhenInjectedInto<IAssetDownloader<Texture2D>>();
-                Container.Bind<DiskCache>().AsSingle().NonLazy();
-                Container.Bind<WWWAdapter>().AsSingle();
-            }
-
-            Coroutine ICoroutineProvider.StartCoroutine(IEnumerator routine) => StartCoroutine(routine);
-            void ICoroutineProvider.StopCoroutine(Coroutine routine) => StopCoroutine(routine);
-        }
-
         private readonly GameServer _server = new GameServer(0);
-        private readonly Texture2D _fallback = new Texture2D(2, 2);
         private readonly DiContainer _container;
+        private readonly Texture2D _fallback;
 
+        // A new device: the disk cache is empty.
         public DownloadTests()
         {
-            EngineHost.Reset();
-            Environment.SetEnvironmentVariable("SELDETRA_DATA", Path.Combine(Path.GetTempPath(), "SeldeTra-download-" + Guid.NewGuid()));
+            NewDevice();
             _server.Start();
-            var installer = new GameObject("GlobalInstaller").AddComponent<WebInstaller>();
-            installer.Settings = Resources.Load<BackendSettings>("BackendSettings");
-            JsonUtility.FromJsonOverwrite("{\"_backendUrl\":\"" + _server.BaseUrl + "\"}", installer.Settings);
-            installer.FallbackTexture = _fallback;
-            installer.SpinnerPrefab = new GameObject("Spinner").AddComponent<Spinner>();
-            _container = ProjectContext.Create(new MonoInstaller[] { installer }, null).Container;
+            _container = App.Start(_server);
+            _fallback = _container.Resolve<TextureDownloader.Settings>().FallbackTexture;
         }
 
         public void Dispose()
         {
-            ProjectContext.Reset();
+            Stop();
             _server.Dispose();
-        }
-
-        private static T Settle<T>(IPromise<T> promise)
-        {
-            var result = default(T);
-            var done = false;
-            promise.Done(value => { result = value; done = true; });
-            for (var i = 0; i < 500 && !done; i++)
-            {
-                EngineHost.Tick();
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.True(done);
-            return result;
         }
 
         // The bytes land in persistentDataPath/cache, written on a pool thread.
@@ -90,7 +40,7 @@ namespace SeldeTra.Tests.Data
         {
             for (var i = 0; i < 200 && !diskCache.HasItem(uri); i++)
             {
-                System.Threading.Thread.Sleep(5);
+                Thread.Sleep(5);
             }
             Assert.True(File.Exists(diskCache.GetPathFromItem(uri)));
         }
@@ -130,18 +80,15 @@ namespace SeldeTra.Tests.Data
             spinner.DownloadTo("landmark.png", image);
             spinner.DownloadTo(_server.BaseUrl + "api/v1/no-such-image.png", broken);
             Assert.False(image.enabled);
-            Assert.NotNull(image.GetComponentInChildren<Spinner>());
+            // The spinner prefab the start makes is inactive, and so is its copy: it is looked for among inactive ones too.
+            Assert.NotNull(image.GetComponentInChildren<Spinner>(true));
 
-            for (var i = 0; i < 500 && !(image.enabled && broken.enabled); i++)
-            {
-                EngineHost.Tick();
-                System.Threading.Thread.Sleep(2);
-            }
+            Until(() => image.enabled && broken.enabled);
             EngineHost.Tick();
             Assert.True(image.enabled);
             Assert.NotNull(image.texture);
             Assert.NotSame(_fallback, image.texture);
-            Assert.Null(image.GetComponentInChildren<Spinner>());
+            Assert.Null(image.GetComponentInChildren<Spinner>(true));
             Assert.Same(_fallback, broken.texture);
         }
 

@@ -1,109 +1,40 @@
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using Common;
-using Common.Json;
-using Common.Signals;
 using Common.User;
-using CalvaVan.Utils;
-using Dalton;
 using GalnoRex;
-using GalnoRex.Signals;
-using RSG;
 using SeldeTra.Stubs.GameServer;
 using UnityEngine;
-using UnityToolbag;
 using Xunit;
-using Zenject;
-using Player = Common.User.Player;
+using static SeldeTra.Tests.App;
 
 namespace SeldeTra.Tests.Data
 {
     public class PlayerTests : IDisposable
     {
-        // Stands where the GlobalInstaller is on the ProjectContext: the data layer's bindings as its old
-        // InstallUserBindings made them, and the coroutine host.
-        private class Host : MonoInstaller, ICoroutineProvider
-        {
-            public static string BackendUrl;
-
-            public override void InstallBindings()
-            {
-                Container.Install<AppSignalsInstaller>();
-                Container.Install<InteractionSignalsInstaller>();
-                Container.Install<GalnoRexSignalsInstaller>();
-                var settings = ScriptableObject.CreateInstance<BackendSettings>();
-                JsonUtility.FromJsonOverwrite("{\"_backendUrl\":\"" + BackendUrl + "\"}", settings);
-                Container.BindInstance(settings);
-                Container.Bind<BackendService>().AsSingle();
-                Container.Bind<DaltonService>().AsSingle();
-                Container.Bind<IJsonSerializer>().To<FullSerializerJsonSerializer>().AsSingle();
-                Container.Bind<IJsonDeserializer>().To<FullSerializerJsonSerializer>().AsSingle();
-                Container.Bind<ICoroutineProvider>().FromInstance(this);
-                Container.Bind<Dispatcher>().ToSelf().FromGameObject().WithGameObjectName("[Dispatcher]").AsSingle().NonLazy();
-                Container.Bind<Player>().AsSingle();
-                Container.Bind<PlayerRank>().AsSingle();
-                Container.BindInstance(new PlayerRank.Settings { LevelToRankCurve = new AnimationCurve() });
-                Container.Bind<PlayerController>().AsSingle();
-                Container.BindAllAsSingle<ProfileManager>().NonLazy();
-                Container.BindAllAsSingle<CooldownController>().NonLazy();
-            }
-
-            Coroutine ICoroutineProvider.StartCoroutine(IEnumerator routine) => StartCoroutine(routine);
-            void ICoroutineProvider.StopCoroutine(Coroutine routine) => StopCoroutine(routine);
-        }
-
         private readonly GameServer _server = new GameServer(0);
 
         public PlayerTests()
         {
+            NewDevice();
             _server.Start();
-            Host.BackendUrl = _server.BaseUrl;
         }
 
         public void Dispose()
         {
-            ProjectContext.Reset();
-            EngineHost.Reset();
+            Stop();
             _server.Dispose();
-        }
-
-        // The login's part: the account signs in (registered at its first start) and hands its token on, then LoggedIn.
-        private static DiContainer Start(string user, bool register = false)
-        {
-            EngineHost.Reset();
-            ProjectContext.Reset();
-            var container = ProjectContext.Create(new[] { new GameObject("Global").AddComponent<Host>() }, null).Container;
-            var dalton = container.Resolve<DaltonService>();
-            container.Resolve<BackendService>().AuthToken = Settle(register ? dalton.Register(user, user + "@example.test", "1234") : dalton.Login(user, "1234"));
-            container.Resolve<LoggedInSignal.Trigger>().Fire();
-            return container;
-        }
-
-        private static T Settle<T>(IPromise<T> promise)
-        {
-            var result = default(T);
-            var done = false;
-            promise.Done(r => { result = r; done = true; });
-            for (var i = 0; i < 500 && !done; i++)
-            {
-                System.Threading.Thread.Sleep(5);
-                EngineHost.Tick();
-            }
-            Assert.True(done);
-            return result;
         }
 
         [Fact]
         public void PlayerController_ReflectsMe_ThenTheEventsOfLaterAnswers()
         {
-            var user = "buyer" + Guid.NewGuid().ToString("N");
-            var container = Start(user, true);
-            var player = container.Resolve<PlayerController>();
-            var backend = container.Resolve<BackendService>();
+            var container = App.Start(_server);
             var updates = 0;
             container.Resolve<PlayerUpdatedSignal>().Event += () => updates++;
-
-            Settle(player.SyncPlayerState().Then(() => Promise<bool>.Resolved(true)));
+            container = SignedIn(_server, NewUser("buyer"), container);
+            var player = container.Resolve<PlayerController>();
+            var backend = container.Resolve<BackendService>();
             Assert.Equal(1000, player.GetCredits());
             Assert.Equal(1, player.GetLevel());
             Assert.True(player.IsEligibleForDailyReward());
@@ -123,23 +54,24 @@ namespace SeldeTra.Tests.Data
         [Fact]
         public void Cooldown_SetBeforeARestart_StillRunsAfterIt()
         {
-            var user = "cooler" + Guid.NewGuid().ToString("N");
-            var cooldowns = Start(user, true).Resolve<CooldownController>();
+            var container = SignedIn(_server, NewUser("cooler"));
+            var cooldowns = container.Resolve<CooldownController>();
             cooldowns.SetCooldown(7, 3600);
             cooldowns.SetCooldown(8, 2);
 
-            // The restart: the world and the context go, a new controller reads the same profile at login.
-            var container = Start(user);
+            // The restart: the world and the context go, a new controller reads the same profile at the stored session's login.
+            container = SignedIn(_server);
             cooldowns = container.Resolve<CooldownController>();
-            var ready = new System.Collections.Generic.List<uint>();
+            var ready = new List<uint>();
             container.Resolve<CooldownReadySignal>().Event += ready.Add;
             Assert.InRange(cooldowns.GetDuration(7), 3590, 3600);
             Assert.InRange(cooldowns.GetDuration(8), 0, 2);
             for (var i = 0; i < 200; i++) EngineHost.Tick(1f / 30);
             Assert.Equal(new[] { 8u }, ready);
 
-            // Another account has its own profile.
-            Assert.Equal(0, Start(user + "b", true).Resolve<CooldownController>().GetDuration(7));
+            // Another account, registered after logging out, has its own profile.
+            container.Resolve<LoginController>().Logout();
+            Assert.Equal(0, SignedIn(_server, NewUser("other")).Resolve<CooldownController>().GetDuration(7));
         }
     }
 }

@@ -1,63 +1,29 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Content;
 using Common.Repositories;
-using Common.User;
-using GalnoRex;
-using GalnoRex.Content;
-using GalnoRex.Signals;
 using SeldeTra.Stubs.GameServer;
-using UnityEngine;
-using UnityToolbag;
 using Xunit;
 using Zenject;
+using static SeldeTra.Tests.App;
 
 namespace SeldeTra.Tests.Data
 {
     public class RepositoryTests : IDisposable
     {
-        // The project's LanguagePreference is not joined yet; the fallback language is what it picks on a fresh device.
-        private class FallbackLanguage : ICurrentLanguage
-        {
-            public string CurrentLanguageCode => "en_US";
-            public string CurrentLanguageCodeOrEmpty => "";
-            public string PreferredLanguageCode => "en_US";
-        }
-
-        // The data-layer lines of the program's GlobalInstaller.
-        private class DataInstaller : MonoInstaller
-        {
-            public override void InstallBindings()
-            {
-                Container.Install<GalnoRexSignalsInstaller>();
-                Container.Bind<BackendSettings>().FromInstance(Resources.Load<BackendSettings>("BackendSettings"));
-                Container.Bind<BackendService>().AsSingle();
-                Container.Bind<ContentManager>().AsSingle();
-                Container.Bind<ICurrentLanguage>().To<FallbackLanguage>().AsSingle();
-                // Made here, before the repositories (installed first) start their fetches, whose answers it hands back.
-                Container.Bind<Dispatcher>().FromInstance(new GameObject("[Dispatcher]").AddComponent<Dispatcher>());
-                // SwordRepository keeps it for the shop picks only, which this test does not read.
-                Container.Bind<PlayerController>().FromInstance(null);
-            }
-        }
-
         private readonly GameServer _server = new GameServer(0);
         private readonly DiContainer _container;
 
         public RepositoryTests()
         {
-            EngineHost.Reset();
-            ProjectContext.Reset();
+            NewDevice();
             _server.Start();
-            JsonUtility.FromJsonOverwrite("{\"_backendUrl\":\"" + _server.BaseUrl + "\"}", Resources.Load<BackendSettings>("BackendSettings"));
-            _container = ProjectContext.Create(new MonoInstaller[] { new GameObject("GlobalInstaller").AddComponent<DataInstaller>() },
-                new ScriptableObjectInstaller[] { Resources.Load<RepositoryInstaller>("RepositoryInstaller") }).Container;
+            _container = App.Start(_server);
         }
 
         public void Dispose()
         {
-            ProjectContext.Reset();
+            Stop();
             _server.Dispose();
         }
 
@@ -85,11 +51,7 @@ namespace SeldeTra.Tests.Data
                 ["episode"] = () => _container.Resolve<AcrEpisodeRepository>().GetList().Select(x => x.Id),
                 ["game"] = () => _container.Resolve<GamesRepository>().GetGames().Select(x => x.Id),
             };
-            for (var i = 0; i < 500 && held.Any(h => !h.Value().Any()); i++)
-            {
-                EngineHost.Tick();
-                System.Threading.Thread.Sleep(10);
-            }
+            Until(() => held.All(h => h.Value().Any()));
 
             foreach (var type in held.Keys)
             {
