@@ -89,8 +89,7 @@ namespace SeldeTra.Start
                     {
                         string name = field.Name.TrimStart('_');
                         var prefab = new GameObject(char.ToUpperInvariant(name[0]) + name.Substring(1));
-                        prefab.SetActive(false);
-                        Object.DontDestroyOnLoad(prefab);
+                        prefab.transform.SetParent(Prefabs(), false);
                         var asset = Resources.Load<TextAsset>("Prefabs/" + prefab.name);
                         var components = asset == null ? new JObject() : JObject.Parse(asset.text);
                         if (field.FieldType != typeof(GameObject) && components[field.FieldType.Name] == null)
@@ -112,6 +111,21 @@ namespace SeldeTra.Start
                     }
                 }
             }
+        }
+
+        // A prefab is in no scene: it sits under an inactive holder, so it runs nothing itself, and its copies come out active.
+        private static Transform _prefabs;
+
+        private static Transform Prefabs()
+        {
+            if (_prefabs == null)
+            {
+                var holder = new GameObject("[Prefabs]");
+                holder.SetActive(false);
+                Object.DontDestroyOnLoad(holder);
+                _prefabs = holder.transform;
+            }
+            return _prefabs;
         }
 
         // Art is a blank placeholder: the asset fields of a blank prefab's component (mixer groups...) get blank assets.

@@ -27,6 +27,7 @@ namespace SeldeTra.Tests.Data
             _server.Start();
             _container = App.Start(_server);
             _fallback = _container.Resolve<TextureDownloader.Settings>().FallbackTexture;
+            Assert.NotNull(_fallback);
         }
 
         public void Dispose()
@@ -80,8 +81,7 @@ namespace SeldeTra.Tests.Data
             spinner.DownloadTo("landmark.png", image);
             spinner.DownloadTo(_server.BaseUrl + "api/v1/no-such-image.png", broken);
             Assert.False(image.enabled);
-            // The spinner prefab the start makes is inactive, and so is its copy: it is looked for among inactive ones too.
-            Assert.NotNull(image.GetComponentInChildren<Spinner>(true));
+            Assert.NotNull(image.GetComponentInChildren<Spinner>());
 
             Until(() => image.enabled && broken.enabled);
             EngineHost.Tick();
