@@ -1,4 +1,4 @@
-using SeldeTra.Browser;
+using Common.Browser;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SeldeTra.GameMechanics;
 
 
 public class CircularRaycastFilter : MonoBehaviour, ICanvasRaycastFilter

@@ -1,5 +1,3 @@
-using CalvaVan.Common.Controls;
-using CalvaVan.Common.Signals;
 using CalvaVan.UI;
 using UnityEngine;
 using UnityEngine.UI;

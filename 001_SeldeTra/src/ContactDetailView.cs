@@ -1,7 +1,7 @@
-using CalvaVan.Common;
-using CalvaVan.SeldeTra.ContactsApp;
-using CalvaVan.SeldeTra.SwordCollectionApp;
-using CalvaVan.Utils;
+using Common.Content;
+using Common.Download;
+using SeldeTra;
+using SeldeTra.ContactsApp;
 using RSG;
 using System.Linq;
 using UI;
@@ -24,7 +24,7 @@ public class ContactDetailView : MonoBehaviour
     [SerializeField] private RawImage _characterAlignmentImage;
 
     [Header("Location")]
-    [SerializeField] private CalvaVan.SeldeTra.MapApp.LocationDetailItemView _mapView;
+    [SerializeField] private SeldeTra.MapApp.LocationDetailItemView _mapView;
 
     [Header("Quote")]
     [SerializeField] private GameObject _quoteColumn;
@@ -40,16 +40,16 @@ public class ContactDetailView : MonoBehaviour
     [SerializeField, Header("Related Characters")] private RelatedContactsListView _relatedContacts;
 
     private ContactsMainView _mainView;
-    private CalvaVan.Common.Character _character;
+    private Character _character;
 
-    private CalvaVan.Utils.ImageDownloadSpinner _imageDownloader;
+    private ImageDownloadSpinner _imageDownloader;
     private ContactPolaroidView.Factory _polaroidViewFactory;
     private GalnoRex.BackendService _backendService;
 
-    private CalvaVan.Common.Signals.CharacterDetailsViewedSignal.Trigger _viewedTrigger;
+    private CharacterDetailsViewedSignal.Trigger _viewedTrigger;
 
     [Inject]
-    private void Construct(ContactsMainView mainView, ImageDownloadSpinner imageDownloader, ContactPolaroidView.Factory polaroidViewFactory, GalnoRex.BackendService backendService, CalvaVan.Common.Signals.CharacterDetailsViewedSignal.Trigger viewedTrigger)
+    private void Construct(ContactsMainView mainView, ImageDownloadSpinner imageDownloader, ContactPolaroidView.Factory polaroidViewFactory, GalnoRex.BackendService backendService, CharacterDetailsViewedSignal.Trigger viewedTrigger)
     {
         _mainView = mainView;
         _imageDownloader = imageDownloader;
@@ -67,7 +67,7 @@ public class ContactDetailView : MonoBehaviour
     /// Scroll positions reset first so a reused page does not open scrolled to where the previous
     /// character was left; (0, 1) is the top.
     /// </summary>
-    public void SetCharacter(CalvaVan.Common.Character character)
+    public void SetCharacter(Character character)
     {
         ScrollRect[] allScrollRects = this.GetComponentsInChildren<ScrollRect>();
         foreach (var sr in allScrollRects)
@@ -93,7 +93,7 @@ public class ContactDetailView : MonoBehaviour
 
     }
 
-    private void SetCharacterInfo(CalvaVan.Common.Character character)
+    private void SetCharacterInfo(Character character)
     {
         _character = character;
         _characterName.text = character.Name;
@@ -121,8 +121,8 @@ public class ContactDetailView : MonoBehaviour
 
     private void SetMapLocation()
     {
-        // Only the first related location is shown; with none, FirstOrDefault passes null to
-        // SetLocation.
+        // Only the first related location is shown; with none, FirstOrDefault passes 0, which
+        // LocationDetailItemView hides.
         _mapView.SetLocation(_character.RelatedLocations.FirstOrDefault());
     }
 

@@ -1,6 +1,7 @@
 using EnhancedUI.EnhancedScroller;
-using CalvaVan.Common;
-using CalvaVan.SeldeTra.ContactsApp;
+using Common.Content;
+using Common.Repositories;
+using SeldeTra.ContactsApp;
 using CalvaVan.UI;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using CalvaVan.Utils;
+using Common.Download;
 using Temple;
 using UI;
 using UnityEngine;

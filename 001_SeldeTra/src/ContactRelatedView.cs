@@ -1,4 +1,4 @@
-using CalvaVan.Common;
+using Common.Content;
 using RSG;
 using TMPro;
 using UI;
@@ -21,10 +21,10 @@ public class ContactRelatedView : MonoBehaviour
     [SerializeField] Button _button;
 
     private Character _character;
-    private CalvaVan.Utils.ImageDownloadSpinner _imageDownloader;
+    private Common.Download.ImageDownloadSpinner _imageDownloader;
 
     [Inject]
-    private void Construct([InjectOptional] Character character, CalvaVan.Utils.ImageDownloadSpinner imageDownloader, CalvaVan.Common.User.PlayerController playerController, SeldeTra.Tutorial.TutorialController tutorialController)
+    private void Construct([InjectOptional] Character character, Common.Download.ImageDownloadSpinner imageDownloader, Common.User.PlayerController playerController, SeldeTra.Tutorial.TutorialController tutorialController)
     {
         if (character == null)
             return;

@@ -24,6 +24,13 @@ public static class TransformExtensions
         position.y = y;
         transform.localPosition = position;
     }
+
+    public static void SetLocalPositionZ(this Transform transform, float z)
+    {
+        Vector3 position = transform.localPosition;
+        position.z = z;
+        transform.localPosition = position;
+    }
 }
 
 public static class ListExtensions
@@ -45,6 +52,12 @@ public static class ListExtensions
     public static T PickElement<T>(this IList<T> list)
     {
         return list[Random.Range(0, list.Count)];
+    }
+
+    // For looping scrollers: the index wraps around the list.
+    public static T ElementAtCycled<T>(this IList<T> list, int index)
+    {
+        return list[index % list.Count];
     }
 }
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Diagnostics;
 using Common;
+using Common.Browser;
 using Common.Download;
 using Common.Json;
 using Common.Login;
@@ -214,6 +215,10 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
         Container.Bind<UriAssetCache<Promise<Texture2D>>>().AsSingle().WhenInjectedInto<IAssetDownloader<Texture2D>>();
         Container.Bind<DiskCache>().AsSingle().NonLazy();
         Container.Bind<WWWAdapter>().AsSingle();
+
+        // In-app browser
+        Container.Bind<InlineBrowser>().AsSingle();
+        Container.Bind<BrowserController>().AsSingle();
     }
 
     private void InstallOverlayBindings() {

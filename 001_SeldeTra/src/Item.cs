@@ -1,7 +1,6 @@
 using System;
 using GalnoRex;
 using GalnoRex.Content;
-using CalvaVan.Common.Signals;
 using UnityEngine;
 using Zenject;
 using CalvaVan.Utils;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SeldeTra.BigBroccoliBashApp;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using CalvaVan.SeldeTra.ForHireApp;
+using SeldeTra.ForHireApp;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

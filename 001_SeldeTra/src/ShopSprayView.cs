@@ -1,3 +1,4 @@
+using Common.Content;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -1,6 +1,6 @@
 using DG.Tweening;
-using CalvaVan.SeldeTra.ForHireApp;
-using CalvaVan.Utils;
+using SeldeTra.ForHireApp;
+using Common.Download;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

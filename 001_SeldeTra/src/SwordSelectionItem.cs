@@ -1,10 +1,12 @@
 using DG.Tweening;
-using CalvaVan.Utils;
+using Common.Download;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Sword = CalvaVan.Common.Sword;
+using Common.Content;
+using Common.User;
+using SeldeTra.ForHireApp;
 
 public class SwordSelectionItem : MonoBehaviour
 {
@@ -30,11 +32,11 @@ public class SwordSelectionItem : MonoBehaviour
     [SerializeField]
     private CanvasGroup _canvasGroup;
 
-    private CalvaVan.SeldeTra.ForHireApp.SwordSelectionView _swordSelectionView;
-    private CalvaVan.Common.User.PlayerController _playerController;
+    private SwordSelectionView _swordSelectionView;
+    private PlayerController _playerController;
 
     [Inject]
-    public void Construct([InjectOptional]Sword sword, ImageDownloadSpinner imageDownloader, CalvaVan.Common.User.PlayerController playerController)
+    public void Construct([InjectOptional]Sword sword, ImageDownloadSpinner imageDownloader, PlayerController playerController)
     {
         // The sword is optional so an instance can be built without one; it then stays empty with
         // no player controller set.
@@ -62,7 +64,7 @@ public class SwordSelectionItem : MonoBehaviour
     }
     private void Start()
     {
-        _swordSelectionView = GetComponentInParent<CalvaVan.SeldeTra.ForHireApp.SwordSelectionView>();
+        _swordSelectionView = GetComponentInParent<SwordSelectionView>();
     }
 
     private void OnEnable()

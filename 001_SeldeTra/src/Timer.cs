@@ -3,7 +3,9 @@ using System.Collections;
 using TMPro;
 using UnityEngine;
 
-public class Timer : MonoBehaviour
+namespace Common;
+
+public class TimerView : MonoBehaviour
 {
     [SerializeField] private TMP_Text _hours;
     [SerializeField] private TMP_Text _minutes;
@@ -17,7 +19,7 @@ public class Timer : MonoBehaviour
     /// time is seconds remaining. When not running, the value is drawn once and never counts down,
     /// and onComplete is not invoked.
     /// </summary>
-    public void SetTimeState(float time, bool isRunning, Action onComplete)
+    public void SetTimeState(float time, bool isRunning = false, Action onComplete = null)
     {
         _onComplete = onComplete;
         // Uses real time since startup, so the countdown ignores Time.timeScale and pauses.

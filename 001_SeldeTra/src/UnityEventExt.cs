@@ -10,4 +10,12 @@ namespace UnityEventExt
     public class StringEvent : UnityEvent<string>
     {
     }
+
+    /// <summary>
+    /// UnityEvent with an int argument, serializable for the inspector.
+    /// </summary>
+    [Serializable]
+    public class IntEvent : UnityEvent<int>
+    {
+    }
 }

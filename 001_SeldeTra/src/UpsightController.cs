@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using CalvaVan.Common.Signals;
-using CalvaVan.Contacts;
+using SeldeTra;
 using CalvaVan.SeldeTra;
 using UnityEngine;
 using Zenject;

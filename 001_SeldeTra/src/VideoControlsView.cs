@@ -1,4 +1,5 @@
 using UnityEngine;
+using SeldeTra.VideoPlayerApp;
 using UnityEngine.UI;
 
 public class VideoControlsView : MonoBehaviour

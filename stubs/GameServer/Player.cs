@@ -258,6 +258,20 @@ namespace SeldeTra.Stubs.GameServer
             return Done();
         }
 
+        /// <summary>A sword with the ad flag, for a watched ad.</summary>
+        public List<Event> GetSwordFromAd(uint id)
+        {
+            Require((bool?)_server.Item("sword", id)["ad"] == true, "error_not_an_ad_sword");
+            GiveSword(id, 1);
+            return Done();
+        }
+
+        public List<Event> GetCreditsFromAd(int amount)
+        {
+            GiveCredits(amount);
+            return Done();
+        }
+
         public List<Event> GetRewardCollectionUpgradeFromAd(int level)
         {
             GiveUpgrade(level, 1);

@@ -79,6 +79,8 @@ namespace SeldeTra.Stubs.GameServer
                 ["POST api/v1/shop/sword"] = act((c, p) => p.BuySword(c.Id("swordId"), c.Number("amount"))),
                 ["POST api/v1/shop/reward-collection"] = act((c, p) => p.BuyRewardCollection(c.Id("rewardCollectionId"), c.Number("level"))),
                 ["POST api/v1/shop/reward-collection-upgrade"] = act((c, p) => p.BuyRewardCollectionUpgrade(c.Id("rewardCollectionUpgradeId"))),
+                ["POST api/v1/shop/sword-from-ad"] = act((c, p) => p.GetSwordFromAd(c.Id("swordId"))),
+                ["POST api/v1/shop/credits-from-ad"] = act((c, p) => p.GetCreditsFromAd(c.Number("amount"))),
                 ["POST api/v1/reward-collection/open"] = act((c, p) =>
                     p.RewardCollectionOpen(c.Id("rewardCollectionId"), c.Number("level"), (int?)c.Body["upgradedLevel"])),
                 ["POST api/v1/reward-collection-upgrade/from-ad"] = act((c, p) => p.GetRewardCollectionUpgradeFromAd(c.Number("level"))),

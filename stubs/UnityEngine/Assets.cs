@@ -228,6 +228,15 @@ namespace UnityEngine
             return true;
         }
 
+        // Stand-in only: the microphone's recording writes its samples here.
+        internal void Fill(Func<int, float> sample)
+        {
+            for (int i = 0; i < _data.Length; i++)
+            {
+                _data[i] = sample(i);
+            }
+        }
+
         public bool LoadAudioData() { return true; }
         public bool UnloadAudioData() { return true; }
     }

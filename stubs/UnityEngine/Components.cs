@@ -206,7 +206,10 @@ namespace UnityEngine
 
     public sealed class MeshFilter : Component
     {
-        public Mesh mesh { get; set; }
+        Mesh _mesh;
+
+        // As in Unity, reading mesh gives the filter its own mesh when it has none.
+        public Mesh mesh { get { return _mesh ?? (_mesh = new Mesh()); } set { _mesh = value; } }
     }
 
     public sealed class SpriteRenderer : Renderer

@@ -17,6 +17,7 @@ namespace UnityEngine
         public bool IsName(string name) => Animator.StringToHash(name) == _nameHash || name.EndsWith("." + _name) || name == _name;
         internal string _name;
         public int shortNameHash => _nameHash;
+        public int fullPathHash => Animator.StringToHash(_name.Contains(".") ? _name : "Base Layer." + _name);
         public float normalizedTime => _normalizedTime;
         public float length => _length;
         public float speed => _speed;

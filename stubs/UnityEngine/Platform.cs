@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's device side: Screen, Input (state that a test or the start sets through
-// EngineHost.SetTouches/SetKey/SetMouse/SetAcceleration), SystemInfo, Handheld, Microphone (a silent recording
-// clip whose position advances with time), GUIUtility.
+// EngineHost.SetTouches/SetKey/SetMouse/SetAcceleration), SystemInfo, Handheld, Microphone (a recording clip whose
+// position advances with time, silent unless ACRCLOUD_HEARS names content playing), GUIUtility.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -177,6 +177,11 @@ namespace UnityEngine
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
             var clip = AudioClip.Create("Microphone", Math.Max(1, lengthSec * frequency), 1, frequency, false);
+            // Silent, unless ACRCLOUD_HEARS names content playing near the device: then it records a tone.
+            if (!string.IsNullOrWhiteSpace(Environment.GetEnvironmentVariable("ACRCLOUD_HEARS")))
+            {
+                clip.Fill(i => 0.1f * (float)Math.Sin(i * 0.05));
+            }
             _recordings[deviceName ?? DefaultDevice] = new Recording { Clip = clip, Start = Time.realtimeSinceStartup, Loop = loop };
             return clip;
         }

@@ -169,6 +169,10 @@ namespace GalnoRex
 
         public IPromise<EventsResponseVO> BuyRewardCollectionUpgrade(uint rewardCollectionUpgradeId) => Post(BackendPaths.BuyRewardCollectionUpgrade, new { rewardCollectionUpgradeId });
 
+        public IPromise<EventsResponseVO> GetSwordFromAd(uint swordId) => Post(BackendPaths.SwordFromAd, new { swordId });
+
+        public IPromise<EventsResponseVO> GetCreditsFromAd(int amount) => Post(BackendPaths.CreditsFromAd, new { amount });
+
         public IPromise<EventsResponseVO> RewardCollectionOpen(uint rewardCollectionId, int level, int? upgradedLevel) =>
             Post(BackendPaths.RewardCollectionOpen, new { rewardCollectionId, level, upgradedLevel });
 

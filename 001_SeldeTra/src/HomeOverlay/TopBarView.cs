@@ -1,7 +1,5 @@
 using System;
 using DG.Tweening;
-using Common.Api;
-using Common.Navigation;
 using Common.User;
 using EnhancedUI.EnhancedScroller;
 using SeldeTra;
@@ -11,7 +9,6 @@ using Zenject;
 using FenveVia.Temple.UI;
 using CalvaVan.UI;
 using CalvaVan;
-using CalvaVan.LayoutAnimations;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

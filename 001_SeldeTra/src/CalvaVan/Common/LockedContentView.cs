@@ -2,7 +2,7 @@ using CalvaVan.UI;
 using TMPro;
 using UnityEngine;
 
-namespace CalvaVan.Common
+namespace Common
 {
     public class LockedContentView : MonoBehaviour
     {

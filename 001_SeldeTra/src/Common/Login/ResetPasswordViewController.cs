@@ -1,4 +1,3 @@
-using SeldeTra.Common.Extensions;
 using UnityEngine;
 using Zenject;
 using UnityEngine.Serialization;
@@ -9,7 +8,6 @@ using CalvaVan.UI;
 using RSG;
 using SeldeTra;
 using Dalton;
-using CalvaVan.Logging;
 using Localization;
 
 namespace Common.Login {

@@ -30,6 +30,8 @@ namespace GalnoRex.Backbone
         public const string BuySword = "api/v1/shop/sword";
         public const string BuyRewardCollection = "api/v1/shop/reward-collection";
         public const string BuyRewardCollectionUpgrade = "api/v1/shop/reward-collection-upgrade";
+        public const string SwordFromAd = "api/v1/shop/sword-from-ad";
+        public const string CreditsFromAd = "api/v1/shop/credits-from-ad";
 
         public const string RewardCollectionOpen = "api/v1/reward-collection/open";
         public const string RewardCollectionUpgradeFromAd = "api/v1/reward-collection-upgrade/from-ad";

@@ -13,7 +13,7 @@ namespace SeldeTra.BigBroccoliBashApp {
 	using Common.User;
 	using UnityEngine.UI;
 	using Zenject;
-	using Miteza.Analytics.AppPageSignal;
+	using static Miteza.Analytics.AppPageSignal;
 
 	/// <summary>
 	/// Start screen for a round: shows the top bar, either the play buttons or the cooldown with

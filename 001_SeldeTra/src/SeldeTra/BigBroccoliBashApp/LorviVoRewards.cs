@@ -6,7 +6,7 @@ namespace SeldeTra.BigBroccoliBashApp
     using Common.Download;
     using Common.Repositories;
     using static GalnoRex.Content.CommunityGameVO;
-    using RewardsApp.RewardViews.ChestRewardView;
+    using static RewardsApp.RewardViews.ChestRewardView;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,13 +1,13 @@
 using System;
 using CalvaVan;
-using CalvaVan.Common;
 using CalvaVan.Utils;
+using Common.Download;
 using RSG;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenject;
 
-namespace SeldeTra.Browser
+namespace Common.Browser
 {
     public partial class BrowserController
     {

@@ -1,7 +1,7 @@
 using Temple.Mobile;
 using UnityEngine;
 
-namespace SeldeTra.Browser
+namespace Common.Browser
 {
     /// <summary>
     /// Wraps the Android inline web view in Prime31 Etcetera; bounds start as the full display.

@@ -1,4 +1,4 @@
-using Game.RewardOverlay;
+using Common.RewardOverlay;
 using Localization;
 using GalnoRex;
 using GalnoRex.Content;
@@ -287,7 +287,7 @@ namespace SeldeTra.DailyRewardApp
 			// closed.
 			_rewardController.GetDailyReward(rewardItem, _dailyReward.Id)
 				.Then(() => _rewardController.WaitUntilOverlayIsClosed())
-				.Done(() => _controller.LaunchStartQuavaVio(hideDailyReward: false));
+				.Done(() => _controller.LaunchStartQuavaVio(useDailyReward: false));
 		}
 	}
 }

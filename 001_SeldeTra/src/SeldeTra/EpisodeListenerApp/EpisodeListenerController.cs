@@ -2,7 +2,6 @@ using Common.Content;
 using Common.Repositories;
 using DG.Tweening;
 using GalnoRex;
-using GalnoRex.EpisodeListener;
 using CalvaVan.Utils;
 using RSG;
 using UnityEngine;

@@ -58,7 +58,7 @@ namespace SeldeTra.ForHireApp
             // The local sword list is only updated after the server accepts the start.
             return _backendService.TimeGameStart(job.Id, swords)
                 .Then(r => { SetSwordsToActiveJob(job, swords); })
-                .Then(r => Promise.Resolved());
+                .Then(() => Promise.Resolved());
         }
 
         public IPromise CompleteJob(AdventureJob job)

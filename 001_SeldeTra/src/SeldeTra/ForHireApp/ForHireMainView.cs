@@ -7,8 +7,6 @@ using CalvaVan.SeldeTra.SwordCollectionApp;
 using Localization;
 using TMPro;
 using System.Linq;
-using UI.Sounds;
-using UI.PageSystem;
 
 namespace SeldeTra.ForHireApp
 {

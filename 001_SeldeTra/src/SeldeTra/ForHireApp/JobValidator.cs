@@ -1,4 +1,3 @@
-using SeldeTra.Puzzle;
 using System;
 using System.Linq;
 using Common.Signals;

@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine.UI;
 using Localization;
 using CalvaVan.UI;
-using LinqTools;
 using Common.Download;
 using Common.Repositories;
 

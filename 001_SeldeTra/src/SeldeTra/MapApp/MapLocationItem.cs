@@ -3,8 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
 using Common.Content;
-using Common.Io.Response;
-using CalvaVan.Networking;
 using Common.Download;
 using SeldeTra.History;
 

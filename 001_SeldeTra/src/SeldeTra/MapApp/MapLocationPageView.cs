@@ -5,8 +5,6 @@ using Common.Repositories;
 using UnityEngine;
 using Zenject;
 using CalvaVan.UI;
-using CalvaVan.Networking;
-using Common.Io.Response;
 using EnhancedUI.EnhancedScroller;
 using System;
 

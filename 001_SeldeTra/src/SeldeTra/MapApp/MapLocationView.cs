@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 using Common.Content;
-using Common.Io.Response;
-using CalvaVan.Networking;
 using TMPro;
 using Common.Download;
 using EnhancedUI.EnhancedScroller;

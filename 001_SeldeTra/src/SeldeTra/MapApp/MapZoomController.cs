@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using CalvaVan.Gestures;
 using DG.Tweening;
 
 namespace SeldeTra.MapApp {

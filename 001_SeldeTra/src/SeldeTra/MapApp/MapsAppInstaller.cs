@@ -2,9 +2,7 @@ using UnityEngine;
 using Zenject;
 using Common;
 using Common.Repositories;
-using CalvaVan.Networking;
-using Common.Io.Response;
-using Common.Io;
+using Common.Content;
 using SeldeTra.ContactsApp;
 
 namespace SeldeTra.MapApp {

@@ -83,7 +83,7 @@ namespace SeldeTra.MapApp {
 					DOTween.Kill(this, true);
 					ShowLocation(location.Id);
 				} else {
-					Debug.LogWarning("OnLoadedAppWithArgs:: NonLazyBinder LocationItem found");
+					Debug.LogWarning("OnLoadedAppWithArgs:: No LocationItem found");
 				}
 			}
 		}

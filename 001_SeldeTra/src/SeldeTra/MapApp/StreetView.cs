@@ -3,14 +3,11 @@ using GalnoRex.Content;
 using UnityEngine;
 using UnityEngine.UI;
 using Common.Content;
-using CalvaVan.Networking;
 using SeldeTra.ForHireApp;
 using Zenject;
 using GalnoRex;
-using Common.Io.Response;
 using Common.Repositories;
 using Common.Download;
-using Common.Io;
 using Common.User;
 
 namespace SeldeTra.MapApp {

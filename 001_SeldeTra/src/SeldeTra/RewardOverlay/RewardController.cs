@@ -6,15 +6,15 @@ using GalnoRex;
 using GalnoRex.Content;
 using static GalnoRex.EventsResponseVO.Event;
 using GalnoRex.Signals;
-using CalvaVan.Common;
-using CalvaVan.Common.Signals;
-using CalvaVan.Common.User;
+using CalvaVan.Utils;
+using Common.Signals;
+using Common.User;
 using RSG;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zenject;
 
-namespace SeldeTra.RewardOverlay {
+namespace Common.RewardOverlay {
 	/// <summary>
 	/// Queues rewards from backend signals and plays them one at a time inside an additively loaded
 	/// overlay scene.
@@ -23,6 +23,7 @@ namespace SeldeTra.RewardOverlay {
 		private readonly SceneLoader _sceneLoader;
 		private readonly BackendService _backendService;
 		private readonly PlayerController _playerController;
+		private readonly Player _player;
 		private readonly AppSettings _appSettings;
 
 		private Promise _rewardOverlayPromise = null;
@@ -40,6 +41,7 @@ namespace SeldeTra.RewardOverlay {
 		public event Action<SwordUnlockData> OnSwordUnlock = (a) => { };
 		public event Action<RewardCollectionData> OnChest = (a) => { };
 		public event Action<RewardCollectionUpgradeData> OnSpraypaint = (a) => { };
+		public event Action<MeResponseVO.State.Sword> OnBankedSwordUnlock = (a) => { };
 
 		private readonly CreditsEventSignal _creditsEventSignal;
 		private readonly BigDailyRewardEventSignal _bigDailyRewardSignal;
@@ -65,7 +67,7 @@ namespace SeldeTra.RewardOverlay {
 		/// </summary>
 		[Inject]
 		public RewardController(SceneLoader sceneLoader, BackendService backendService, PlayerController playerController,
-			AppSettings appSettings,
+			Player player, AppSettings appSettings,
 			RewardCollectionSignal rewardCollectionSignal, RewardCollectionUpgradeSignal rewardCollectionUpgradeSignal,
 			SwordUnlockEventSignal swordUnlockEventSignal, ContentItemUnlockEventSignal contentItemUnlockEventSignal,
 			CreditsEventSignal creditsEventSignal,
@@ -75,6 +77,7 @@ namespace SeldeTra.RewardOverlay {
 			_sceneLoader = sceneLoader;
 			_backendService = backendService;
 			_playerController = playerController;
+			_player = player;
 			_appSettings = appSettings;
 
 			_rewardCollectionSignal = rewardCollectionSignal;
@@ -119,6 +122,7 @@ namespace SeldeTra.RewardOverlay {
 
 			// Chests still pending on the player are queued again each time listening starts.
 			ShowPendingChests();
+			ShowBankedSwords();
 		}
 
 		public void StartShowingRewards() {
@@ -229,6 +233,17 @@ namespace SeldeTra.RewardOverlay {
 			}
 
 			OpenRewardOverlay();
+		}
+
+		/// <summary>
+		/// Swords the server banked for a command run outside the app, the sources BankedRewardView names.
+		/// </summary>
+		private void ShowBankedSwords() {
+			foreach (var sword in _player.PlayerState.swords.Where(s => s.cmd == "episode-identify" || s.cmd == "sword-external-unlock")) {
+				QueueRewardAction(() => {
+					OnBankedSwordUnlock(sword);
+				});
+			}
 		}
 
 		private void CloseRewardOverlay() {

@@ -1,4 +1,5 @@
 using CalvaVan.Utils;
+using Common.RewardOverlay;
 using UnityEngine;
 using Zenject;
 

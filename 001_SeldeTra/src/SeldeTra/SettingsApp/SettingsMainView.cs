@@ -95,10 +95,8 @@ namespace SeldeTra.SettingsApp
         }
 
         SetupLanguageButtons(languages);
+        UpdateLanguageButtons(_settingsController.GetLanguage());
       });
-      // This can run before the buttons exist if the country promise has not resolved yet; in that
-      // case the list is empty and nothing is highlighted or labelled.
-      UpdateLanguageButtons(_settingsController.GetLanguage());
 
       _logoutButton.onClick.AddListener(_settingsController.LogOut);
       _languageMenuButton.onClick.AddListener(ShowLanguageMenuPage);

@@ -11,6 +11,8 @@ namespace SeldeTra.ShopApp
     [UnityEngine.SerializeField]
     private ShopSwordView _shopSwordItem;
     [UnityEngine.SerializeField]
+    private ShopChestView _shopChestItem;
+    [UnityEngine.SerializeField]
     private ShopSprayView _shopSprayItem;
     [UnityEngine.SerializeField]
     private ShopRandomSword _randomSword;
@@ -18,7 +20,7 @@ namespace SeldeTra.ShopApp
     private ShopRandomSwordCarousel _randomSwordCarousel;
 
     /// <summary>
-    /// The sword, spray and random-sword views are built from prefabs through their factories, each
+    /// The sword, chest, spray and random-sword views are built from prefabs through their factories, each
     /// taking its content object as the factory argument.
     /// </summary>
     public override void InstallBindings()
@@ -28,6 +30,9 @@ namespace SeldeTra.ShopApp
 
       Container.BindFactory<Sword, ShopSwordView, ShopSwordView.Factory>()
         .FromPrefab(_shopSwordItem);
+
+      Container.BindFactory<RewardCollection, ShopChestView, ShopChestView.Factory>()
+        .FromPrefab(_shopChestItem);
 
       Container.BindFactory<RewardCollectionUpgrade, ShopSprayView, ShopSprayView.Factory>()
         .FromPrefab(_shopSprayItem);

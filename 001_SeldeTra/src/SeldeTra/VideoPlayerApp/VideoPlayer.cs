@@ -94,8 +94,7 @@ namespace SeldeTra.VideoPlayerApp {
       // error. Callers still see the rejection on the returned promise.
       _playPromise.Catch(ex => {
         HandleVideoCancelled();
-      });
-      _playPromise.Done();
+      }).Done();
 
       _backendService.GetBackendConfig().Done(cfg => {
         // Absolute URLs are used as given. Anything else is treated as a file name under the
@@ -112,7 +111,7 @@ namespace SeldeTra.VideoPlayerApp {
           true);
 
         // Looping is set after opening, because OpenVideoFromFile is what gives Control a fresh
-        // clip. A single clip must end so that Closing can resolve the promise.
+        // clip. A single clip must end so that FinishedPlaying can resolve the promise.
         _mediaPlayer.Control.SetLooping(false);
       });
 
@@ -168,7 +167,7 @@ namespace SeldeTra.VideoPlayerApp {
           true);
 
         // The choice clip loops until MakeChoice resolves the sequence, so it never fires the
-        // Closing path that ends a Play.
+        // FinishedPlaying path that ends a Play.
         _mediaPlayer.Control.SetLooping(true);
       });
 
@@ -241,12 +240,10 @@ namespace SeldeTra.VideoPlayerApp {
           // picture stays shown until the clip closes.
           player.Player.Render();
           _videoDisplay.color = Color.white;
+          HandleVideoFinishedPlaying(player);
           break;
         case MediaPlayerEvent.EventType.Closing:
           _videoDisplay.color = Color.clear;
-          // Closing is the only place a Play promise resolves. Whether playback ended naturally or
-          // not, it counts as finished here.
-          HandleVideoFinishedPlaying(player);
           break;
         case MediaPlayerEvent.EventType.Error:
           break;

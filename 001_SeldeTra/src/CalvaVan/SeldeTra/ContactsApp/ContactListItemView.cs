@@ -1,9 +1,8 @@
 using EnhancedUI.EnhancedScroller;
-using CalvaVan.Common;
-using CalvaVan.Common.Signals;
-using CalvaVan.Common.User;
+using Common.Content;
+using Common.Download;
+using Common.User;
 using CalvaVan.UI;
-using CalvaVan.Utils;
 using SeldeTra.History;
 using TMPro;
 using UI;
@@ -11,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.ContactsApp
+namespace SeldeTra.ContactsApp
 {
     /// <summary>
     /// One row in the contact list; locked characters show a placeholder name, no bio and the

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using CalvaVan.Common;
+using Common.Content;
+using Common.Repositories;
 using DG.Tweening;
 using System.Linq;
 using RSG;
@@ -8,7 +9,7 @@ using UnityEngine.UI;
 using Zenject;
 using CalvaVan.UI;
 
-namespace CalvaVan.SeldeTra.ShopApp
+namespace SeldeTra.ShopApp
 {
     /// <summary>
     /// Main shop screen: builds the sword and chest lists and routes purchases through the item
@@ -125,7 +126,7 @@ namespace CalvaVan.SeldeTra.ShopApp
             _itemPanel.BuyPanel().Then((buy) =>
             {
                 _buyPromise.Resolve(buy);
-            }).Done((buy) =>
+            }).Done(() =>
             {
                 _overlayPageGroup.HideAll();
             });

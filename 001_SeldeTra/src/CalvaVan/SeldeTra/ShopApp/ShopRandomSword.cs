@@ -1,11 +1,12 @@
 using GalnoRex.Signals;
-using CalvaVan.Common;
+using Common;
+using Common.Content;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.ShopApp
+namespace SeldeTra.ShopApp
 {
     /// <summary>
     /// Free sword tile: after an ad the player picks one of the given swords, then a cooldown

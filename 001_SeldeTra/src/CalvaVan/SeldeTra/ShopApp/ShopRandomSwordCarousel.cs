@@ -1,14 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using CalvaVan.Common;
-using CalvaVan.Utils;
+using Common.Content;
+using Common.Download;
+using SeldeTra.BigBroccoliBashApp;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEventExt;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.ShopApp
+namespace SeldeTra.ShopApp
 {
     /// <summary>
     /// Slot-machine column that spins downloaded sword images and reports the index of the child it

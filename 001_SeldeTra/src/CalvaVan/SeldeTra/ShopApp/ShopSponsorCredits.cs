@@ -1,10 +1,10 @@
-using CalvaVan.Common;
+using Common;
 using CalvaVan.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.ShopApp
+namespace SeldeTra.ShopApp
 {
     /// <summary>
     /// Grants a random credit amount for a watched video ad, then locks the button behind a

@@ -1,11 +1,11 @@
-using CalvaVan.Common;
-using CalvaVan.Utils;
+using Common.Content;
+using Common.Download;
 using Temple;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.ShopApp
+namespace SeldeTra.ShopApp
 {
     /// <summary>
     /// Shop tile showing one sword image on a shield tinted from the sword's colour string.

@@ -1,7 +1,8 @@
+using Common.Content;
 using UnityEngine;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.TrophiesApp
+namespace SeldeTra.TrophiesApp
 {
     public class TrophiesAppInstaller : MonoInstaller
     {

@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using Common.Content;
+using Common.Repositories;
+using CalvaVan.Utils;
 using DG.Tweening;
 using CalvaVan.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.TrophiesApp
+namespace SeldeTra.TrophiesApp
 {
     /// <summary>
     /// Trophy gallery: zooms from an intro view into a scattered grid of trophy views and opens a
@@ -39,12 +42,12 @@ namespace CalvaVan.SeldeTra.TrophiesApp
         private readonly float _fadeDuration = 0.8f;
         private readonly float _zoomIndexChange = 400;
         private TrophyView.Factory _trophyFactory;
-        private CalvaVan.Common.TrophyRepository _trophyRepository;
+        private TrophyRepository _trophyRepository;
 
         [Inject]
         private void Construct(
             TrophyView.Factory trophyFactory,
-            CalvaVan.Common.TrophyRepository trophyRepository,
+            TrophyRepository trophyRepository,
             SoundManager soundManager)
         {
             _trophyFactory = trophyFactory;

@@ -1,5 +1,6 @@
 using Common.RewardOverlay;
 using static GalnoRex.EventsResponseVO.Event;
+using SeldeTra;
 using SeldeTra.RewardsApp.RewardViews;
 using UnityEngine;
 using UnityEngine.Assertions;
@@ -22,6 +23,8 @@ namespace Common.RewardOverlay.Installers
 
         public override void InstallBindings()
         {
+            Container.Bind<ContentLookup>().AsSingle();
+
             if (_creditsRewardView != null)
             {
                 // Unbinding first lets this installer override a factory already bound in the

@@ -30,6 +30,15 @@ namespace SeldeTra.Tutorial.Sequences
 			};
 		}
 
+		private IPromise<Character> WaitForCharacterDetailsViewed()
+		{
+			var p = GetStepPromise<Character>();
+			Action<Character> act = character => p.Resolve(character);
+			_characterDetailsViewedSignal.Event += act;
+			p.Finally(() => _characterDetailsViewedSignal.Event -= act);
+			return p;
+		}
+
 		public class Factory : Factory<ContactsTutorialSequence> { }
 	}
 }

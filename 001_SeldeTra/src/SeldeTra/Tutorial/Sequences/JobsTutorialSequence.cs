@@ -108,6 +108,39 @@ namespace SeldeTra.Tutorial.Sequences
             return p;
         }
 
+        protected IPromise WaitForAdventureJobsViewed()
+        {
+            Promise p = GetStepPromise();
+            Action action = () => p.Resolve();
+
+            _adventureJobsPageViewedSignal.Event += action;
+            p.Finally(() => _adventureJobsPageViewedSignal.Event -= action);
+            return p;
+        }
+
+        protected IPromise WaitForSwordSelectViewed()
+        {
+            Promise p = GetStepPromise();
+            Action action = () => p.Resolve();
+
+            _adventureJobsSwordSelectPageViewedSignal.Event += action;
+            p.Finally(() => _adventureJobsSwordSelectPageViewedSignal.Event -= action);
+            return p;
+        }
+
+        /// <summary>
+        /// Resolves with the id of the first adventure job started after the step begins.
+        /// </summary>
+        protected IPromise<uint> WaitForAdventureJobStarted()
+        {
+            Promise<uint> p = GetStepPromise<uint>();
+            Action<uint> action = id => p.Resolve(id);
+
+            _adventureJobStartedSignal.Event += action;
+            p.Finally(() => _adventureJobStartedSignal.Event -= action);
+            return p;
+        }
+
         public new class Factory : Factory<JobsTutorialSequence>
         {}
     }

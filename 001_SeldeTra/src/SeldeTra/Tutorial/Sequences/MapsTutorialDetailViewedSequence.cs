@@ -23,6 +23,15 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        private IPromise<Common.Content.MapLocation> WaitForDetailsViewed()
+        {
+            var p = GetStepPromise<Common.Content.MapLocation>();
+            Action<Common.Content.MapLocation> act = location => p.Resolve(location);
+            _mapLocationDetailsViewedSignal.Event += act;
+            p.Finally(() => _mapLocationDetailsViewedSignal.Event -= act);
+            return p;
+        }
+
         public new class Factory : Factory<MapsTutorialDetailViewedSequence>
         {
         }

@@ -35,6 +35,24 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        private IPromise<uint> WaitForLocationViewed()
+        {
+            var p = GetStepPromise<uint>();
+            Action<uint> act = id => p.Resolve(id);
+            _mapLocationViewedSignal.Event += act;
+            p.Finally(() => _mapLocationViewedSignal.Event -= act);
+            return p;
+        }
+
+        private IPromise<Common.Content.MapLocation> WaitForLocationExplored()
+        {
+            var p = GetStepPromise<Common.Content.MapLocation>();
+            Action<Common.Content.MapLocation> act = location => p.Resolve(location);
+            _mapLocationExploredSignal.Event += act;
+            p.Finally(() => _mapLocationExploredSignal.Event -= act);
+            return p;
+        }
+
         public new class Factory : Factory<MapsTutorialSequence>
         {}
     }

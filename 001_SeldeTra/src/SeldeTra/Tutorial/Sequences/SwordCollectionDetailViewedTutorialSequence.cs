@@ -23,6 +23,15 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        private IPromise<Common.Content.Sword> WaitForSwordDetailsViewed()
+        {
+            var p = GetStepPromise<Common.Content.Sword>();
+            Action<Common.Content.Sword> act = sword => p.Resolve(sword);
+            _swordDetailsViewedSignal.Event += act;
+            p.Finally(() => _swordDetailsViewedSignal.Event -= act);
+            return p;
+        }
+
         public new class Factory : Factory<SwordCollectionDetailViewedTutorialSequence>
         {
         }

@@ -31,6 +31,15 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        private IPromise WaitForMySwordsViewed()
+        {
+            var p = GetStepPromise();
+            Action act = () => p.Resolve();
+            _mySwordsPageViewedSignal.Event += act;
+            p.Finally(() => _mySwordsPageViewedSignal.Event -= act);
+            return p;
+        }
+
         public new class Factory : Factory<SwordCollectionTutorialSequence>
         {}
     }

@@ -23,6 +23,15 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        private IPromise<Common.Content.Sword> WaitForSwordMerge()
+        {
+            var p = GetStepPromise<Common.Content.Sword>();
+            Action<Common.Content.Sword> act = sword => p.Resolve(sword);
+            _swordFusedSignal.Event += act;
+            p.Finally(() => _swordFusedSignal.Event -= act);
+            return p;
+        }
+
         public new class Factory : Factory<SwordLevelUpTutorialSequence>
         {}
     }

@@ -37,6 +37,33 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        /// <summary>
+        /// Resolves at once for a player who already has a display name, else when the top bar
+        /// shows the name picker.
+        /// </summary>
+        private IPromise WaitForDisplayNameSet()
+        {
+            if (_playerController.HasDisplayName())
+            {
+                return Promise.Resolved();
+            }
+
+            var p = GetStepPromise();
+            Action act = () => p.Resolve();
+            _setDisplayNameViewedSignal.Event += act;
+            p.Finally(() => _setDisplayNameViewedSignal.Event -= act);
+            return p;
+        }
+
+        private IPromise WaitForInventoryViewed(string tag)
+        {
+            var p = GetStepPromise();
+            Action act = () => p.Resolve();
+            _inventoryViewedSignal.Event += act;
+            p.Finally(() => _inventoryViewedSignal.Event -= act);
+            return p.Then(() => ShowDialogue(tag));
+        }
+
         public new class Factory : Factory<TopBarTutorialSequence>
         {}
     }

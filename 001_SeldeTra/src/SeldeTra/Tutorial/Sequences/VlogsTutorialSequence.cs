@@ -26,6 +26,15 @@ namespace SeldeTra.Tutorial.Sequences
             };
         }
 
+        private IPromise WaitForVlogPageViewed()
+        {
+            var p = GetStepPromise();
+            Action act = () => p.Resolve();
+            _vlogsPageViewedSignal.Event += act;
+            p.Finally(() => { if (_vlogsPageViewedSignal != null) _vlogsPageViewedSignal.Event -= act; });
+            return p;
+        }
+
         public new class Factory : Factory<VlogsTutorialSequence>
         {}
     }

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CalvaVan.UI;
+using Common.Repositories;
+using GalnoRex;
+using SeldeTra.ContactsApp;
+using SeldeTra.History;
+using SeldeTra.MapApp;
+using SeldeTra.Stubs.GameServer;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+using static SeldeTra.Tests.App;
+using Object = UnityEngine.Object;
+
+namespace SeldeTra.Tests.Apps
+{
+    public class ContactsMapsTests : IDisposable
+    {
+        private readonly GameServer _server = new GameServer(0);
+        private Transform _prefabs;
+
+        public ContactsMapsTests()
+        {
+            NewDevice();
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            _server.Dispose();
+        }
+
+        #region The app's scene
+        // Opens the app (its scene is not written), then puts in it what the scene holds: the installer on a SceneContext
+        // and the given scene views, each view field wired to a screen-sized child holding that view (a field whose view has
+        // a Factory is a prefab, kept under an inactive holder); the launch listener passes launch args on to the main view.
+        private GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, params Type[] views) where TInstaller : MonoInstaller
+        {
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => Loaded(app.AppScene));
+            var scene = new GameObject("Scene", typeof(RectTransform));
+            scene.SetActive(false);
+            _prefabs = new GameObject("Prefabs").transform;
+            _prefabs.gameObject.SetActive(false);
+            var installer = scene.AddComponent<TInstaller>();
+            Wire(installer, 0);
+            var listener = (QuavaVioLaunchListener)View(typeof(QuavaVioLaunchListener), scene.transform, 0);
+            foreach (var view in views) View(view, scene.transform, 0);
+            var context = scene.AddComponent<SceneContext>();
+            context.Installers.Add(installer);
+            context.Run();
+            scene.SetActive(true);
+            var main = (Component)installer.GetType().GetField("_mainView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(installer);
+            Get<QuavaVioLaunchListener.LauchArgsEvent>(listener, "_onSceneLoadedWithArgs")
+                .AddListener(args => main.GetType().GetMethod("OnLoadedAppWithArgs").Invoke(main, new object[] { args }));
+            EngineHost.Tick();
+            return scene;
+        }
+
+        private Component View(Type type, Transform parent, int depth)
+        {
+            type = type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : type == typeof(Graphic) ? typeof(RawImage) : type;
+            var go = new GameObject(type.Name, typeof(RectTransform));
+            ((RectTransform)go.transform).sizeDelta = new Vector2(1080, 1920);
+            go.transform.SetParent(type.GetNestedType("Factory") != null ? _prefabs : parent, false);
+            var view = go.GetComponent(type) ?? go.AddComponent(type);
+            Wire(view, depth);
+            return view;
+        }
+
+        private void Wire(object view, int depth)
+        {
+            for (var type = view.GetType(); type != null; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var t = field.FieldType;
+                    if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.GetValue(view) != null || depth > 5) continue;
+                    if (t == typeof(GameObject)) field.SetValue(view, View(typeof(Transform), ((Component)view).transform, depth + 1).gameObject);
+                    else if (typeof(Component).IsAssignableFrom(t)) field.SetValue(view, View(t, ((Component)view).transform, depth + 1));
+                    else if (typeof(ScriptableObject).IsAssignableFrom(t)) { var asset = ScriptableObject.CreateInstance(t); field.SetValue(view, asset); Wire(asset, depth + 1); }
+                    else if (t.IsArray) field.SetValue(view, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsClass && t != typeof(string) && t.GetConstructor(Type.EmptyTypes) != null) field.SetValue(view, Activator.CreateInstance(t));
+                }
+            }
+        }
+
+        private static T Get<T>(object target, string field) =>
+            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+
+        private static T In<T>(GameObject scene) where T : Component => scene.GetComponentsInChildren<T>(true).First();
+
+        private HashSet<uint> Seen(DiContainer container, string type)
+        {
+            _server.Player(container.Resolve<BackendService>().AuthToken).Seen.TryGetValue(type, out var seen);
+            return seen ?? new HashSet<uint>();
+        }
+        #endregion
+
+        [Fact]
+        public void ContactList_ListsTheVisibleCharactersFeaturedFirst_ALockedOneWithoutItsName()
+        {
+            var container = SignedIn(_server, NewUser("list"));
+            Until(() => container.Resolve<CharacterRepository>().GetAllCharacters().Any());
+            var scene = OpenApp<ContactsAppInstaller>(container, container.Resolve<AllSeldeTra>().ContactsApp, typeof(ContactListView));
+
+            var rows = scene.GetComponentsInChildren<ContactListItemView>().OrderBy(r => r.transform.GetSiblingIndex());
+            Assert.Equal(new[] { "Captain Vira", "You haven't unlocked this content yet" },
+                rows.Select(r => Get<TMP_Text>(r, "_characterName").text));
+        }
+
+        [Fact]
+        public void ContactDetails_TellTheServerTheCharacterWasMet_AndShowItsRelatedContactAndLocation()
+        {
+            var container = SignedIn(_server, NewUser("meet"));
+            var characters = container.Resolve<CharacterRepository>();
+            Until(() => characters.GetCharacterById(202) != null && container.Resolve<MapLocationRepository>().GetLocationById(601) != null);
+            var scene = OpenApp<ContactsAppInstaller>(container, container.Resolve<AllSeldeTra>().ContactsApp);
+            var viewed = new List<uint>();
+            container.Resolve<CharacterDetailsViewedSignal>().Event += c => viewed.Add(c.Id);
+
+            var main = In<ContactsMainView>(scene);
+            In<Common.LockedContentView>(scene).gameObject.AddComponent<Page>();
+            main.ShowContactDetails(characters.GetCharacterById(201));
+            Until(() => Seen(container, "character").Contains(201));
+            Assert.Contains(201u, Seen(container, "character"));
+            Assert.Equal(new[] { 201u }, viewed);
+            var details = In<ContactDetailView>(scene);
+            Assert.Equal("Captain Vira in full", Get<TMP_Text>(details, "_characterDescription").text);
+            Assert.Single(In<RelatedContactsListView>(scene).GetComponentsInChildren<ContactRelatedView>());
+            Assert.Single(In<EpisodeDetailListView>(scene).GetComponentsInChildren<SeldeTra.VideosApp.EpisodeListItemView>());
+            var location = In<LocationDetailItemView>(scene);
+            Assert.True(location.gameObject.activeSelf);
+            Assert.Equal("Harbour", Get<TMP_Text>(location, "_mapTitle").text);
+
+            // A locked character opens the locked view with its hint, and is not met.
+            main.ShowContactDetails(characters.GetCharacterById(202));
+            Assert.Equal("Watch the first episode", Get<TextMeshProUGUI>(In<Common.LockedContentView>(scene), "_hintText").text);
+            Assert.DoesNotContain(202u, Seen(container, "character"));
+
+            // The location opens the maps app.
+            typeof(LocationDetailItemView).GetField("_mapSettings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(location, container.Resolve<AllSeldeTra>().MapsApp);
+            location.OnLocationClick();
+            Until(() => Loaded("MapsApp"));
+            Assert.True(Loaded("MapsApp"));
+        }
+
+        [Fact]
+        public void ContactRow_OpensTheCharactersDetails_OnlyOnceTheTutorialJobIsDone()
+        {
+            var container = SignedIn(_server, NewUser("row"));
+            Until(() => container.Resolve<PlayerJobRepository>().TutorialJob != null);
+            var scene = OpenApp<ContactsAppInstaller>(container, container.Resolve<AllSeldeTra>().ContactsApp, typeof(ContactListView));
+            var vira = scene.GetComponentsInChildren<ContactListItemView>().First(r => r.name == "Captain Vira");
+
+            vira.ShowDetailPage();
+            for (var i = 0; i < 20; i++) EngineHost.Tick();
+            Assert.Empty(Seen(container, "character"));
+
+            var backend = container.Resolve<BackendService>();
+            Settle(backend.JobStart(701).Then(_ => backend.JobCompleteTask(701, 1)).Then(_ => backend.JobCompleteTask(701, 2))
+                .Then(_ => backend.JobCompleteTask(701, 3)).Then(_ => backend.JobComplete(701)));
+            vira.ShowDetailPage();
+            Until(() => Seen(container, "character").Contains(201));
+            Assert.Contains(201u, Seen(container, "character"));
+        }
+
+        [Fact]
+        public void WorldMapMarker_OpensItsLocationInTheCarousel()
+        {
+            var container = SignedIn(_server, NewUser("marker"));
+            Until(() => container.Resolve<MapLocationRepository>().GetAllLocations().Count() == 2);
+            var scene = OpenApp<MapsAppInstaller>(container, container.Resolve<AllSeldeTra>().MapsApp, typeof(WorldMapView));
+            var viewed = new List<uint>();
+            container.Resolve<MapLocationViewedSignal>().Event += viewed.Add;
+
+            var markers = scene.GetComponentsInChildren<MapLocationItem>();
+            Assert.Equal(new[] { 601u, 602u }, markers.Select(m => m.Id));
+            markers[1].OnPointerClick(null);
+            Until(() => viewed.Any());
+            Assert.Equal(new[] { 602u }, viewed);
+            Assert.Contains(scene.GetComponentsInChildren<MapLocationView>(), v => Get<TMP_Text>(v, "_locationTitle").text == "Crystal Cave");
+        }
+
+        [Fact]
+        public void LocationDetails_AreReportedViewed_AndListTheCharactersRelatedToTheLocation()
+        {
+            var container = SignedIn(_server, NewUser("detail"));
+            var locations = container.Resolve<MapLocationRepository>();
+            Until(() => locations.GetLocationById(601) != null && container.Resolve<CharacterRepository>().GetCharacterById(202) != null);
+            var scene = OpenApp<MapsAppInstaller>(container, container.Resolve<AllSeldeTra>().MapsApp);
+            var viewed = new List<uint>();
+            container.Resolve<MapLocationDetailsViewedSignal>().Event += l => viewed.Add(l.Id);
+
+            In<MapsMainView>(scene).ShowMapLocationDetailPage(locations.GetLocationById(601));
+            Assert.Equal(new[] { 601u }, viewed);
+            Assert.Equal("The old harbour", Get<TMP_Text>(In<MapLocationDetailView>(scene), "_locationDescription").text);
+            Assert.Single(In<RelatedContactsListView>(scene).GetComponentsInChildren<ContactRelatedView>());
+        }
+
+        [Fact]
+        public void StreetView_VisitIsToldTheServer_AndFindingTheActiveJobsItemThereCompletesItsTask()
+        {
+            var container = SignedIn(_server, NewUser("street"));
+            var locations = container.Resolve<MapLocationRepository>();
+            var jobs = container.Resolve<PlayerJobRepository>();
+            Until(() => locations.GetLocationById(601) != null && jobs.GetPlayerJobById(702) != null);
+            Settle(container.Resolve<SeldeTra.ForHireApp.PlayerJobController>().StartJob(jobs.GetPlayerJobById(702)));
+            var scene = OpenApp<MapsAppInstaller>(container, container.Resolve<AllSeldeTra>().MapsApp);
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+
+            In<MapsMainView>(scene).ShowStreetView(locations.GetLocationById(601));
+            Until(() => Seen(container, "map_location").Contains(601) && scene.GetComponentsInChildren<StreetViewItem>().Any());
+            Assert.Contains(601u, Seen(container, "map_location"));
+            Assert.Equal(2, scene.GetComponentsInChildren<StreetViewPart>().Length);
+
+            // Exploring was the job's task; the next one is the key hidden here.
+            var key = scene.GetComponentsInChildren<StreetViewItem>().Single();
+            Assert.Equal(new Vector2(140, -60), key.GetComponent<RectTransform>().anchoredPosition);
+            key.OnPointerClick(null);
+            Until(() => me.jobs.active.Single().nr == 2);
+            Assert.Equal(2, me.jobs.active.Single().nr);
+        }
+    }
+}

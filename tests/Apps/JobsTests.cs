@@ -1,0 +1,169 @@
+using System;
+using System.Linq;
+using Common.Content;
+using Common.Repositories;
+using Common.Signals;
+using Common.User;
+using GalnoRex.Content;
+using GalnoRex;
+using CalvaVan.SeldeTra.SwordCollectionApp;
+using SeldeTra.ForHireApp;
+using SeldeTra.Stubs.GameServer;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using static SeldeTra.Tests.App;
+
+namespace SeldeTra.Tests.Apps
+{
+    public class JobsTests : IDisposable
+    {
+        private readonly GameServer _server = new GameServer(0);
+
+        public JobsTests()
+        {
+            NewDevice();
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void StoryJob_StartedAndItsTasksDoneAsThePlayerDoesThem_CompletesWithItsRewards()
+        {
+            var container = SignedIn(_server, NewUser("hire"));
+            var jobs = container.Resolve<PlayerJobController>();
+            var player = container.Resolve<PlayerController>();
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            var repository = container.Resolve<PlayerJobRepository>();
+            Until(() => repository.GetPlayerJobById(701) != null && container.Resolve<MapLocationRepository>().GetLocationById(601) != null);
+            var job = repository.GetPlayerJobById(701);
+            var updates = 0;
+            container.Resolve<PlayerJobsUpdatedSignal>().Event += () => updates++;
+
+            Settle(jobs.StartJob(job));
+            Assert.Equal(701u, me.jobs.active.Single().id);
+            Assert.True(jobs.IsJobActive(job));
+            Assert.Same(container.Resolve<AllSeldeTra>().SwordCollectionApp, jobs.GetActiveSeldeTraettings());
+
+            // The tasks in order: viewing another sword does nothing; each matching view moves the job on.
+            var swords = container.Resolve<SwordRepository>();
+            container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(swords.GetSwordById(102));
+            container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(swords.GetSwordById(101));
+            Until(() => jobs.GetJobState(job).nr == 1);
+            container.Resolve<CharacterDetailsViewedSignal.Trigger>().Fire(container.Resolve<CharacterRepository>().GetCharacterById(201));
+            Until(() => jobs.GetJobState(job).nr == 2);
+            Assert.Same(container.Resolve<AllSeldeTra>().MapsApp, jobs.GetActiveSeldeTraettings());
+            container.Resolve<MapLocationDetailsViewedSignal.Trigger>().Fire(container.Resolve<MapLocationRepository>().GetLocationById(601));
+            Until(() => jobs.GetJobState(job).nr == 3);
+            Assert.Equal(3, me.jobs.active.Single().nr);
+            Assert.Null(jobs.GetActiveTask());
+
+            Settle(jobs.CompleteJob(job));
+            Assert.Equal(new[] { 701u }, me.jobs.completed);
+            Assert.True(jobs.IsJobCompleted(job) && !jobs.IsAnyJobActive());
+            Assert.Equal(1, updates);
+            Assert.Equal(1100, player.GetCredits());
+            Assert.Contains(102u, me.swords.Select(s => s.id));
+        }
+
+        [Fact]
+        public void StoryJob_AnotherChosen_StopsTheActiveOne_AndAJobWithOpenTasksIsNotCompleted()
+        {
+            var container = SignedIn(_server, NewUser("switch"));
+            var jobs = container.Resolve<PlayerJobController>();
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            var repository = container.Resolve<PlayerJobRepository>();
+            Until(() => repository.GetAllPlayerJobs().Count() == 3);
+            Settle(jobs.StartJob(repository.GetPlayerJobById(701)));
+            Assert.ThrowsAny<Exception>(() => Settle(jobs.CompleteJob(repository.GetPlayerJobById(701))));
+
+            // What the job row does when the player confirms the stop overlay.
+            Settle(jobs.StopAllActiveJobs().Then(() => jobs.StartJob(repository.GetPlayerJobById(702))));
+            Assert.Equal(702u, me.jobs.active.Single().id);
+            Assert.Equal(702u, jobs.GetActiveJob().Id);
+            Assert.Equal(JobVO.JobTaskType.explore_map_location, jobs.GetActiveTask().type);
+            Assert.Empty(me.jobs.completed);
+        }
+
+        [Fact]
+        public void JobValidator_MarksAJobWhoseQuestGiverIsLockedInvalid()
+        {
+            var repository = SignedIn(_server, NewUser("valid")).Resolve<PlayerJobRepository>();
+            Assert.Equal(new[] { true, true, false }, repository.GetAllPlayerJobs().OrderBy(j => j.Id).Select(j => j.IsValid));
+        }
+
+        [Fact]
+        public void ObjectiveButton_OpensTheAppOfTheActiveJobsStep()
+        {
+            var container = SignedIn(_server, NewUser("seeker"));
+            var repository = container.Resolve<PlayerJobRepository>();
+            Until(() => repository.GetPlayerJobById(702) != null);
+            Settle(container.Resolve<PlayerJobController>().StartJob(repository.GetPlayerJobById(702)));
+
+            // The button as the home overlay's scene holds it, without a top bar.
+            var button = new GameObject("ObjectiveSceneButton").AddComponent<ObjectiveSceneButton>();
+            container.Inject(button);
+            button.OnPointerClick(null);
+            Until(() => Loaded("MapsApp"));
+            Assert.True(Loaded("MapsApp"));
+        }
+
+        [Fact]
+        public void AdventureJob_StartedWithTwoSwords_CompletesAfterItsTime()
+        {
+            var container = SignedIn(_server, NewUser("adventurer"));
+            var backend = container.Resolve<BackendService>();
+            var player = container.Resolve<PlayerController>();
+            var me = _server.Player(backend.AuthToken).Me;
+            Settle(backend.BuySword(102));
+            var jobs = container.Resolve<AdventureJobController>();
+            var repository = container.Resolve<AdventureJobRepository>();
+            Until(() => repository.GetAdventureJobById(801) != null);
+            var job = repository.GetAdventureJobById(801);
+            var swords = container.Resolve<SwordAppController>().GetAdventureJobSwords(job.Id, 6).ToArray();
+
+            Settle(jobs.StartJob(job, swords));
+            Assert.Equal(new[] { 101u, 102u }, me.timeGames.active.Single().swordIds);
+            Assert.Equal(new[] { 101u, 102u }, jobs.GetJobState(job).swordIds);
+            jobs.UpdateJobTimes();
+            Assert.InRange(job.TimeRemaining, 590, 600);
+
+            // Not before its time; shortening with credits halves the wait for 200 credits.
+            Assert.ThrowsAny<Exception>(() => Settle(jobs.CompleteJob(job)));
+            Settle(jobs.ShortenJobWithCredit(job));
+            Assert.InRange(jobs.GetJobState(job).duration, 299, 300);
+
+            _server.Advance(TimeSpan.FromSeconds(300));
+            Settle(jobs.CompleteJob(job));
+            Assert.Equal(new[] { 801u }, me.timeGames.completed);
+            Assert.True(jobs.IsJobCompleted(job) && !jobs.IsAnyJobActive());
+            Assert.Equal(1000 - 250 - 200 + 50, player.GetCredits());
+        }
+
+        [Fact]
+        public void AdventureJob_ShortenedWithAnAd_ThenCancelled()
+        {
+            var container = SignedIn(_server, NewUser("quitter"));
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            var jobs = container.Resolve<AdventureJobController>();
+            var repository = container.Resolve<AdventureJobRepository>();
+            Until(() => repository.GetAdventureJobById(802) != null);
+            var job = repository.GetAdventureJobById(802);
+            Settle(jobs.StartJob(job, container.Resolve<SwordAppController>().GetAdventureJobSwords(job.Id, 6).ToArray()));
+            jobs.UpdateJobTimes();
+
+            Settle(jobs.ShortenJobWithAd(job));
+            Assert.InRange(jobs.GetJobState(job).duration, 1799, 1800);
+            Assert.Equal(1000, container.Resolve<PlayerController>().GetCredits());
+
+            Settle(jobs.StopAllActiveJobs());
+            Assert.Empty(me.timeGames.active);
+            Assert.False(jobs.IsAnyJobActive() || jobs.IsJobCompleted(job));
+        }
+    }
+}

@@ -1,0 +1,334 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using CalvaVan.UI;
+using Common.Browser;
+using Common.Download;
+using Common.Login;
+using Common.User;
+using Dalton;
+using GalnoRex;
+using GalnoRex.Signals;
+using HomeOverlay;
+using Localization;
+using SeldeTra.History;
+using SeldeTra.SettingsApp;
+using SeldeTra.Stubs.GameServer;
+using TMPro;
+using UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+using static SeldeTra.Tests.App;
+using Object = UnityEngine.Object;
+
+namespace SeldeTra.Tests.Apps
+{
+    public class MiscTests : IDisposable
+    {
+        private readonly GameServer _server = new GameServer(0);
+        private bool _loggedIn;
+
+        public MiscTests()
+        {
+            _server.Start();
+            NewDevice();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            _server.Dispose();
+        }
+
+        #region Scene objects
+
+        // Stands for the scene's objects: the component on an object of its own, each unset serialized reference a
+        // component on a child object (filled the same way), arrays empty, serializable settings made.
+        private static T Make<T>(Transform parent = null) where T : Component => (T)Make(typeof(T), parent, 0);
+
+        private static Component Make(Type type, Transform parent, int depth)
+        {
+            var go = new GameObject(type.Name, typeof(RectTransform));
+            if (parent == null) go.SetActive(false);
+            else go.transform.SetParent(parent, false);
+            return Fill(go.GetComponent(type) as Component ?? go.AddComponent(type), depth);
+        }
+
+        private static T Fill<T>(T component, int depth)
+        {
+            for (var type = component.GetType(); type.Assembly == typeof(AppController).Assembly; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField)))
+                    .Where(f => f.GetValue(component) as object == null || f.GetValue(component) is Object o && o == null))
+                {
+                    var t = field.FieldType;
+                    // An abstract type (TMP_Text) is held as its first concrete kind.
+                    var made = t.IsAbstract ? t.Assembly.GetTypes().FirstOrDefault(s => s.IsSubclassOf(t) && !s.IsAbstract) : t;
+                    if (typeof(Component).IsAssignableFrom(t) && made != null && depth < 4) field.SetValue(component, Make(made, field.Name.EndsWith("Prefab") ? Prefabs() : (component as Component).transform, depth + 1));
+                    else if (typeof(ScriptableObject).IsAssignableFrom(t)) field.SetValue(component, Fill(ScriptableObject.CreateInstance(t), depth));
+                    else if (t.IsArray) field.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
+                    else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute)) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                        field.SetValue(component, Activator.CreateInstance(t));
+                }
+            }
+            return component;
+        }
+
+        // A prefab is in no scene: under an inactive holder, so it runs nothing itself.
+        private static Transform Prefabs()
+        {
+            var holder = new GameObject("[Prefabs]");
+            holder.SetActive(false);
+            Object.DontDestroyOnLoad(holder);
+            return holder.transform;
+        }
+
+        // The scene's SceneContext injects its objects, then they wake.
+        private static void RunScene(params Component[] roots)
+        {
+            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+            context.Installers.AddRange(roots.OfType<MonoInstaller>());
+            context.Run();
+            foreach (var root in roots) root.gameObject.SetActive(true);
+            EngineHost.Tick();
+        }
+
+        private static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+
+        private static void Set(object owner, string field, object value) => owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
+
+        private static void Press(object owner, string button) => Get<Button>(owner, button).onClick.Invoke();
+
+        private static void Enter(object owner, string field, string text)
+        {
+            var input = Get<TMP_InputField>(owner, field);
+            input.text = text;
+            input.onEndEdit.Invoke(text);
+        }
+
+        private static Page Current(ErrorPageController errors) => errors.GetComponent<PageGroup>().CurrentPage;
+
+        #endregion
+
+        private DiContainer Watch(DiContainer container)
+        {
+            container.Resolve<LoggedInSignal>().Event += () => _loggedIn = true;
+            return container;
+        }
+
+        // A start with no session: the terms accepted, the login scene with the view on it.
+        private T OnLoginScene<T>(DiContainer container) where T : Component
+        {
+            Watch(container).Resolve<Common.TermsAndPrivacyController>().HasAcceptedTermsAndConditions = true;
+            Until(() => Loaded("Login"));
+            var view = Make<T>();
+            RunScene(Make<LoginInstaller>(), view);
+            return view;
+        }
+
+        private string SignedOut()
+        {
+            var user = NewUser("misc");
+            SignedIn(_server, user).Resolve<LoginController>().Logout();
+            return user;
+        }
+
+        [Fact]
+        public void Login_AWrongPinShowsTheServiceError_TheRightPinSignsIn()
+        {
+            var user = SignedOut();
+            var container = App.Start(_server);
+            var login = OnLoginScene<LoginViewController>(container);
+            var errors = Get<ErrorPageController>(login, "_errorPage");
+
+            Enter(login, "_usernameField", user);
+            Get<PasswordInput>(login, "_passwordInput").Password = "9999";
+            Press(login, "_loginButton");
+            Until(() => Current(errors) != null);
+            Assert.Same(Get<Page>(errors, "_errorPage"), Current(errors));
+            Assert.False(_loggedIn);
+
+            Press(errors, "_errorTryAgainButton");
+            Enter(login, "_usernameField", user);
+            Get<PasswordInput>(login, "_passwordInput").Password = "1234";
+            Press(login, "_loginButton");
+            Until(() => _loggedIn);
+            Assert.Equal(user, container.Resolve<DaltonService>().Username);
+        }
+
+        [Fact]
+        public void Registration_ARefusedUsernameShowsTheError_ThenUsernameEmailPinAndConfirmMakeTheAccount()
+        {
+            var container = App.Start(_server);
+            var registration = OnLoginScene<RegistrationViewController>(container);
+            var steps = Get<LoginPageGroupSequence>(registration, "_pageGroupSequence");
+            var pages = new[] { Make<Page>(steps.transform), Make<Page>(steps.transform), Make<Page>(steps.transform) };
+            Set(steps, "_pages", pages);
+            var errors = Get<ErrorPageController>(registration, "_errorPage");
+
+            Enter(registration, "_usernameField", "ab");
+            Press(registration, "_usernameButton");
+            Until(() => Current(errors) != null);
+            Assert.False(Get<Button>(registration, "_usernameButton").interactable);
+            Press(errors, "_errorTryAgainButton");
+            Assert.True(Get<Button>(registration, "_usernameButton").interactable);
+
+            var user = NewUser("reg");
+            Until(() => Time.time > 0.5f); // the step bar ignores a press within 0.3 s of the start
+            Enter(registration, "_usernameField", user);
+            Press(registration, "_usernameButton");
+            Until(() => Get<PageGroup>(steps, "_pageGroup").CurrentPage == pages[1]);
+            Assert.Same(pages[1], Get<PageGroup>(steps, "_pageGroup").CurrentPage);
+            Enter(registration, "_emailField", user + "@example.test");
+            Get<PasswordInput>(registration, "_passwordInput").Password = "1234";
+            var digits = Get<PasswordDigitHolder>(registration, "_passwordDigitHolder");
+            Set(digits, "_digits", Enumerable.Range(0, 4).Select(i => Make<PasswordDigit>(digits.transform)).ToArray());
+            Set(digits, "_keySprites", new Sprite[9]);
+            Press(registration, "_passwordButton");
+            Assert.Equal(user + "@example.test", Get<TextMeshProUGUI>(registration, "_email").text);
+
+            Press(registration, "_confirmButton");
+            Until(() => _loggedIn);
+            var account = DaltonService.Load().accounts.Single(a => a.username == user);
+            Assert.Equal(user + "@example.test", account.email);
+            Assert.Contains(DaltonService.Load().mails, m => m.to == account.email && m.code == account.emailCode);
+        }
+
+        [Fact]
+        public void ResetPin_TheMailedCodeLetsANewPinBeSet_AndLoginWithItSucceeds()
+        {
+            var user = SignedOut();
+            var login = OnLoginScene<LoginViewController>(App.Start(_server));
+            var reset = Get<ResetPasswordViewController>(login, "_resetController");
+            Enter(login, "_usernameField", user);
+
+            Enter(reset, "_emailField", user + "@example.test");
+            Press(reset, "_emailButton");
+            Assert.Same(Get<Page>(reset, "_emailSentPage"), Get<PageGroup>(reset, "_pageGroup").CurrentPage);
+            var code = DaltonService.Load().mails.Last(m => m.to == user + "@example.test").code;
+            Enter(reset, "_tokenInputField", " " + code.ToLowerInvariant() + " ");
+            Press(reset, "_tokenButton");
+            Assert.Same(Get<Page>(reset, "_updatePasswordPage"), Get<PageGroup>(reset, "_pageGroup").CurrentPage);
+            Get<PasswordInput>(reset, "_passwordInput").Password = "5678";
+            Press(reset, "_passwordButton");
+            Assert.Same(Get<Page>(reset, "_successPage"), Get<PageGroup>(reset, "_pageGroup").CurrentPage);
+
+            Enter(login, "_usernameField", user);
+            Get<PasswordInput>(login, "_passwordInput").Password = "5678";
+            Press(login, "_loginButton");
+            Until(() => _loggedIn);
+            Assert.True(_loggedIn);
+        }
+
+        [Fact]
+        public void LostUsername_MailsTheUsernamesOfTheEmail()
+        {
+            var user = SignedOut();
+            var lost = OnLoginScene<LostUsernameViewController>(App.Start(_server));
+            Enter(lost, "_emailField", user + "@example.test");
+            Press(lost, "_emailButton");
+            Assert.Same(Get<Page>(lost, "_emailSentPage"), Get<PageGroup>(lost, "_pageGroup").CurrentPage);
+            Assert.Contains(user, DaltonService.Load().mails.Last().body);
+        }
+
+        // The settings app launched as the launchpad does, its scene holding the installer and the main view.
+        private SettingsMainView OpenSettings(DiContainer container)
+        {
+            var app = container.Resolve<AllSeldeTra>().SettingsApp;
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => Loaded(app.AppScene));
+            var view = Make<SettingsMainView>();
+            RunScene(Make<SettingsAppInstaller>(), view);
+            return view;
+        }
+
+        [Fact]
+        public void Settings_ShowsTheUsername_AndLogOutBringsBackTheLoginScene()
+        {
+            var user = NewUser("set");
+            var settings = OpenSettings(SignedIn(_server, user));
+            Assert.Equal(user, Get<TMP_Text>(settings, "_usernameText").text);
+
+            Press(settings, "_logoutButton");
+            Until(() => Loaded("Login"));
+            Assert.True(Loaded("Login"));
+            Assert.False(PlayerPrefs.HasKey("login.sessionToken"));
+        }
+
+        [Fact]
+        public void Settings_AConfirmedLanguageIsStored_MutesTheVoice_AndRefreshesTheApp()
+        {
+            var container = Watch(SignedIn(_server, NewUser("lang")));
+            _loggedIn = false;
+            // The yes/no window's prefab as the project holds it: a UI object with its parts.
+            var modal = Get<ModalYesNoWindow>(Object.FindObjectOfType<GlobalInstaller>(), "_modalYesNoWindow");
+            modal.gameObject.AddComponent<RectTransform>();
+            Fill(modal, 0);
+            var settings = OpenSettings(container);
+            var parent = Get<Transform>(settings, "_languageButtonParent");
+            Until(() => parent.childCount == 2);
+            var spanish = parent.GetComponentsInChildren<LanguageButton>().Single(b => b.GetLanguageOption().code == "es");
+            Assert.Equal("English (US)", Get<TMP_Text>(settings, "_languageMenuButtonText").text);
+
+            spanish.OnPointerClick(null);
+            Press(settings.GetComponentInChildren<ModalYesNoWindow>(), "_yesButton");
+            Until(() => _loggedIn);
+            Assert.Equal("es", container.Resolve<ILanguagePreference>().CurrentLanguageCode);
+            Assert.True(container.Resolve<SoundManager>().MutedVoice);
+        }
+
+        [Fact]
+        public void Browser_TheTermsLinkOpensTheLivePageAndCachesIt_OfflineTheCachedCopy_ClearCachesDropsIt()
+        {
+            var legal = new GameServer(0);
+            legal.Start();
+            var terms = legal.BaseUrl + "uploads/terms-us";
+            _server.Content["country"]["configs"]["US"]["TermsOfUseUrl"] = terms + "#top";
+            var container = SignedIn(_server, NewUser("web"));
+            var settings = OpenSettings(container);
+            string shown = null;
+            Application.logMessageReceived += (message, stack, type) => shown = message.StartsWith("[EtceteraAndroid] inline web view shows") ? message : shown;
+            var cache = container.Resolve<DiskCache>();
+
+            Press(settings, "_termsOfUseButton");
+            Until(() => cache.HasItem(new Uri(terms)));
+            Assert.True(Loaded(container.Resolve<AppSettings>().BrowserScene));
+            Assert.Contains("shows " + terms + "#top", shown);
+
+            container.Resolve<BrowserController>().Close();
+            legal.Dispose();
+            shown = null;
+            Press(settings, "_termsOfUseButton");
+            Until(() => shown != null);
+            Assert.Contains("shows file:///" + cache.GetPathFromItem(new Uri(terms)) + "#top", shown);
+
+            Press(settings, "_clearCacheButton");
+            Assert.False(cache.HasItem(new Uri(terms)));
+        }
+
+        [Fact]
+        public void TopBar_ShowsCreditsAndLevel_AndTheChosenScreenName()
+        {
+            var container = SignedIn(_server, NewUser("bar"));
+            Until(() => Loaded(container.Resolve<AppSettings>().OverlayScene));
+            var wheel = Make<ScreenNameWheel>();
+            RunScene(wheel);
+            var bar = Get<TopBarView>(wheel, "_topBarView");
+            var player = container.Resolve<PlayerController>();
+            Assert.Equal(container.Resolve<Localizer>()[LanguageKeys.label_choose_name], Get<TMP_Text>(bar, "_screenNameText").text);
+            Assert.Equal(player.GetCredits().ToString(), Get<TMP_Text>(bar, "_creditsText").text);
+            Assert.Equal(player.GetLevel().ToString(), Get<TMP_Text>(bar, "_levelText").text);
+
+            bar.SetVisible(true);
+            bar.ShowInventory(true);
+            Assert.Same(Get<Page>(bar, "_screenNamePage"), Get<PageGroup>(bar, "_screenNamePageGroup").CurrentPage);
+            wheel.ConfirmScreenName();
+            Until(() => player.HasDisplayName());
+            Assert.Equal(container.Resolve<DaltonService>().Displayname, Get<TMP_Text>(bar, "_screenNameText").text);
+            Assert.Null(Get<PageGroup>(bar, "_screenNamePageGroup").CurrentPage);
+        }
+    }
+}

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Common.Content;
+using Common.Repositories;
+using Common.Signals;
+using Common.User;
+using GalnoRex;
+using SeldeTra.Achievements;
+using SeldeTra.BigBroccoliBashApp;
+using SeldeTra.EpisodeListenerApp;
+using SeldeTra.History;
+using SeldeTra.Stubs.GameServer;
+using SeldeTra.TrophiesApp;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using Zenject;
+using static SeldeTra.Tests.App;
+
+namespace SeldeTra.Tests.Apps
+{
+    public class TrophiesMinigameTests : IDisposable
+    {
+        private readonly GameServer _server = new GameServer(0);
+
+        public TrophiesMinigameTests()
+        {
+            NewDevice();
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            _server.Dispose();
+        }
+
+        // Stands for the scene's wiring of serialized fields.
+        private static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        }
+
+        // The minigame launched as the launchpad does, its scene holding the parts: one object per part of the game's own
+        // types (the controller's parts shared by the fields that name them), blank objects, components and assets for the
+        // rest; injected from the ProjectContext (the scene has no installer), then shown. The tree's item pools are not
+        // set up, so its spawning logs errors: only the start screen's, game over's and claim's paths are used.
+        private static LorviVoMinigameController Minigame(DiContainer container)
+        {
+            var app = container.Resolve<AllSeldeTra>().CommunityChallengeApp;
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => Loaded(app.AppScene));
+            var root = new GameObject("CommunityChallengeApp");
+            root.SetActive(false);
+            var parts = new Dictionary<Type, object>();
+            var controller = (LorviVoMinigameController)Part(typeof(LorviVoMinigameController), root, parts);
+            Set(parts[typeof(LorviVoTiers)], "_tiers", new List<LorviVoTier> { new LorviVoTier() });
+            foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true)) container.Inject(mb);
+            root.SetActive(true);
+            EngineHost.Tick();
+            return controller;
+        }
+
+        private static object Part(Type type, GameObject root, Dictionary<Type, object> parts)
+        {
+            if (parts.TryGetValue(type, out var part)) return part;
+            if (type == typeof(TMP_Text)) type = typeof(TextMeshProUGUI);
+            var go = new GameObject(type.Name, typeof(RectTransform));
+            go.transform.SetParent(root.transform, false);
+            part = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
+                : type == typeof(GameObject) ? go : (object)(go.GetComponent(type) ?? go.AddComponent(type));
+            if (type.Assembly != typeof(LorviVoMinigameController).Assembly) return part;
+            if (type == typeof(LorviVoMinigameController) || part is LorviVoTiers
+                || typeof(LorviVoMinigameController).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Any(f => f.FieldType == type)) parts[type] = part;
+            for (var t = type; t.Assembly == type.Assembly; t = t.BaseType)
+            {
+                foreach (var field in t.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                {
+                    var ft = field.FieldType;
+                    if (field.GetCustomAttribute<SerializeField>() == null || field.GetValue(part) != null || ft == typeof(string) || ft.IsValueType) continue;
+                    field.SetValue(part, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+                        : typeof(Component).IsAssignableFrom(ft) || typeof(ScriptableObject).IsAssignableFrom(ft) || ft == typeof(GameObject) ? Part(ft, root, parts)
+                        : typeof(UnityEngine.Object).IsAssignableFrom(ft) ? null : Activator.CreateInstance(ft));
+                }
+            }
+            return part;
+        }
+
+        // A scene's toast: a shower of the given type over a NotificationController with its panel and text.
+        private static TMP_Text Toast<T>(DiContainer container) where T : MonoBehaviour
+        {
+            var holder = new GameObject("Toast");
+            UnityEngine.Object.DontDestroyOnLoad(holder);
+            var notifications = holder.AddComponent<NotificationController>();
+            var text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+            Set(notifications, "_panel", new GameObject("Panel"));
+            Set(notifications, "_text", text);
+            var shower = holder.AddComponent<T>();
+            Set(shower, "_notificationController", notifications);
+            container.Inject(shower);
+            return text;
+        }
+
+        [Fact]
+        public void OwningThreeSwords_UnlocksTheCollectorTrophy_OnTheServer_AndShowsItsToast()
+        {
+            var container = SignedIn(_server, NewUser("collector"));
+            var backend = container.Resolve<BackendService>();
+            var toast = Toast<TrophyMessageShower>(container);
+            var completed = new List<uint>();
+            container.Resolve<TrophyCompleteSignal>().Event += trophy => completed.Add(trophy.Id);
+
+            // Two swords (the start's and one bought) of the three: still running.
+            Settle(backend.BuySword(102));
+            Until(() => completed.Count > 0, 20);
+            Assert.Empty(completed);
+
+            // A chest at level 3 holds the third sword, also the last fire sword out: the Fire Fan trophy comes too.
+            Settle(backend.BuyRewardCollection(1301, 3));
+            Settle(backend.RewardCollectionOpen(1301, 3, null));
+            Until(() => completed.Count == 2);
+            Assert.Equal(new[] { 901u, 904u }, completed.OrderBy(id => id));
+            Assert.Equal(new[] { 901u, 904u }, _server.Player(backend.AuthToken).Me.trophies.OrderBy(id => id));
+            Assert.True(container.Resolve<PlayerController>().IsTrophyUnlocked(901));
+            Assert.StartsWith("Trophy Complete!\n", toast.text);
+        }
+
+        [Fact]
+        public void HearingAnEpisode_UnlocksItsAchievement_OnceWithItsSword()
+        {
+            var container = SignedIn(_server, NewUser("listener"));
+            var backend = container.Resolve<BackendService>();
+            var toast = Toast<AchievementMessageShower>(container);
+            var completed = 0;
+            container.Resolve<AchievementCompleteSignal>().Event += achievement => completed++;
+            var episode = container.Resolve<AcrEpisodeRepository>().GetEpisodeById(501);
+            var detected = container.Resolve<EpisodeDetectedSignal.Trigger>();
+
+            detected.Fire(episode);
+            Until(() => completed > 0);
+            var me = _server.Player(backend.AuthToken).Me;
+            Assert.Contains(1001u, me.achievements);
+            Assert.Contains(me.swords, s => s.id == 104);
+            Assert.Equal("Achievement Complete!\nViewer", toast.text);
+
+            // Heard again: no second unlock.
+            detected.Fire(episode);
+            Until(() => false, 20);
+            Assert.Equal(1, completed);
+        }
+    
+        [Fact]
+        public void ARound_PostsItsScore_ThenCoolsDown_AndCreditsShortenTheWait()
+        {
+            var container = SignedIn(_server, NewUser("basher"));
+            var backend = container.Resolve<BackendService>();
+            var game = Minigame(container);
+            Assert.Equal(0, game.GetTotalPlays());
+            Assert.Equal(0, game.GetDuration());
+
+            // The round ends (energy out) with 120 cut.
+            game.Score.Add(120);
+            game.GameOver.IsGameOver = true;
+            Until(() => game.GetTotalPlays() == 1);
+            var played = _server.Player(backend.AuthToken).Me.communityGames.Single();
+            Assert.Equal((1101u, 1, 120), (played.id, played.plays, played.score));
+            Assert.Equal(120, game.GetTotalScore());
+            Assert.InRange(game.GetDuration(), 3500, 3600);
+
+            // The wait is paid off with credits (the start screen's pay button): 200 the first time.
+            var credits = container.Resolve<PlayerController>().GetCredits();
+            game.ShortenWithCredits();
+            Until(() => game.GetShortenAmount() == 1);
+            Assert.Equal(credits - 200, container.Resolve<PlayerController>().GetCredits());
+            Assert.True(game.GetDuration() < 3500);
+        }
+
+        [Fact]
+        public void AnEndedEvent_PlayedEnough_IsClaimedForItsRewards()
+        {
+            var container = SignedIn(_server, NewUser("claimer"));
+            var backend = container.Resolve<BackendService>();
+            // A round of the first event, played while it ran.
+            Settle(backend.CommunityGameStart(1102, 60));
+            var player = container.Resolve<PlayerController>();
+            var credits = player.GetCredits();
+
+            var game = Minigame(container);
+            Assert.Equal(60, game.GetTotalScore(1102));
+            game.ClaimReward();
+            Until(() => player.GetCommunityGameOfId(1102) == null);
+            Assert.Empty(_server.Player(backend.AuthToken).Me.communityGames);
+            // One play: 30 credits; 60 points: a level 2 chest.
+            Assert.Equal(credits + 30, player.GetCredits());
+            Assert.Contains(_server.Player(backend.AuthToken).Me.rewardCollections, c => c.id == 1301 && c.level == 2);
+        }
+    }
+}
