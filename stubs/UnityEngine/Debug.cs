@@ -86,6 +86,11 @@ namespace UnityEngine
                 default: prefix = "[Log] "; break;
             }
             string line = prefix + (message ?? "Null").Replace("\r", "").Replace("\n", " | ");
+            if (type == LogType.Exception && !string.IsNullOrEmpty(stack))
+            {
+                // As the engine's log does, an exception comes with where it was thrown.
+                line += " | " + stack.Trim().Split('\n')[0].Trim();
+            }
             lock (_lock)
             {
                 Console.Out.WriteLine(line);
