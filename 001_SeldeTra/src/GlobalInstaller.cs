@@ -15,6 +15,7 @@ using SeldeTra;
 using SeldeTra.ErrorApp;
 using SeldeTra.SettingsApp;
 using SeldeTra.Tutorial;
+using SeldeTra.Tutorial.Sequences;
 using SeldeTra.VideoPlayerApp;
 #if MM_TESTBUILD
 using CalvaVan.Cheats;
@@ -149,8 +150,26 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
         //
         // Tutorial
         //
-        Container.Bind<TutorialController>().AsSingle();
+        // NonLazy, so the controller listens for the login from the start and runs the sequences.
+        Container.BindAllAsSingle<TutorialController>().NonLazy();
         Container.Bind<TutorialProgress>().AsSingle();
+        Container.BindFactory<HomescreenTutorialSequence, HomescreenTutorialSequence.Factory>();
+        Container.BindFactory<JobsTutorialSequence, JobsTutorialSequence.Factory>();
+        Container.BindFactory<SwordCollectionTutorialSequence, SwordCollectionTutorialSequence.Factory>();
+        Container.BindFactory<SwordCollectionDetailViewedTutorialSequence, SwordCollectionDetailViewedTutorialSequence.Factory>();
+        Container.BindFactory<SwordLevelUpTutorialSequence, SwordLevelUpTutorialSequence.Factory>();
+        Container.BindFactory<MapsTutorialSequence, MapsTutorialSequence.Factory>();
+        Container.BindFactory<MapsTutorialDetailViewedSequence, MapsTutorialDetailViewedSequence.Factory>();
+        Container.BindFactory<ContactsTutorialSequence, ContactsTutorialSequence.Factory>();
+        Container.BindFactory<ShopTutorialSequence, ShopTutorialSequence.Factory>();
+        Container.BindFactory<DailyRewardTutorialSequence, DailyRewardTutorialSequence.Factory>();
+        Container.BindFactory<TrophiesTutorialSequence, TrophiesTutorialSequence.Factory>();
+        Container.BindFactory<TopBarTutorialSequence, TopBarTutorialSequence.Factory>();
+        Container.BindFactory<VlogsTutorialSequence, VlogsTutorialSequence.Factory>();
+        Container.BindFactory<EpisodeTutorialSequence, EpisodeTutorialSequence.Factory>();
+        Container.BindFactory<EpisodeListenerTutorialSequence, EpisodeListenerTutorialSequence.Factory>();
+        Container.BindFactory<EpisodeListenerDetectFailTutorialSequence, EpisodeListenerDetectFailTutorialSequence.Factory>();
+        Container.BindFactory<CommunityGameTutorialSequence, CommunityGameTutorialSequence.Factory>();
 
         // BindAllAsSingle is used so each interface the controller implements resolves to the same
         // single instance.
