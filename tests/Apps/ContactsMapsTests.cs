@@ -15,6 +15,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 using Object = UnityEngine.Object;
 
 namespace SeldeTra.Tests.Apps
@@ -56,7 +57,7 @@ namespace SeldeTra.Tests.Apps
             context.Installers.Add(installer);
             context.Run();
             scene.SetActive(true);
-            var main = (Component)installer.GetType().GetField("_mainView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(installer);
+            var main = Get<Component>(installer, "_mainView");
             Get<QuavaVioLaunchListener.LauchArgsEvent>(listener, "_onSceneLoadedWithArgs")
                 .AddListener(args => main.GetType().GetMethod("OnLoadedAppWithArgs").Invoke(main, new object[] { args }));
             EngineHost.Tick();
@@ -66,9 +67,8 @@ namespace SeldeTra.Tests.Apps
         private Component View(Type type, Transform parent, int depth)
         {
             type = type == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : type == typeof(Graphic) ? typeof(RawImage) : type;
-            var go = new GameObject(type.Name, typeof(RectTransform));
+            var go = Child((type.GetNestedType("Factory") != null ? _prefabs : parent).gameObject, type.Name);
             ((RectTransform)go.transform).sizeDelta = new Vector2(1080, 1920);
-            go.transform.SetParent(type.GetNestedType("Factory") != null ? _prefabs : parent, false);
             var view = go.GetComponent(type) ?? go.AddComponent(type);
             Wire(view, depth);
             return view;
@@ -90,9 +90,6 @@ namespace SeldeTra.Tests.Apps
                 }
             }
         }
-
-        private static T Get<T>(object target, string field) =>
-            (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
         private static T In<T>(GameObject scene) where T : Component => scene.GetComponentsInChildren<T>(true).First();
 
@@ -145,7 +142,7 @@ namespace SeldeTra.Tests.Apps
             Assert.DoesNotContain(202u, Seen(container, "character"));
 
             // The location opens the maps app.
-            typeof(LocationDetailItemView).GetField("_mapSettings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(location, container.Resolve<AllSeldeTra>().MapsApp);
+            Set(location, "_mapSettings", container.Resolve<AllSeldeTra>().MapsApp);
             location.OnLocationClick();
             Until(() => Loaded("MapsApp"));
             Assert.True(Loaded("MapsApp"));

@@ -15,6 +15,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -158,7 +159,7 @@ namespace SeldeTra.Tests.Apps
         private static SwordChoiceView VideoPlayerPrefab()
         {
             var installer = ProjectContext.Instance.GetComponentInChildren<GlobalInstaller>(true);
-            var prefab = (VideoPlayer)typeof(GlobalInstaller).GetField("_videoPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(installer);
+            var prefab = Get<VideoPlayer>(installer, "_videoPlayer");
             var go = prefab.gameObject;
             Set(prefab, "_mediaPlayer", go.AddComponent<MediaPlayer>());
             Set(prefab, "_videoDisplay", go.AddComponent<DisplayUGUI>());
@@ -178,27 +179,6 @@ namespace SeldeTra.Tests.Apps
                 Set(choice, name, option);
             }
             return choice;
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name, typeof(RectTransform));
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
-
-        private static void Set(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }

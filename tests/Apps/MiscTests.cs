@@ -21,6 +21,7 @@ using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 using Object = UnityEngine.Object;
 
 namespace SeldeTra.Tests.Apps
@@ -50,9 +51,8 @@ namespace SeldeTra.Tests.Apps
 
         private static Component Make(Type type, Transform parent, int depth)
         {
-            var go = new GameObject(type.Name, typeof(RectTransform));
+            var go = Child(parent?.gameObject, type.Name);
             if (parent == null) go.SetActive(false);
-            else go.transform.SetParent(parent, false);
             return Fill(go.GetComponent(type) as Component ?? go.AddComponent(type), depth);
         }
 
@@ -95,10 +95,6 @@ namespace SeldeTra.Tests.Apps
             foreach (var root in roots) root.gameObject.SetActive(true);
             EngineHost.Tick();
         }
-
-        private static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-
-        private static void Set(object owner, string field, object value) => owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
 
         private static void Press(object owner, string button) => Get<Button>(owner, button).onClick.Invoke();
 

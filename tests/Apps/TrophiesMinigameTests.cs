@@ -18,6 +18,7 @@ using UnityEngine;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -35,12 +36,6 @@ namespace SeldeTra.Tests.Apps
         {
             Stop();
             _server.Dispose();
-        }
-
-        // Stands for the scene's wiring of serialized fields.
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
         // The minigame launched as the launchpad does, its scene holding the parts: one object per part of the game's own
@@ -67,8 +62,7 @@ namespace SeldeTra.Tests.Apps
         {
             if (parts.TryGetValue(type, out var part)) return part;
             if (type == typeof(TMP_Text)) type = typeof(TextMeshProUGUI);
-            var go = new GameObject(type.Name, typeof(RectTransform));
-            go.transform.SetParent(root.transform, false);
+            var go = Child(root, type.Name);
             part = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type)
                 : type == typeof(GameObject) ? go : (object)(go.GetComponent(type) ?? go.AddComponent(type));
             if (type.Assembly != typeof(LorviVoMinigameController).Assembly) return part;

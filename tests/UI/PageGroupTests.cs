@@ -1,24 +1,13 @@
-using System.Reflection;
 using CalvaVan.UI;
 using UnityEngine;
 using Xunit;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.UI
 {
     public class PageGroupTests
     {
-        // Stands for the scene's wiring of serialized fields.
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-        }
-
-        private static Page AddPage(PageGroup group, string name)
-        {
-            var page = new GameObject(name, typeof(RectTransform)).AddComponent<Page>();
-            page.transform.SetParent(group.transform, false);
-            return page;
-        }
+        private static Page AddPage(PageGroup group, string name) => Child(group.gameObject, name).AddComponent<Page>();
 
         [Fact]
         public void GroupKeepsOnePageShown_SwitchingHidesThePreviousOnceItsTweenHasPlayed()
