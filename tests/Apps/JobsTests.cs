@@ -93,7 +93,14 @@ namespace SeldeTra.Tests.Apps
         [Fact]
         public void JobValidator_MarksAJobWhoseQuestGiverIsLockedInvalid()
         {
-            var repository = SignedIn(_server, NewUser("valid")).Resolve<PlayerJobRepository>();
+            var container = SignedIn(_server, NewUser("valid"));
+            var repository = container.Resolve<PlayerJobRepository>();
+            // The validator runs at app init, which may come before the content; it runs again after each completed job.
+            Until(() => repository.GetAllPlayerJobs().Count() == 3 && container.Resolve<CharacterRepository>().GetAllCharacters().Any()
+                && container.Resolve<SwordRepository>().GetAllSwords().Any() && container.Resolve<MapLocationRepository>().GetAllLocations().Any()
+                && container.Resolve<MapLocationItemRepository>().GetAllLocationItems().Any() && container.Resolve<VlogRepository>().GetVlogs().Any()
+                && container.Resolve<VideoRepository>().GetAllEpisodes().Any());
+            container.Resolve<PlayerJobCompletedSignal.Trigger>().Fire(0);
             Assert.Equal(new[] { true, true, false }, repository.GetAllPlayerJobs().OrderBy(j => j.Id).Select(j => j.IsValid));
         }
 
