@@ -1,5 +1,5 @@
 using GalnoRex.Signals;
-using CalvaVan.Common.User;
+using Common.User;
 using UnityEngine;
 using Zenject;
 
