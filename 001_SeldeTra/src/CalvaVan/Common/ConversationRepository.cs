@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalnoRex.Content;
-using CalvaVan.Common.User;
-using CalvaVan.SeldeTra.ContactsApp;
+using Common.Content;
+using Common.Repositories;
+using Common.User;
+using SeldeTra.ContactsApp;
 
-namespace CalvaVan.Common
+namespace Common
 {
     /// <summary>
     /// Builds placeholder chats from fixed sample lines for every unlocked character.
@@ -13,12 +15,12 @@ namespace CalvaVan.Common
     public sealed class ConversationRepository
     {
         private CharacterRepository _characterRepository;
-        private CalvaVan.Common.User.PlayerController _playerController;
+        private Common.User.PlayerController _playerController;
 
         private System.Collections.Generic.HashSet<Conversation> _conversations = new System.Collections.Generic.HashSet<Conversation>();
 
         [Zenject.Inject]
-        public ConversationRepository(CharacterRepository characterRepository, CalvaVan.Common.User.PlayerController playerController)
+        public ConversationRepository(CharacterRepository characterRepository, Common.User.PlayerController playerController)
         {
             _characterRepository = characterRepository;
             _playerController   = playerController;
