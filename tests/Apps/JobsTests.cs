@@ -7,12 +7,15 @@ using Common.User;
 using GalnoRex.Content;
 using GalnoRex;
 using CalvaVan.SeldeTra.SwordCollectionApp;
+using HomeOverlay;
 using SeldeTra.ForHireApp;
 using SeldeTra.Stubs.GameServer;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -69,6 +72,35 @@ namespace SeldeTra.Tests.Apps
             Assert.Equal(1, updates);
             Assert.Equal(1100, player.GetCredits());
             Assert.Contains(102u, me.swords.Select(s => s.id));
+        }
+
+        [Fact]
+        public void StoryJob_ATaskCompleted_ShowsItsCharacterDialogues_ThenTheTopBarsJobNotification()
+        {
+            var container = SignedIn(_server, NewUser("told"));
+            var repository = container.Resolve<PlayerJobRepository>();
+            var overlay = container.Resolve<AppSettings>().OverlayScene;
+            Until(() => repository.GetPlayerJobById(701) != null && Loaded(overlay));
+            Settle(container.Resolve<PlayerJobController>().StartJob(repository.GetPlayerJobById(701)));
+
+            // The shower as the overlay scene holds it, beside the top bar, whose inventory has a job info panel.
+            var shower = Make<PlayerJobMessageShower>();
+            SceneManager.MoveGameObjectToScene(shower.gameObject, SceneManager.GetSceneByName(overlay));
+            var inventory = Get<TopBarInvertoryView>(Get<TopBarView>(shower, "_topBarView"), "_topBarInvertory");
+            var jobInfo = Make<Inventory>(inventory.transform);
+            Set(jobInfo, "_state", InventoryState.JobInfo);
+            Set(inventory, "_panels", new[] { jobInfo });
+            RunScene(shower);
+            bool? notifiedAtDialogue = null;
+            Application.LogCallback logged = (message, stack, type) =>
+                notifiedAtDialogue = message == "Character 201: Well done: view the flame sword." ? jobInfo.gameObject.activeSelf : notifiedAtDialogue;
+            Application.logMessageReceived += logged;
+
+            container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(container.Resolve<SwordRepository>().GetSwordById(101));
+            Until(() => jobInfo.gameObject.activeSelf);
+            Application.logMessageReceived -= logged;
+            Assert.False(notifiedAtDialogue, "the task's dialogue was not asked for before the notification");
+            Assert.True(jobInfo.gameObject.activeSelf);
         }
 
         [Fact]

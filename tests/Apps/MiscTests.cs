@@ -45,57 +45,6 @@ namespace SeldeTra.Tests.Apps
 
         #region Scene objects
 
-        // Stands for the scene's objects: the component on an object of its own, each unset serialized reference a
-        // component on a child object (filled the same way), arrays empty, serializable settings made.
-        private static T Make<T>(Transform parent = null) where T : Component => (T)Make(typeof(T), parent, 0);
-
-        private static Component Make(Type type, Transform parent, int depth)
-        {
-            var go = Child(parent?.gameObject, type.Name);
-            if (parent == null) go.SetActive(false);
-            return Fill(go.GetComponent(type) as Component ?? go.AddComponent(type), depth);
-        }
-
-        private static T Fill<T>(T component, int depth)
-        {
-            for (var type = component.GetType(); type.Assembly == typeof(AppController).Assembly; type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                    .Where(f => f.GetValue(component) as object == null || f.GetValue(component) is Object o && o == null))
-                {
-                    var t = field.FieldType;
-                    // An abstract type (TMP_Text) is held as its first concrete kind.
-                    var made = t.IsAbstract ? t.Assembly.GetTypes().FirstOrDefault(s => s.IsSubclassOf(t) && !s.IsAbstract) : t;
-                    if (typeof(Component).IsAssignableFrom(t) && made != null && depth < 4) field.SetValue(component, Make(made, field.Name.EndsWith("Prefab") ? Prefabs() : (component as Component).transform, depth + 1));
-                    else if (typeof(ScriptableObject).IsAssignableFrom(t)) field.SetValue(component, Fill(ScriptableObject.CreateInstance(t), depth));
-                    else if (t.IsArray) field.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
-                    else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute)) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-                        field.SetValue(component, Activator.CreateInstance(t));
-                }
-            }
-            return component;
-        }
-
-        // A prefab is in no scene: under an inactive holder, so it runs nothing itself.
-        private static Transform Prefabs()
-        {
-            var holder = new GameObject("[Prefabs]");
-            holder.SetActive(false);
-            Object.DontDestroyOnLoad(holder);
-            return holder.transform;
-        }
-
-        // The scene's SceneContext injects its objects, then they wake.
-        private static void RunScene(params Component[] roots)
-        {
-            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-            context.Installers.AddRange(roots.OfType<MonoInstaller>());
-            context.Run();
-            foreach (var root in roots) root.gameObject.SetActive(true);
-            EngineHost.Tick();
-        }
-
         private static void Press(object owner, string button) => Get<Button>(owner, button).onClick.Invoke();
 
         private static void Enter(object owner, string field, string text)

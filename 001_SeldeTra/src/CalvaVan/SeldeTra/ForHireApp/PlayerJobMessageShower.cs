@@ -1,12 +1,13 @@
 using System.Linq;
-using GalnoRex.EventsResponseVO.Event;
+using static GalnoRex.EventsResponseVO.Event;
 using GalnoRex.Signals;
-using CalvaVan.Common;
-using CalvaVan.HomeOverlay;
+using Common.Content;
+using Common.Repositories;
+using HomeOverlay;
 using UnityEngine;
 using Zenject;
 
-namespace CalvaVan.SeldeTra.ForHireApp
+namespace SeldeTra.ForHireApp
 {
     /// <summary>
     /// Reacts to job events by showing the task's character dialogue, if any, and then the
