@@ -91,15 +91,16 @@ namespace SeldeTra.Tests.Apps
             Set(jobInfo, "_state", InventoryState.JobInfo);
             Set(inventory, "_panels", new[] { jobInfo });
             RunScene(shower);
-            bool? notifiedAtDialogue = null;
-            Application.LogCallback logged = (message, stack, type) =>
-                notifiedAtDialogue = message == "Character 201: Well done: view the flame sword." ? jobInfo.gameObject.activeSelf : notifiedAtDialogue;
-            Application.logMessageReceived += logged;
 
+            // The task's dialogue is read and dismissed before the notification shows.
             container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(container.Resolve<SwordRepository>().GetSwordById(101));
+            string read;
+            do
+            {
+                Assert.False(jobInfo.gameObject.activeSelf, "notified before the task's dialogue was dismissed");
+                read = Dismiss();
+            } while (read != "Well done: view the flame sword.");
             Until(() => jobInfo.gameObject.activeSelf);
-            Application.logMessageReceived -= logged;
-            Assert.False(notifiedAtDialogue, "the task's dialogue was not asked for before the notification");
             Assert.True(jobInfo.gameObject.activeSelf);
         }
 
