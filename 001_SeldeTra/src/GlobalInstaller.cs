@@ -80,6 +80,10 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
     [SerializeField]
     private ImageDownloadSpinner.Settings _imageDownloadSpinnerSettings;
 
+    // Full-screen black cover that the intro tutorial shows while its videos load.
+    [SerializeField]
+    private GameObject _blackScreen;
+
     public override void InstallBindings() {
         //
         // App management
@@ -170,6 +174,8 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
         Container.BindFactory<EpisodeListenerTutorialSequence, EpisodeListenerTutorialSequence.Factory>();
         Container.BindFactory<EpisodeListenerDetectFailTutorialSequence, EpisodeListenerDetectFailTutorialSequence.Factory>();
         Container.BindFactory<CommunityGameTutorialSequence, CommunityGameTutorialSequence.Factory>();
+        Container.BindFactory<TutorialController, IntroTutorialSequence, IntroTutorialSequence.Factory>();
+        Container.BindInstance(_blackScreen).WhenInjectedInto<IntroTutorialSequence>();
 
         // BindAllAsSingle is used so each interface the controller implements resolves to the same
         // single instance.

@@ -26,6 +26,7 @@ public class RepositoryInstaller : ScriptableObjectInstaller
         Container.Bind<VideoRepository>().AsSingle().NonLazy();
         Container.BindAllAsSingle<VlogRepository>().NonLazy();
         Container.BindAllAsSingle<AcrEpisodeRepository>().NonLazy();
+        Container.Bind<TutorialVideoRepository>().AsSingle().NonLazy();
         // Unlike the others, this repository is created only when first requested.
         Container.Bind<TutorialDialogueRepository>().AsSingle();
         Container.Bind<GamesRepository>().AsSingle().NonLazy();

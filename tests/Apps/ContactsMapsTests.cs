@@ -161,8 +161,7 @@ namespace SeldeTra.Tests.Apps
             Assert.Empty(Seen(container, "character"));
 
             var backend = container.Resolve<BackendService>();
-            Settle(backend.JobStart(701).Then(_ => backend.JobCompleteTask(701, 1)).Then(_ => backend.JobCompleteTask(701, 2))
-                .Then(_ => backend.JobCompleteTask(701, 3)).Then(_ => backend.JobComplete(701)));
+            Settle(backend.JobStart(701).Then(_ => backend.JobCompleteTask(701, 1)).Then(_ => backend.JobComplete(701)));
             vira.ShowDetailPage();
             Until(() => Seen(container, "character").Contains(201));
             Assert.Contains(201u, Seen(container, "character"));

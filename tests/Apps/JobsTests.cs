@@ -50,17 +50,12 @@ namespace SeldeTra.Tests.Apps
             Assert.True(jobs.IsJobActive(job));
             Assert.Same(container.Resolve<AllSeldeTra>().SwordCollectionApp, jobs.GetActiveSeldeTraettings());
 
-            // The tasks in order: viewing another sword does nothing; each matching view moves the job on.
+            // Its task: viewing another sword does nothing; viewing the task's sword moves the job on.
             var swords = container.Resolve<SwordRepository>();
             container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(swords.GetSwordById(102));
             container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(swords.GetSwordById(101));
             Until(() => jobs.GetJobState(job).nr == 1);
-            container.Resolve<CharacterDetailsViewedSignal.Trigger>().Fire(container.Resolve<CharacterRepository>().GetCharacterById(201));
-            Until(() => jobs.GetJobState(job).nr == 2);
-            Assert.Same(container.Resolve<AllSeldeTra>().MapsApp, jobs.GetActiveSeldeTraettings());
-            container.Resolve<MapLocationDetailsViewedSignal.Trigger>().Fire(container.Resolve<MapLocationRepository>().GetLocationById(601));
-            Until(() => jobs.GetJobState(job).nr == 3);
-            Assert.Equal(3, me.jobs.active.Single().nr);
+            Assert.Equal(1, me.jobs.active.Single().nr);
             Assert.Null(jobs.GetActiveTask());
 
             Settle(jobs.CompleteJob(job));

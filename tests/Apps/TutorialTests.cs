@@ -1,13 +1,24 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using CalvaVan.UI;
+using Common.Repositories;
+using Common.RewardOverlay.Installers;
 using Common.User;
+using Newtonsoft.Json.Linq;
+using SeldeTra.ForHireApp;
 using SeldeTra.History;
+using SeldeTra.RewardsApp;
+using SeldeTra.RewardsApp.RewardViews;
 using SeldeTra.Stubs.GameServer;
 using SeldeTra.Tutorial;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -54,6 +65,82 @@ namespace SeldeTra.Tests.Apps
             container = SignedIn(_server);
             Assert.EndsWith("Tutorial: shop_2", LaunchShop(container));
             Assert.DoesNotContain(_log, m => m.Contains("Tutorial: shop_1"));
+        }
+
+        // The launchpad's icon, as the player taps it, then frames until the scene is open and the dialogue shown.
+        private void Launch(DiContainer container, SeldeTraettings app, string dialogue)
+        {
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => _log.Contains("Character 203: Tutorial: " + dialogue));
+        }
+
+        // The reward overlay's main view as its scene holds it, with the page that credits are shown on, and the credits
+        // prefab's amount text.
+        private static void RewardOverlayScene(DiContainer container)
+        {
+            var credits = Get<CreditsRewardView>(Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller"), "_creditsRewardView");
+            Set(credits, "_amountText", credits.gameObject.AddComponent<TextMeshProUGUI>());
+            var scene = Child(null, "RewardOverlay");
+            scene.SetActive(false);
+            var pages = Child(scene, "Pages").AddComponent<PageGroup>();
+            var page = Child(pages.gameObject, "RewardPage").AddComponent<Page>();
+            var pageView = page.gameObject.AddComponent<RewardPageView>();
+            Set(pageView, "_itemAnimator", page.gameObject.AddComponent<Animator>());
+            Set(pageView, "_container", Child(page.gameObject, "Container").transform);
+            Set(pageView, "_skipButton", Child(page.gameObject, "Skip").AddComponent<Button>());
+            var view = scene.AddComponent<RewardMainView>();
+            Set(view, "_rewardsPageGroup", pages);
+            Set(view, "_rewardPage", page);
+            Set(view, "_rewardPageView", pageView);
+            Set(view, "_bankedRewardView", Child(scene, "Banked").AddComponent<BankedRewardView>());
+            container.Inject(pageView);
+            container.Inject(view);
+            scene.SetActive(true);
+        }
+
+        [Fact]
+        public void Intro_GuidesANewPlayerThroughTheTutorialJobBetweenItsVideos_APlayerWhoCompletedTheJobGetsNone()
+        {
+            var intro = new[] { "Handheld.PlayFullScreenMovie: " + _server.BaseUrl + "uploads/video/tutorial_start.mp4" }
+                .Concat(new[] { "homescreen_1", "jobs_myjobs_1", "home_button", "tutorial_1", "tutorial_2", "tutorial_3", "tutorial_4",
+                    "tutorial_5", "tutorial_6" }.Select(tag => "Character 203: Tutorial: " + tag))
+                .Concat(new[] { "Handheld.PlayFullScreenMovie: " + _server.BaseUrl + "uploads/video/tutorial_end.mp4" }).ToList();
+            var container = SignedIn(_server, NewUser("intro"));
+            var apps = container.Resolve<AllSeldeTra>();
+            var jobs = container.Resolve<PlayerJobController>();
+
+            // The start opens the home app: the intro video, then its dialogue.
+            Until(() => _log.Contains(intro[1]));
+            var job = container.Resolve<PlayerJobRepository>().TutorialJob;
+            Launch(container, apps.ForHireApp, "jobs_myjobs_1");
+            // The job row's start button.
+            Settle(jobs.StartJob(job));
+            Until(() => _log.Contains(intro[3]));
+            Launch(container, apps.LaunchApp, "tutorial_1");
+            Launch(container, apps.SwordCollectionApp, "tutorial_2");
+            // The sword's details, reported as the sword collection app's details view fires the signal (that view is not in
+            // the build yet); this also does the job's task.
+            container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(container.Resolve<SwordRepository>().GetSwordById(101));
+            Until(() => _log.Contains(intro[6]) && jobs.GetJobState(job).nr == 1);
+            Launch(container, apps.LaunchApp, "tutorial_4");
+            Launch(container, apps.ForHireApp, "tutorial_5");
+            // The job row's complete button; its rewards open the overlay, whose scene shows the first of them.
+            Settle(jobs.CompleteJob(job));
+            Until(() => Loaded("RewardOverlay"));
+            RewardOverlayScene(container);
+            Until(() => _log.Contains(intro.Last()));
+            Assert.Equal(intro, _log.Where(intro.Contains));
+
+            // A player whose tutorial job is completed (on another device) opens the same apps and gets none of it.
+            ((JArray)_server.Content["start_state"]["jobs"]["completed"]).Add(job.Id);
+            NewDevice();
+            _log.Clear();
+            container = SignedIn(_server, NewUser("veteran"));
+            Until(() => Loaded(container.Resolve<AppController>().CurrentApp.AppScene));
+            apps = container.Resolve<AllSeldeTra>();
+            Launch(container, apps.LaunchApp, "homescreen_returned_1");
+            Launch(container, apps.ForHireApp, "jobs_returned_1");
+            Assert.DoesNotContain(_log, intro.Contains);
         }
     }
 }

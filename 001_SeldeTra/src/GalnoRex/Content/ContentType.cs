@@ -27,6 +27,7 @@ namespace GalnoRex.Content
         sword,
         time_game,
         trophy,
+        tutorial_video,
         video_start
     }
 }

@@ -20,6 +20,7 @@ namespace SeldeTra.Tutorial
 		private readonly LoggedInSignal _loggedInSignal;
 		private readonly LoggedOutSignal _loggedOutSignal;
 
+		private readonly IntroTutorialSequence.Factory _introTutorialSequenceFactory;
 		private readonly HomescreenTutorialSequence.Factory _homescreenTutorialSequenceFactory;
 		private readonly JobsTutorialSequence.Factory _jobsTutorialSequenceFactory;
 		private readonly SwordCollectionTutorialSequence.Factory _swordCollectionTutorialSequenceFactory;
@@ -43,6 +44,7 @@ namespace SeldeTra.Tutorial
 		[Inject]
 		public TutorialController(PlayerJobRepository playerJobRepository, PlayerController playerController,
 			LoggedInSignal loggedInSignal, LoggedOutSignal loggedOutSignal,
+			IntroTutorialSequence.Factory introTutorialSequenceFactory,
 			HomescreenTutorialSequence.Factory homescreenTutorialSequenceFactory,
 			JobsTutorialSequence.Factory jobsTutorialSequenceFactory,
 			SwordCollectionTutorialSequence.Factory swordCollectionTutorialSequenceFactory,
@@ -66,6 +68,7 @@ namespace SeldeTra.Tutorial
 			_loggedInSignal = loggedInSignal;
 			_loggedOutSignal = loggedOutSignal;
 
+			_introTutorialSequenceFactory = introTutorialSequenceFactory;
 			_homescreenTutorialSequenceFactory = homescreenTutorialSequenceFactory;
 			_jobsTutorialSequenceFactory = jobsTutorialSequenceFactory;
 			_swordCollectionTutorialSequenceFactory = swordCollectionTutorialSequenceFactory;
@@ -131,6 +134,7 @@ namespace SeldeTra.Tutorial
 		{
 			StopSequences();
 
+			_sequences.Add(_introTutorialSequenceFactory.Create(this));
 			_sequences.Add(_homescreenTutorialSequenceFactory.Create());
 			_sequences.Add(_jobsTutorialSequenceFactory.Create());
 			_sequences.Add(_swordCollectionTutorialSequenceFactory.Create());
