@@ -1,14 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CalvaVan.SeldeTra.SwordCollectionApp;
+using CalvaVan.UI;
 using Common.Repositories;
+using Common.RewardOverlay.Installers;
 using Common.User;
+using Newtonsoft.Json.Linq;
+using SeldeTra.ForHireApp;
 using SeldeTra.History;
+using SeldeTra.RewardsApp;
+using SeldeTra.RewardsApp.RewardViews;
 using SeldeTra.Stubs.GameServer;
 using SeldeTra.Tutorial;
-using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
@@ -83,6 +90,89 @@ namespace SeldeTra.Tests.Apps
             Dismiss();
             Assert.Equal(1, ShopStep(container));
             Assert.False(Loaded("CharacterMessage"));
+        }
+
+        // The launchpad's icon, as the player taps it, then the dialogues read and dismissed up to the one given.
+        private static void Launch(DiContainer container, SeldeTraettings app, string dialogue)
+        {
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Read(dialogue);
+        }
+
+        private static void Read(string dialogue)
+        {
+            while (Dismiss() != "Tutorial: " + dialogue) { }
+        }
+
+        // The reward overlay's main view as its scene holds it, with the page that credits are shown on, and the credits
+        // prefab's amount text.
+        private static void RewardOverlayScene(DiContainer container)
+        {
+            var credits = Get<CreditsRewardView>(Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller"), "_creditsRewardView");
+            Set(credits, "_amountText", credits.gameObject.AddComponent<TextMeshProUGUI>());
+            var scene = Child(null, "RewardOverlay");
+            scene.SetActive(false);
+            var pages = Child(scene, "Pages").AddComponent<PageGroup>();
+            var page = Child(pages.gameObject, "RewardPage").AddComponent<Page>();
+            var pageView = page.gameObject.AddComponent<RewardPageView>();
+            Set(pageView, "_itemAnimator", page.gameObject.AddComponent<Animator>());
+            Set(pageView, "_container", Child(page.gameObject, "Container").transform);
+            Set(pageView, "_skipButton", Child(page.gameObject, "Skip").AddComponent<Button>());
+            var view = scene.AddComponent<RewardMainView>();
+            Set(view, "_rewardsPageGroup", pages);
+            Set(view, "_rewardPage", page);
+            Set(view, "_rewardPageView", pageView);
+            Set(view, "_bankedRewardView", Child(scene, "Banked").AddComponent<BankedRewardView>());
+            container.Inject(pageView);
+            container.Inject(view);
+            scene.SetActive(true);
+        }
+
+        [Fact]
+        public void Intro_GuidesANewPlayerThroughTheTutorialJobBetweenItsVideos_APlayerWhoCompletedTheJobGetsNone()
+        {
+            var intro = new[] { "Handheld.PlayFullScreenMovie: " + _server.BaseUrl + "uploads/video/tutorial_start.mp4" }
+                .Concat(new[] { "homescreen_1", "jobs_myjobs_1", "home_button", "tutorial_1", "tutorial_2", "tutorial_3", "tutorial_4",
+                    "tutorial_5", "tutorial_6" }.Select(tag => "Character 203: Tutorial: " + tag))
+                .Concat(new[] { "Handheld.PlayFullScreenMovie: " + _server.BaseUrl + "uploads/video/tutorial_end.mp4" }).ToList();
+            var container = SignedIn(_server, NewUser("intro"));
+            var apps = container.Resolve<AllSeldeTra>();
+            var jobs = container.Resolve<PlayerJobController>();
+
+            // The start opens the home app: the intro video, then its dialogue.
+            Read("homescreen_1");
+            var job = container.Resolve<PlayerJobRepository>().TutorialJob;
+            Launch(container, apps.ForHireApp, "jobs_myjobs_1");
+            // The job row's start button.
+            Settle(jobs.StartJob(job));
+            Read("home_button");
+            Launch(container, apps.LaunchApp, "tutorial_1");
+            var swords = OpenApp<SwordCollectionAppInstaller>(container, apps.SwordCollectionApp);
+            Read("tutorial_2");
+            // The sword's row opens its details, which also does the job's task.
+            swords.GetComponentsInChildren<SwordListItemView>().Single().ShowDetailPage();
+            Read("tutorial_3");
+            Until(() => jobs.GetJobState(job).nr == 1);
+            Launch(container, apps.LaunchApp, "tutorial_4");
+            Launch(container, apps.ForHireApp, "tutorial_5");
+            // The job row's complete button; its rewards open the overlay, whose scene shows the first of them.
+            Settle(jobs.CompleteJob(job));
+            Until(() => Loaded("RewardOverlay"));
+            RewardOverlayScene(container);
+            Read("tutorial_6");
+            Until(() => _log.Contains(intro.Last()));
+            Assert.Equal(intro, _log.Where(intro.Contains));
+
+            // A player whose tutorial job is completed (on another device) opens the same apps and gets none of it.
+            ((JArray)_server.Content["start_state"]["jobs"]["completed"]).Add(job.Id);
+            NewDevice();
+            _log.Clear();
+            container = SignedIn(_server, NewUser("veteran"));
+            Until(() => Loaded(container.Resolve<AppController>().CurrentApp.AppScene));
+            apps = container.Resolve<AllSeldeTra>();
+            Launch(container, apps.LaunchApp, "homescreen_returned_1");
+            Launch(container, apps.ForHireApp, "jobs_returned_1");
+            Assert.DoesNotContain(_log, intro.Contains);
         }
     }
 }
