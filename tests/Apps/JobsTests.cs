@@ -8,11 +8,14 @@ using GalnoRex.Content;
 using GalnoRex;
 using CalvaVan.SeldeTra.SwordCollectionApp;
 using SeldeTra.ForHireApp;
+using SeldeTra.History;
 using SeldeTra.Stubs.GameServer;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -102,6 +105,41 @@ namespace SeldeTra.Tests.Apps
                 && container.Resolve<VideoRepository>().GetAllEpisodes().Any());
             container.Resolve<PlayerJobCompletedSignal.Trigger>().Fire(0);
             Assert.Equal(new[] { true, true, false }, repository.GetAllPlayerJobs().OrderBy(j => j.Id).Select(j => j.IsValid));
+        }
+
+        [Fact]
+        public void StoryPage_ListsTheValidStoryJobs_AndOneIsStartedFromItsRow()
+        {
+            var container = SignedIn(_server, NewUser("board"));
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            var repository = container.Resolve<PlayerJobRepository>();
+            // Validated once the content the jobs name is in, as after a completed job.
+            Until(() => repository.GetAllPlayerJobs().Count() == 3 && container.Resolve<CharacterRepository>().GetAllCharacters().Any()
+                && container.Resolve<SwordRepository>().GetAllSwords().Any() && container.Resolve<MapLocationRepository>().GetAllLocations().Any()
+                && container.Resolve<MapLocationItemRepository>().GetAllLocationItems().Any() && container.Resolve<VlogRepository>().GetVlogs().Any()
+                && container.Resolve<VideoRepository>().GetAllEpisodes().Any());
+            container.Resolve<PlayerJobCompletedSignal.Trigger>().Fire(0);
+            // The rows show their rewards through the reward views' prefabs, as those prefabs hold their parts.
+            var rewardViews = Resources.Load<Common.RewardOverlay.Installers.RewardGlobalInstaller>("RewardGlobalInstaller");
+            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_chestRewardView" }) Prefab(Get<Component>(rewardViews, view));
+            var app = container.Resolve<AllSeldeTra>().ForHireApp;
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => Loaded(app.AppScene));
+
+            var scene = AppScene<ForHireInstaller>(typeof(PlayerJobListView));
+            Get<ForHireMainView>(scene.GetComponent<ForHireInstaller>(), "_mainView").ShowPlayerJobList();
+            var rows = scene.GetComponentsInChildren<PlayerJobItemView>();
+            Assert.Equal(new[] { "First Steps", "Treasure Hunt" }, rows.Select(r => Get<TMP_Text>(r, "_jobTitle").text));
+
+            // The row's start button: the row turns from its inactive page to its active one, at the top of the list.
+            var row = rows[1];
+            Func<string, bool> shows = page => Get<RectTransform>(row, page).gameObject.activeSelf;
+            Until(() => shows("_inactiveRect") && !shows("_activeRect"));
+            row.SelectJob();
+            Until(() => shows("_activeRect") && !shows("_inactiveRect"));
+            Assert.Equal(702u, me.jobs.active.Single().id);
+            Assert.True(shows("_activeRect"));
+            Assert.Equal(0, row.transform.GetSiblingIndex());
         }
 
         [Fact]

@@ -12,8 +12,8 @@ using CalvaVan.UI;
 namespace SeldeTra.ShopApp
 {
     /// <summary>
-    /// Main shop screen: builds the sword and chest lists and routes purchases through the item
-    /// panel.
+    /// Main shop screen: builds the sword, chest and spray paint lists and routes purchases through
+    /// the item panel.
     /// </summary>
     public class ShopMainView : MonoBehaviour
     {
@@ -25,6 +25,8 @@ namespace SeldeTra.ShopApp
         ScrollRect _swordScrollRect;
         [SerializeField]
         Transform _chestScrollPanel;
+        [SerializeField]
+        Transform _sprayScrollPanel;
 
         [SerializeField, Header("Pages")]
         PageGroup _pageGroup;
@@ -47,23 +49,28 @@ namespace SeldeTra.ShopApp
         RewardCollectionRepository _rewardCollectionRepository;
         ShopChestView.Factory _chestFactory;
 
+        RewardCollectionUpgradeRepository _sprayRepository;
+        ShopSprayView.Factory _sprayFactory;
+
         ShopRandomSword.Factory _randomSword;
 
         [Inject]
-        void Construct(ShopController shopController, SwordRepository swordRepository, ShopSwordView.Factory swordFactory, RewardCollectionRepository chestRepository, ShopChestView.Factory chestFactory, ShopRandomSword.Factory randomSwordFactory, SoundManager soundManager)
+        void Construct(ShopController shopController, SwordRepository swordRepository, ShopSwordView.Factory swordFactory, RewardCollectionRepository chestRepository, ShopChestView.Factory chestFactory, RewardCollectionUpgradeRepository sprayRepository, ShopSprayView.Factory sprayFactory, ShopRandomSword.Factory randomSwordFactory, SoundManager soundManager)
         {
             _shopController = shopController;
             _swordRepository = swordRepository;
             _swordFactory = swordFactory;
             _rewardCollectionRepository = chestRepository;
             _chestFactory = chestFactory;
+            _sprayRepository = sprayRepository;
+            _sprayFactory = sprayFactory;
             _randomSword = randomSwordFactory;
             _soundManager = soundManager;
         }
 
         void Start()
         {
-            // Swords are built once at start; UpdateItems rebuilds only the chest panel.
+            // Swords are built once at start; UpdateItems rebuilds only the chest and spray panels.
             AddSwords();
             UpdateItems();
         }
@@ -136,8 +143,10 @@ namespace SeldeTra.ShopApp
         void UpdateItems()
         {
             _chestScrollPanel.DestroyAllChildren();
+            _sprayScrollPanel.DestroyAllChildren();
 
             AddChests();
+            AddSprays();
         }
 
         void AddSwords()
@@ -196,6 +205,18 @@ namespace SeldeTra.ShopApp
                 chestItem.transform.SetParent(_chestScrollPanel, false);
                 var chest = _chestFactory.Create(availableChests[i]);
                 chestItem.SetItem(this, chest.gameObject, availableChests[i]);
+            }
+        }
+
+        void AddSprays()
+        {
+            // Every spray paint flagged for the shop is offered.
+            foreach (var spray in _sprayRepository.GetAllRewardCollectionsUpgrades().Where(spray => spray.Shop))
+            {
+                var sprayItem = Instantiate(_itemPrefab);
+                sprayItem.transform.SetParent(_sprayScrollPanel, false);
+                var shopSpray = _sprayFactory.Create(spray);
+                sprayItem.SetItem(this, shopSpray.gameObject, spray);
             }
         }
     }
