@@ -36,8 +36,8 @@ namespace SeldeTra.Tests
         // An app's scene as its scene file would hold it: the installer on a SceneContext and the given scene views, each
         // unset serialized reference a child holding that component (in the scene, a view made through a Factory or holding
         // one, or a field named ...Prefab, is a prefab: under an inactive holder, its own parts inside it), arrays empty; the
-        // context runs, then the scene wakes.
-        public static GameObject AppScene<TInstaller>(params Type[] views) where TInstaller : MonoInstaller
+        // context runs (after holds, if given, puts in the prefabs' art), then the scene wakes.
+        public static GameObject AppScene<TInstaller>(Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
         {
             var scene = Child(null, "Scene");
             scene.SetActive(false);
@@ -46,6 +46,7 @@ namespace SeldeTra.Tests
             var installer = scene.AddComponent<TInstaller>();
             Wire(installer, prefabs, 0);
             foreach (var view in views) Wire(scene.AddComponent(view), prefabs, 0);
+            holds?.Invoke(installer);
             var context = scene.AddComponent<SceneContext>();
             context.Installers.Add(installer);
             context.Run();

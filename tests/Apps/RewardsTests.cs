@@ -7,12 +7,16 @@ using Common.RewardOverlay;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
+using SeldeTra.History;
 using SeldeTra.ShopApp;
 using SeldeTra.Stubs.GameServer;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -86,6 +90,45 @@ namespace SeldeTra.Tests.Apps
             ShowAll(rewards);
             Assert.Equal(new[] { "sword 102", "chest 1301 level 1", "spray level 2" }, shown);
             Assert.False(Loaded("RewardOverlay"));
+        }
+
+        [Fact]
+        public void Shop_ASprayPaintIsBoughtFromItsTile_AndRefusedWithoutEnoughCredits()
+        {
+            _server.Content["start_state"]["credits"] = 200;
+            var container = SignedIn(_server, NewUser("sprayer"));
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            var player = container.Resolve<PlayerController>();
+            Until(() => container.Resolve<RewardCollectionUpgradeRepository>().GetAllRewardCollectionsUpgrades().Any());
+            var app = container.Resolve<AllSeldeTra>().ShopApp;
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => Loaded(app.AppScene));
+
+            // The shop's scene, its chest and spray paint prefabs holding their art by level.
+            var scene = AppScene<ShopAppInstaller>(installer =>
+            {
+                Set(Get<ShopChestView>(installer, "_shopChestItem"), "_chestPrefabs", new[] { Child(null, "Chest") });
+                Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_spraySprites", new Sprite[2]);
+                Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_inkSprites", new Sprite[2]);
+            });
+            var panel = scene.GetComponentInChildren<ItemPanel>();
+            var confirm = Get<Button>(panel, "_confirmButton");
+            confirm.onClick.AddListener(() => panel.ConfirmPurchase(true));
+            var silver = scene.GetComponentsInChildren<ShopItemView>().Single(item => item.GetComponentInChildren<ShopSprayView>()?.Spray.Id == 1401);
+
+            silver.OnPointerClick(null);
+            confirm.OnPointerClick(new PointerEventData(null));
+            Until(() => player.GetSprayPaints(2) == 1 && player.GetCredits() == 50);
+            Assert.Equal(1, me.upgrades.Single(u => u.level == 2).amount);
+            Assert.Equal(50, me.credits);
+
+            // 50 credits are not enough for another: the panel's confirm button does nothing.
+            silver.OnPointerClick(null);
+            Assert.False(confirm.interactable);
+            confirm.OnPointerClick(new PointerEventData(null));
+            Until(() => false, 20); // time enough for a request to be answered
+            Assert.Equal(1, me.upgrades.Single(u => u.level == 2).amount);
+            Assert.Equal(50, me.credits);
         }
 
         [Fact]

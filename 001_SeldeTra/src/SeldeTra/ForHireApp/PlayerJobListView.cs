@@ -7,7 +7,7 @@ using Zenject;
 namespace SeldeTra.ForHireApp
 {
     /// <summary>
-    /// The story page's job list: one row per valid story job, built through PlayerJobItemView.Factory.
+    /// The story page's job list: one row per story job, built through PlayerJobItemView.Factory.
     /// </summary>
     public class PlayerJobListView : MonoBehaviour
     {
@@ -48,9 +48,9 @@ namespace SeldeTra.ForHireApp
         {
             _playerJobsParent.DestroyAllChildren();
 
-            // Jobs the validator marked invalid are left out; active first, completed last, as the adventure list.
+            // Active jobs first, completed jobs last, the rest by SortIndex, then by last collection
+            // time and SortFudge, as the adventure list orders its jobs.
             var playerJobs = _playerJobRepository.GetAllPlayerJobs()
-                .Where(j => j.IsValid)
                 .OrderByDescending(j => _playerJobController.IsJobActive(j))
                 .ThenBy(j => _playerJobController.IsJobCompleted(j) ? int.MaxValue : j.SortIndex)
                 .ThenBy(j => j.SessionCompleteTime)
