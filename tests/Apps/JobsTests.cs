@@ -2,14 +2,18 @@ using System;
 using System.Linq;
 using Common.Content;
 using Common.Repositories;
+using Common.RewardOverlay.Installers;
 using Common.Signals;
 using Common.User;
 using GalnoRex.Content;
 using GalnoRex;
+using Newtonsoft.Json.Linq;
 using CalvaVan.SeldeTra.SwordCollectionApp;
 using HomeOverlay;
 using SeldeTra.ForHireApp;
+using SeldeTra.History;
 using SeldeTra.Stubs.GameServer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -130,6 +134,37 @@ namespace SeldeTra.Tests.Apps
                 && container.Resolve<VideoRepository>().GetAllEpisodes().Any());
             container.Resolve<PlayerJobCompletedSignal.Trigger>().Fire(0);
             Assert.Equal(new[] { true, true, false }, repository.GetAllPlayerJobs().OrderBy(j => j.Id).Select(j => j.IsValid));
+        }
+
+        [Fact]
+        public void StoryPage_ListsTheStoryJobs_AndOneIsStartedFromItsRow()
+        {
+            // The rows show their rewards through the reward views' prefabs, as those prefabs hold their parts; a spray paint
+            // reward's view needs the spray paint art, which no asset here holds, so the job that gives one is left out.
+            ((JArray)_server.Content["job"]).Single(j => (uint)j["id"] == 703).Remove();
+            var container = SignedIn(_server, NewUser("board"));
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            Until(() => container.Resolve<PlayerJobRepository>().GetAllPlayerJobs().Count() == 2);
+            var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
+            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_chestRewardView" }) Prefab(Get<Component>(rewardViews, view));
+            var app = container.Resolve<AllSeldeTra>().ForHireApp;
+            container.Resolve<LaunchAppCommand>().Execute(app, null);
+            Until(() => Loaded(app.AppScene));
+
+            var scene = AppScene<ForHireInstaller>(null, typeof(PlayerJobListView));
+            Get<ForHireMainView>(scene.GetComponent<ForHireInstaller>(), "_mainView").ShowPlayerJobList();
+            var rows = scene.GetComponentsInChildren<PlayerJobItemView>();
+            Assert.Equal(new[] { "First Steps", "Treasure Hunt" }, rows.Select(r => Get<TMP_Text>(r, "_jobTitle").text));
+
+            // The row's start button: the row turns from its inactive page to its active one, at the top of the list.
+            var row = rows[1];
+            Func<string, bool> shows = page => Get<RectTransform>(row, page).gameObject.activeSelf;
+            Until(() => shows("_inactiveRect") && !shows("_activeRect"));
+            row.SelectJob();
+            Until(() => shows("_activeRect") && !shows("_inactiveRect"));
+            Assert.Equal(702u, me.jobs.active.Single().id);
+            Assert.True(shows("_activeRect"));
+            Assert.Equal(0, row.transform.GetSiblingIndex());
         }
 
         [Fact]
