@@ -117,6 +117,7 @@ public sealed class AppController : IDisposable,
             CrashReporting.Init(_backendSettings.CrashReportingId, Application.version);
         
         Application.backgroundLoadingPriority = _settings.BackgroundLoadPriority;
+        _languagePreferenceChangedSignal.Event += HandleLanguagePreferenceChanged;
         // Order matters: cached and early content, then the backend, then the version check, and
         // only then the start sequence. A rejected version check stops everything after it.
         Promise
@@ -145,6 +146,7 @@ public sealed class AppController : IDisposable,
     {
         _appDidPauseSignal.Event -= HandleAppPause;
         _appDidResumeSignal.Event -= HandleAppResume;
+        _languagePreferenceChangedSignal.Event -= HandleLanguagePreferenceChanged;
     }
 
     public IPromise LaunchQuavaVio(SeldeTraettings seldeTraettings, QuavaVioLaunchArgs args = null)
@@ -301,5 +303,11 @@ public sealed class AppController : IDisposable,
     private void HandleAppPause()
     {
         _pauseTime = DateTimeOffset.Now;
+    }
+
+    private void HandleLanguagePreferenceChanged(string languageCode)
+    {
+        // The early content (translations) is synced again in the new language.
+        _contentManager.SyncEarlyContent().Done();
     }
 }
