@@ -72,6 +72,20 @@ namespace SeldeTra.Tests.Data
         }
 
         [Fact]
+        public void ClearDiskCache_DropsTheItems_AndTheNextDownloadIsCachedAgain()
+        {
+            var diskCache = _container.Resolve<DiskCache>();
+            var uri = new Uri(_server.BaseUrl + "uploads/sword.png");
+            Settle(_container.Resolve<IAssetDownloader<Texture2D>>().Download(uri));
+            WaitForDisk(diskCache, uri);
+
+            diskCache.ClearDiskCache();
+            Assert.False(diskCache.HasItem(uri));
+            Settle(_container.Instantiate<TextureDownloader>().Download(uri));
+            WaitForDisk(diskCache, uri);
+        }
+
+        [Fact]
         public void DownloadTo_ShowsTheSpinner_ThenTheTexture_OrTheFallbackOnError()
         {
             var spinner = _container.Resolve<ImageDownloadSpinner>();

@@ -140,6 +140,8 @@ namespace Common.Download
             {
                 Debug.LogException(e);
             }
+            // Made again at once: AddItem writes into it without asking for it.
+            GetCacheDirectory();
         }
 
         public IPromise<byte[]> GetItem(Uri uri)
