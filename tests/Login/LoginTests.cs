@@ -65,5 +65,34 @@ namespace SeldeTra.Tests.Login
             Until(() => Loaded("Login"));
             Assert.True(Loaded("Login"));
         }
+
+        [Fact]
+        public void PlayersStateNotFetched_DoesNotSignIn_TheErrorAppsRecoveryThenDoes()
+        {
+            var container = App.Start(_server);
+            var loggedIn = false;
+            container.Resolve<LoggedInSignal>().Event += () => loggedIn = true;
+            container.Resolve<Common.TermsAndPrivacyController>().HasAcceptedTermsAndConditions = true;
+            var settings = container.Resolve<AppSettings>();
+            Until(() => Loaded("Login"));
+
+            // The server goes away after the start: the account is made, its state can't be fetched.
+            _server.Dispose();
+            var user = NewUser("off");
+            container.Resolve<LoginController>().FinishRegisterRequest(new RegistrationRequest { Username = user, Email = user + "@example.test", Password = "1234" });
+            Until(() => Loaded(settings.ErrorApp.AppScene));
+            Assert.False(loggedIn);
+            Assert.False(Loaded(settings.StartQuavaVio.AppScene));
+
+            // The server back, the error app's recovery signs in with the session and opens the start app.
+            using (var again = new GameServer(_server.Port))
+            {
+                again.Start();
+                container.Resolve<AppController>().RecoverFromError(null);
+                Until(() => Loaded(settings.StartQuavaVio.AppScene));
+                Assert.True(loggedIn);
+                Assert.Equal(1000, container.Resolve<PlayerController>().GetCredits());
+            }
+        }
     }
 }

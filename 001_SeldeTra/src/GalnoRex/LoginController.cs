@@ -91,6 +91,8 @@ namespace GalnoRex
             _loggedOutTrigger.Fire();
             _daltonService.Logout();
             _backendService.AuthToken = null;
+            // A sign-in still waiting is dropped: the next Login starts a new one.
+            _loginPromise = null;
             if (forgetUser)
             {
                 PlayerPrefs.DeleteKey(SessionTokenKey);

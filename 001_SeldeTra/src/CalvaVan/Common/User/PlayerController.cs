@@ -120,10 +120,9 @@ namespace Common.User
 
             getDisplayName.Done(() => { _playerUpdatedTrigger.Fire(); }, e => Debug.LogFormat("Error gettig display name: {0}\n\n{1}", e, e.StackTrace));
             // The combined promise settles only after both the profile and the display name
-            // requests finish. Catch swallows the error, so callers always see a resolved promise
-            // and cannot tell a failed sync from a good one.
-            var promise = RSG.Promise.All(getProfile,getDisplayName).Catch(e => Debug.Log("Error syncing player state!"));
-            promise.Done();
+            // requests finish, and rejects when either fails.
+            var promise = RSG.Promise.All(getProfile,getDisplayName);
+            promise.Catch(e => Debug.Log("Error syncing player state!"));
             return promise;
         }
 
