@@ -269,7 +269,7 @@ namespace Common.RewardOverlay {
 
 
 			//If the scene is currently being loaded. then return the promise that is still in progress
-			if (_sceneLoadPromise != null) {
+			if (_sceneLoadPromise != null && _sceneLoadPromise.CurState == PromiseState.Pending) {
 				return _sceneLoadPromise;
 			}
 
