@@ -26,6 +26,8 @@ namespace HomeOverlay {
             // Subscribes in Start and unsubscribes in OnDestroy, so updates still land while the
             // object is disabled.
             _playerUpdatedSignal.Event += UpdateState;
+            // The player may have changed since Construct ran.
+            UpdateState();
         }
 
         private void OnDestroy() {
