@@ -96,14 +96,13 @@ namespace Common.Login {
             _emailButton.interactable = false;
 
             _daltonService.EnsureEmailExists(_emailField.text)
-                .Catch(ex => _errorPage.ShowError(_localizer["error_failed_email"]))
                 .Done(() => {
                     // The resend request is started but not awaited, so the sent page appears
                     // before the request finishes and its outcome does not change the page.
                     _daltonService.RequestResendValidationCode(_emailField.text).Done();
                     _pageGroup.SetCurrentPage(_emailSentPage);
                     _emailField.text = string.Empty;
-                });
+                }, ex => _errorPage.ShowError(_localizer["error_failed_email"]));
         }
 
         private void OnValidateCodeContinue() {
