@@ -230,6 +230,28 @@ namespace SeldeTra.Tests.Apps
             Assert.Contains(user, DaltonService.Load().mails.Last().body);
         }
 
+        [Fact]
+        public void VerificationWindow_AnUnknownEmailShowsTheError_AndSendsNoCode()
+        {
+            // The window's prefab as the project holds it; the start makes it for a player whose e-mail is unconfirmed.
+            var container = Watch(App.Start(_server));
+            var prefab = Get<VerificationCodeWindow>(Object.FindObjectOfType<GlobalInstaller>(), "_verificationCodeWindow");
+            prefab.gameObject.AddComponent<RectTransform>();
+            Fill(prefab, 0);
+            SignedIn(_server, NewUser("code"), container);
+            Until(() => Object.FindObjectOfType<VerificationCodeWindow>() != null);
+            var window = Object.FindObjectOfType<VerificationCodeWindow>();
+            EngineHost.Tick();
+            var mails = DaltonService.Load().mails.Count;
+
+            Enter(window, "_emailField", "nobody@example.test");
+            Press(window, "_emailButton");
+            var errors = Get<ErrorPageController>(window, "_errorPage");
+            Assert.Same(Get<Page>(errors, "_errorPage"), Current(errors));
+            Assert.NotSame(Get<Page>(window, "_emailSentPage"), Get<PageGroup>(window, "_pageGroup").CurrentPage);
+            Assert.Equal(mails, DaltonService.Load().mails.Count);
+        }
+
         // The settings app launched as the launchpad does, its scene holding the installer and the main view.
         private SettingsMainView OpenSettings(DiContainer container)
         {
@@ -255,7 +277,7 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void Settings_AConfirmedLanguageIsStored_MutesTheVoice_AndRefreshesTheApp()
+        public void Settings_AConfirmedLanguageIsStored_MutesTheVoice_AndRefreshesTheAppInIt()
         {
             var container = Watch(SignedIn(_server, NewUser("lang")));
             _loggedIn = false;
@@ -274,6 +296,9 @@ namespace SeldeTra.Tests.Apps
             Until(() => _loggedIn);
             Assert.Equal("es", container.Resolve<ILanguagePreference>().CurrentLanguageCode);
             Assert.True(container.Resolve<SoundManager>().MutedVoice);
+            // The refreshed screens' texts: the translations synced again in the new language.
+            Until(() => container.Resolve<Localizer>()["banked_reward_acr"] == "Premio del episodio");
+            Assert.Equal("Premio del episodio", container.Resolve<Localizer>()["banked_reward_acr"]);
         }
 
         [Fact]
@@ -325,6 +350,21 @@ namespace SeldeTra.Tests.Apps
             Until(() => player.HasDisplayName());
             Assert.Equal(container.Resolve<DaltonService>().Displayname, Get<TMP_Text>(bar, "_screenNameText").text);
             Assert.Null(Get<PageGroup>(bar, "_screenNamePageGroup").CurrentPage);
+        }
+
+        [Fact]
+        public void DrawerCredits_OnTheFirstOpening_ShowTheCreditsOfThatTime()
+        {
+            var container = SignedIn(_server, NewUser("drawer"));
+            Until(() => Loaded(container.Resolve<AppSettings>().OverlayScene));
+            // The overlay scene's drawer is injected with its scene and first shown later.
+            var credits = Make<InventoryCredits>();
+            new GameObject("SceneContext").AddComponent<SceneContext>().Run();
+            Settle(container.Resolve<BackendService>().BuySword(102));
+
+            credits.gameObject.SetActive(true);
+            EngineHost.Tick();
+            Assert.Equal((1000 - 250).ToString(), Get<TextMeshProUGUI>(credits, "_text").text);
         }
     }
 }

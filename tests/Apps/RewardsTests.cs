@@ -7,6 +7,7 @@ using Common.RewardOverlay;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
+using GalnoRex.Signals;
 using SeldeTra.ShopApp;
 using SeldeTra.Stubs.GameServer;
 using UnityEngine;
@@ -114,6 +115,51 @@ namespace SeldeTra.Tests.Apps
             ShowAll(rewards);
             Assert.Equal(new[] { "chest 1301 level 1", "credits 50", "sword 102", "banked sword 101 sword-external-unlock" }, shown);
             Assert.False(Loaded("RewardOverlay"));
+        }
+
+        [Fact]
+        public void Overlay_ABankedSword_IsShownAtTheNextStart_AndOnlyOnce()
+        {
+            var container = SignedIn(_server, NewUser("banked"));
+            _server.Player(container.Resolve<BackendService>().AuthToken).Me.swords.Single().cmd = "episode-identify";
+
+            container = App.Start(_server);
+            var rewards = container.Resolve<RewardController>();
+            var shown = Shown(rewards);
+            SignedIn(_server, container: container);
+            ShowAll(rewards);
+            Assert.Equal(new[] { "banked sword 101 episode-identify" }, shown);
+
+            // The next start: the server still names the sword's command, and it is not queued again.
+            container = App.Start(_server);
+            rewards = container.Resolve<RewardController>();
+            shown = Shown(rewards);
+            SignedIn(_server, container: container);
+            Assert.False(rewards.TriggerNextReward());
+            Assert.Empty(shown);
+        }
+
+        [Fact]
+        public void Overlay_UnloadedByARefresh_LoadsAgainForTheNextReward()
+        {
+            var container = SignedIn(_server, NewUser("again"));
+            var rewards = container.Resolve<RewardController>();
+            var shown = Shown(rewards);
+            var backend = container.Resolve<BackendService>();
+            Settle(backend.BuySword(102));
+            Until(() => Loaded("RewardOverlay"));
+
+            // A refresh (a long pause, a new language) loads Main alone, then the start app.
+            var loggedIn = false;
+            container.Resolve<LoggedInSignal>().Event += () => loggedIn = true;
+            container.Resolve<AppController>().Refresh();
+            Until(() => loggedIn && Loaded(container.Resolve<AppSettings>().StartQuavaVio.AppScene));
+            Assert.False(Loaded("RewardOverlay"));
+            Settle(backend.BuySword(102));
+            Until(() => Loaded("RewardOverlay"));
+            Assert.True(Loaded("RewardOverlay"));
+            ShowAll(rewards);
+            Assert.Equal(new[] { "sword 102", "sword 102" }, shown);
         }
 
         [Fact]

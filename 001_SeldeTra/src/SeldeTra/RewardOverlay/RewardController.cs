@@ -25,6 +25,8 @@ namespace Common.RewardOverlay {
 		private readonly PlayerController _playerController;
 		private readonly Player _player;
 		private readonly AppSettings _appSettings;
+		private readonly ProfileManager _profileManager;
+		private const string BankedSwordsShownProfileId = "bankedswordsshown.json";
 
 		private Promise _rewardOverlayPromise = null;
 		private Promise _sceneLoadPromise = null;
@@ -67,7 +69,7 @@ namespace Common.RewardOverlay {
 		/// </summary>
 		[Inject]
 		public RewardController(SceneLoader sceneLoader, BackendService backendService, PlayerController playerController,
-			Player player, AppSettings appSettings,
+			Player player, AppSettings appSettings, ProfileManager profileManager,
 			RewardCollectionSignal rewardCollectionSignal, RewardCollectionUpgradeSignal rewardCollectionUpgradeSignal,
 			SwordUnlockEventSignal swordUnlockEventSignal, ContentItemUnlockEventSignal contentItemUnlockEventSignal,
 			CreditsEventSignal creditsEventSignal,
@@ -79,6 +81,7 @@ namespace Common.RewardOverlay {
 			_playerController = playerController;
 			_player = player;
 			_appSettings = appSettings;
+			_profileManager = profileManager;
 
 			_rewardCollectionSignal = rewardCollectionSignal;
 			_rewardCollectionUpgradeSignal = rewardCollectionUpgradeSignal;
@@ -237,13 +240,25 @@ namespace Common.RewardOverlay {
 
 		/// <summary>
 		/// Swords the server banked for a command run outside the app, the sources BankedRewardView names.
+		/// Each banking (sword, command and xp) is queued once: those queued are kept in the player's profile.
 		/// </summary>
 		private void ShowBankedSwords() {
-			foreach (var sword in _player.PlayerState.swords.Where(s => s.cmd == "episode-identify" || s.cmd == "sword-external-unlock")) {
+			var shown = _profileManager.ReadFromProfile<List<string>>(BankedSwordsShownProfileId) ?? new List<string>();
+			var banked = _player.PlayerState.swords.Where(s => (s.cmd == "episode-identify" || s.cmd == "sword-external-unlock")
+				&& !shown.Contains(s.id + " " + s.cmd + " " + s.xp)).ToList();
+			if (!banked.Any()) {
+				return;
+			}
+
+			foreach (var sword in banked) {
+				shown.Add(sword.id + " " + sword.cmd + " " + sword.xp);
 				QueueRewardAction(() => {
 					OnBankedSwordUnlock(sword);
 				});
 			}
+
+			_profileManager.WriteToProfile(shown, BankedSwordsShownProfileId);
+			OpenRewardOverlay();
 		}
 
 		private void CloseRewardOverlay() {
