@@ -277,7 +277,7 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void Settings_AConfirmedLanguageIsStored_MutesTheVoice_AndRefreshesTheAppInIt()
+        public void Settings_AConfirmedLanguageIsStored_MutesTheVoice_AndRefreshesTheApp()
         {
             var container = Watch(SignedIn(_server, NewUser("lang")));
             _loggedIn = false;
