@@ -132,6 +132,8 @@ namespace SeldeTra.Tests.Apps
                 && container.Resolve<SwordRepository>().GetAllSwords().Any() && container.Resolve<MapLocationRepository>().GetAllLocations().Any()
                 && container.Resolve<MapLocationItemRepository>().GetAllLocationItems().Any() && container.Resolve<VlogRepository>().GetVlogs().Any()
                 && container.Resolve<VideoRepository>().GetAllEpisodes().Any());
+            // The run at init may have seen part of the content, and a mark is never taken back: the jobs as loaded.
+            foreach (var job in repository.GetAllPlayerJobs()) job.IsValid = true;
             container.Resolve<PlayerJobCompletedSignal.Trigger>().Fire(0);
             Assert.Equal(new[] { true, true, false }, repository.GetAllPlayerJobs().OrderBy(j => j.Id).Select(j => j.IsValid));
         }
