@@ -1,19 +1,25 @@
-using System;
-using System.Linq;
-using System.Reflection;
 using CalvaVan.UI;
 using Common.Browser;
 using Common.Download;
 using Common.Login;
+using Common.Repositories;
 using Common.User;
 using Dalton;
 using GalnoRex;
 using GalnoRex.Signals;
 using HomeOverlay;
 using Localization;
+using Miteza.Analytics;
+using SeldeTra.ErrorApp;
 using SeldeTra.History;
+using SeldeTra.LaunchpadApp;
 using SeldeTra.SettingsApp;
 using SeldeTra.Stubs.GameServer;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using TMPro;
 using UI;
 using UnityEngine;
@@ -325,6 +331,67 @@ namespace SeldeTra.Tests.Apps
             Until(() => player.HasDisplayName());
             Assert.Equal(container.Resolve<DaltonService>().Displayname, Get<TMP_Text>(bar, "_screenNameText").text);
             Assert.Null(Get<PageGroup>(bar, "_screenNamePageGroup").CurrentPage);
+        }
+
+        [Fact]
+        public void Launchpad_EachAppsIconShowsItsTranslatedLabel()
+        {
+            var container = SignedIn(_server, NewUser("icons"));
+            var apps = typeof(AllSeldeTra).GetFields().Select(f => (SeldeTraettings)f.GetValue(container.Resolve<AllSeldeTra>()));
+            foreach (var app in apps)
+            {
+                var icon = Make<AppIconView>();
+                Set(icon, "_appSettings", app);
+                RunScene(icon);
+                Assert.NotEqual("", Get<TMP_Text>(icon, "_labelText").text);
+            }
+        }
+
+        [Fact]
+        public void Analytics_AVideosStopAndViewCarryTheVideoEndType_AndATrackerWhoseContentNamesAnInteractionStillSends()
+        {
+            var container = SignedIn(_server, NewUser("stats"));
+            var sent = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => { if (message.StartsWith("[ADBMobile] action")) sent.Add(message); };
+            var episodes = container.Resolve<VideoRepository>();
+            Until(() => episodes.GetAllEpisodes().Any());
+            var episode = episodes.GetAllEpisodes().First();
+
+            container.Resolve<EpisodeVideoStartedSignal.Trigger>().Fire(episode);
+            container.Resolve<EpisodeVideoStoppedSignal.Trigger>().Fire(episode);
+            container.Resolve<EpisodeVideoViewedSignal.Trigger>().Fire(episode);
+            Assert.Equal(new[] { "adbp:video start", "adbp:video end", "adbp:video end" },
+                sent.Select(hit => Regex.Match(hit, "content_type=([^,}]*)").Groups[1].Value));
+
+            // A button's tracker whose custom content names an interaction of its own.
+            Until(() => Loaded(container.Resolve<AppSettings>().StartQuavaVio.AppScene));
+            sent.Clear();
+            var tracker = Make<InteractionTracker>();
+            tracker.gameObject.AddComponent<Button>();
+            Set(tracker, "_interaction", "magiswords:click:play");
+            Set(tracker, "_page", "ctn:calvavan:videos");
+            Set(tracker, "_content", new[] { new InteractionTracker.TrackingContent { Key = "interaction", Value = "play" } });
+            RunScene(tracker);
+            tracker.OnPointerClick(null);
+            Assert.Contains("interaction=magiswords:click:play,", Assert.Single(sent));
+        }
+
+        [Fact]
+        public void ErrorApp_ShowsAnErrorThatArrivesWhileItIsOpen_AndKeepsItNotForTheNextError()
+        {
+            var container = SignedIn(_server, NewUser("oops"));
+            var backend = container.Resolve<BackendService>();
+            backend.JobStop(701).Catch(e => { });
+            Until(() => Loaded(container.Resolve<AppSettings>().ErrorApp.AppScene));
+            var view = Make<ErrorMainView>();
+            RunScene(view);
+            var full = Get<TMP_Text>(view, "_fullErrorsText");
+            Assert.Contains("error_job_not_active", full.text);
+
+            backend.RewardCollectionOpen(1301, 1, null).Catch(e => { });
+            Until(() => full.text.Contains("error_reward_collection_not_held"));
+            Assert.Contains("error_reward_collection_not_held", full.text);
+            Assert.Empty(container.Resolve<ErrorController>().GetErrors());
         }
     }
 }

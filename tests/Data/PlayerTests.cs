@@ -37,6 +37,7 @@ namespace SeldeTra.Tests.Data
             var backend = container.Resolve<BackendService>();
             Assert.Equal(1000, player.GetCredits());
             Assert.Equal(1, player.GetLevel());
+            var rank = player.GetRankInfo().Rank;
             Assert.True(player.IsEligibleForDailyReward());
             Assert.True(updates > 0);
 
@@ -44,6 +45,7 @@ namespace SeldeTra.Tests.Data
             Settle(backend.BuySword(102));
             Assert.Equal(750, player.GetCredits());
             Assert.Equal(2, player.GetLevel());
+            Assert.True(player.GetRankInfo().Rank > rank, "the rank rises with the level");
 
             // The daily reward taken: its event sets the wait, so the player is no longer eligible.
             Settle(backend.DailyRewardGet(player.GetDailyRewardId(), 1));

@@ -253,14 +253,14 @@ namespace Miteza.Analytics
 
 		void HandleVlogStopped(VlogVideo vlog)
 		{
-			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_start, "vlog", vlog.Title, "video:vod:non tve:vlog:vlog:content");
+			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_end, "vlog", vlog.Title, "video:vod:non tve:vlog:vlog:content");
 			dictionary.Add("event_video_complete", "1");
 			TrackEvent("magiswords:video", dictionary);
 		}
 
 		void HandleVlogViewed(VlogVideo vlog)
 		{
-			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_start, "vlog", vlog.Title, "video:vod:non tve:vlog:vlog:content");
+			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_end, "vlog", vlog.Title, "video:vod:non tve:vlog:vlog:content");
 			dictionary.Add("event_video_complete", "1");
 			TrackEvent("magiswords:video", dictionary);
 		}
@@ -278,14 +278,14 @@ namespace Miteza.Analytics
 
 		void HandleEpisodeVideoStopped(EpisodeVideo video)
 		{
-			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_start, "minisode", video.Title, "video:vod:non tve:minisode:minisode:content");
+			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_end, "minisode", video.Title, "video:vod:non tve:minisode:minisode:content");
 			dictionary.Add("event_video_complete", "1");
 			TrackEvent("magiswords:video", dictionary);
 		}
 
 		void HandleEpisodeVideoViewed(EpisodeVideo video)
 		{
-			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_start, "minisode", video.Title, "video:vod:non tve:minisode:minisode:content");
+			var dictionary = GetVideoDictionairy(AnalyticsContentType.video_end, "minisode", video.Title, "video:vod:non tve:minisode:minisode:content");
 			dictionary.Add("event_video_complete", "1");
 			TrackEvent("magiswords:video", dictionary);
 		}
@@ -507,11 +507,11 @@ namespace Miteza.Analytics
 		void HandleInteractionSignal(string action, AnalyticsSection section, Dictionary<string, object> extraInfo)
 		{
 			var dictionary = GetSectionDictionary(section);
-			// The extra info is merged before "interaction" is added. Caller data therefore must
-			// not use the interaction, orientation or event_interaction keys that this method and
-			// TrackAction add.
-			dictionary.Merge(extraInfo);
+			// "interaction" is added before the extra info is merged, so the caller's data cannot
+			// replace it. Caller data must not use the orientation or event_interaction keys that
+			// TrackAction adds.
 			dictionary.Add("interaction", action);
+			dictionary.Merge(extraInfo);
 			TrackAction(action, dictionary);
 		}
 

@@ -29,21 +29,26 @@ namespace SeldeTra.ErrorApp
 		[Inject] private History.HistoryController _historyController;
 		[Inject] private ErrorController _errorController;
 		[Inject] private SetOverlayVisibleCommand _setOverlayVisibleCommand;
+		[Inject] private QuavaVioDidLaunchWithArgsSignal _launchedWithArgsSignal;
 
 		[Inject] private Localizer _localizer;
 
 		private ErrorMessage _firstErrorMessage;
+		private List<ErrorMessage> _allErrors;
 
 		private void Start()
 		{
-			var allErrors = _errorController.GetErrors();
+			_allErrors = _errorController.GetErrors().ToList();
 			// Assumes at least one error was queued before this view started; First throws on an
 			// empty list.
-			_firstErrorMessage = allErrors.First();
+			_firstErrorMessage = _allErrors.First();
 			
 			SetErrorMessage(_firstErrorMessage);
-			SetFullErrorMessages(allErrors);
+			SetFullErrorMessages(_allErrors);
 			_okButton.onClick.AddListener(CloseErrorView);
+			// An error that arrives while this screen is open launches it again: it joins the
+			// full errors here instead of waiting for the next error screen.
+			_launchedWithArgsSignal.Event += AddLaterErrors;
 			
 			_fullErrorHeaderText.text = $"Something went wrong ({System.DateTime.Now:g}, {SystemInfo.deviceModel}, {SystemInfo.operatingSystem}):";
 		}
@@ -51,6 +56,13 @@ namespace SeldeTra.ErrorApp
 		private void OnDestroy()
 		{
 			_okButton.onClick.RemoveListener(CloseErrorView);
+			_launchedWithArgsSignal.Event -= AddLaterErrors;
+		}
+
+		private void AddLaterErrors(QuavaVioLaunchArgs args)
+		{
+			_allErrors.AddRange(_errorController.GetErrors());
+			SetFullErrorMessages(_allErrors);
 		}
 
 		public void ShowDebugErrorPage()
