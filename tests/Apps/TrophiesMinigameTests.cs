@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Common.Content;
 using Common.Repositories;
 using Common.Signals;
@@ -15,6 +16,7 @@ using SeldeTra.Stubs.GameServer;
 using SeldeTra.TrophiesApp;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
@@ -52,6 +54,11 @@ namespace SeldeTra.Tests.Apps
             var parts = new Dictionary<Type, object>();
             var controller = (LorviVoMinigameController)Part(typeof(LorviVoMinigameController), root, parts);
             Set(parts[typeof(LorviVoTiers)], "_tiers", new List<LorviVoTier> { new LorviVoTier() });
+            // The start screen's pay button, with its label, in its wait state.
+            var begin = (LorviVoBeginView)parts[typeof(LorviVoBeginView)];
+            var pay = Child(Get<GameObject>(begin, "_delayedContinue"), "Pay").AddComponent<Button>();
+            Child(pay.gameObject, "Label").AddComponent<TextMeshProUGUI>();
+            Set(begin, "_payButtons", new[] { pay });
             foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true)) container.Inject(mb);
             root.SetActive(true);
             EngineHost.Tick();
@@ -153,6 +160,10 @@ namespace SeldeTra.Tests.Apps
             var game = Minigame(container);
             Assert.Equal(0, game.GetTotalPlays());
             Assert.Equal(0, game.GetDuration());
+            // The start screen with no wait yet, as the controller shows it: its hidden pay button is priced.
+            var begin = Get<LorviVoBeginView>(game, "_beginView");
+            begin.Restart();
+            Assert.Equal("Shorten for 200 credits", Get<Button[]>(begin, "_payButtons").Single().GetComponentInChildren<TMP_Text>(true).text);
 
             // The round ends (energy out) with 120 cut.
             game.Score.Add(120);
@@ -169,6 +180,28 @@ namespace SeldeTra.Tests.Apps
             Until(() => game.GetShortenAmount() == 1);
             Assert.Equal(credits - 200, container.Resolve<PlayerController>().GetCredits());
             Assert.True(game.GetDuration() < 3500);
+        }
+
+        [Fact]
+        public void BeforeTheEvent_TheNoGamePageCountsDownToItsStart_AndARoundEndedOnceItRunsIsPostedToIt()
+        {
+            var start = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 6);
+            _server.Content["community_game"][0]["startDate"] = start.ToString("o");
+            var container = SignedIn(_server, NewUser("early"));
+            var game = Minigame(container);
+            var begin = Get<LorviVoBeginView>(game, "_beginView");
+            begin.ShowWaitForGame();
+            Assert.True(Get<GameObject>(begin, "_noGamePage").activeSelf);
+            var seconds = game.GetSecondsTillNextGame();
+            Assert.True(DateTimeOffset.UtcNow.AddSeconds(seconds) >= start, "the countdown ends before the event starts");
+
+            // The event starts while the screen is open.
+            while (DateTimeOffset.UtcNow <= start) Thread.Sleep(50);
+            game.Score.Add(40);
+            game.GameOver.IsGameOver = true;
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            Until(() => me.communityGames.Any());
+            Assert.Equal(1101u, me.communityGames.Single().id);
         }
 
         [Fact]

@@ -131,7 +131,7 @@ namespace SeldeTra.BigBroccoliBashApp {
 
 			for (int i = 0; i < _payButtons.Length; i++) {
 				_payButtons[i].interactable = canPay;
-				var label = _payButtons[i].GetComponentInChildren<TextMeshProUGUI> ();
+				var label = _payButtons[i].GetComponentInChildren<TextMeshProUGUI> (true);
 				// The label shows the cost even when the button is disabled because the player
 				// can't afford it.
 				label.text = _localizer["forhire_button_job_shorten_with_credits"].WithParam ("cost", cost);
@@ -237,6 +237,7 @@ namespace SeldeTra.BigBroccoliBashApp {
 			_distanceText.text = string.Empty;
 			_playsText.text = string.Empty;
 			_durationText.text = string.Empty;
+			_noGamePage.SetActive (true);
 
 			_topBar.DOAnchorPosY (100.0f, 3.0f).OnComplete (() => {
 				_topBar.gameObject.SetActive (false);

@@ -372,7 +372,7 @@ namespace SeldeTra.BigBroccoliBashApp
             var timeLeft = nextGame.StartDate - DateTimeOffset.UtcNow;
             if (timeLeft != null)
             {
-                return (int) timeLeft.Value.TotalSeconds;
+                return (int) Math.Ceiling(timeLeft.Value.TotalSeconds);
             }
 
             return -1;
@@ -413,7 +413,7 @@ namespace SeldeTra.BigBroccoliBashApp
             var currentGame = _communityGameRepository.GetCurrentGame();
             if (currentGame != null && currentGame.EndDate != null && currentGame.EndDate.Value > DateTimeOffset.UtcNow)
             {
-                _backendService.CommunityGameStart(_currentGameId, _score.CurrentScore)
+                _backendService.CommunityGameStart(currentGame.Id, _score.CurrentScore)
                     .Done(vo =>
                           {
                               promise.Resolve();
