@@ -300,7 +300,7 @@ public class PlayerJobItemView : MonoBehaviour
         {
             _progressPanel.SetProgress(_playerJob, 0);
             
-            SwitchJobPage(JobPage.Inactive);
+            SwitchJobPage(_playerJobController.IsJobCompleted(_playerJob) ? JobPage.RewardClaimed : JobPage.Inactive);
         }
     }
 

@@ -6,6 +6,7 @@ using Common.Signals;
 using Common.User;
 using GalnoRex.Content;
 using GalnoRex;
+using Newtonsoft.Json.Linq;
 using CalvaVan.SeldeTra.SwordCollectionApp;
 using SeldeTra.ForHireApp;
 using SeldeTra.Stubs.GameServer;
@@ -13,6 +14,7 @@ using UnityEngine;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -88,6 +90,23 @@ namespace SeldeTra.Tests.Apps
             Assert.Equal(702u, jobs.GetActiveJob().Id);
             Assert.Equal(JobVO.JobTaskType.explore_map_location, jobs.GetActiveTask().type);
             Assert.Empty(me.jobs.completed);
+        }
+
+        [Fact]
+        public void JobBoard_ACompletedJobsRow_ShowsItsClaimedPageNotItsStartPage()
+        {
+            // A new player who has done job 701; its rewards left out (their views are prefabs the start holds blank).
+            _server.Content["start_state"]["jobs"]["completed"] = new JArray(701);
+            _server.Content["job"].First(j => (uint)j["id"] == 701)["rewards"] = new JArray();
+            var container = SignedIn(_server, NewUser("done"));
+            var repository = container.Resolve<PlayerJobRepository>();
+            Until(() => repository.GetPlayerJobById(701) != null);
+            var scene = OpenApp<ForHireInstaller>(container, container.Resolve<AllSeldeTra>().ForHireApp);
+
+            var row = scene.GetComponent<SceneContext>().Container.Resolve<PlayerJobItemView.Factory>().Create(repository.GetPlayerJobById(701));
+            Until(() => false, 60);
+            Assert.True(Get<RectTransform>(row, "_collectedRect").gameObject.activeSelf);
+            Assert.False(Get<RectTransform>(row, "_inactiveRect").gameObject.activeSelf);
         }
 
         [Fact]
