@@ -75,7 +75,7 @@ namespace SeldeTra.Tests
             return view;
         }
 
-        private static void Wire(object view, int depth)
+        public static void Wire(object view, int depth)
         {
             for (var type = view.GetType(); type != null; type = type.BaseType)
             {

@@ -7,12 +7,17 @@ using Common.RewardOverlay;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
+using GalnoRex.Signals;
+using SeldeTra.RewardsApp;
+using SeldeTra.RewardsApp.RewardViews;
 using SeldeTra.ShopApp;
 using SeldeTra.Stubs.GameServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
+using static SeldeTra.Tests.SceneParts;
 
 namespace SeldeTra.Tests.Apps
 {
@@ -114,6 +119,53 @@ namespace SeldeTra.Tests.Apps
             ShowAll(rewards);
             Assert.Equal(new[] { "chest 1301 level 1", "credits 50", "sword 102", "banked sword 101 sword-external-unlock" }, shown);
             Assert.False(Loaded("RewardOverlay"));
+        }
+
+        [Fact]
+        public void ChestPage_AfterAChestUpgradedWithAnAd_TheNextChestIsOpenedOnce()
+        {
+            var container = SignedIn(_server, NewUser("twice"));
+            var backend = container.Resolve<BackendService>();
+            Settle(backend.BuyRewardCollection(1301, 1));
+            Settle(backend.BuyRewardCollection(1301, 1));
+            var errors = 0;
+            container.Resolve<BackendErrorSignal>().Event += (error, full, response) => errors++;
+            Until(() => container.Resolve<RewardCollectionSkinRepository>().GetSkinWithId(1351) != null);
+            // The overlay scene's chest page, and each chest view from the rewards installer's prefab, with their parts;
+            // the chest's animator plays each state to its end at once.
+            var page = Child(null, "ChestPage").AddComponent<OpenChestPageView>();
+            Wire(page, 0);
+            container.Inject(page);
+            var chests = container.Resolve<ChestRewardView.EventFactory>();
+            var frame = 0;
+            void Show(Action choose)
+            {
+                var data = new GalnoRex.EventsResponseVO.Event.RewardCollectionData { rewardCollectionId = 1301, level = 1, amount = 1 };
+                var view = chests.Create(data);
+                Wire(view, 0);
+                Wire(Get<SoundGroup>(view, "_chestAppearSound"), 0);
+                Wire(Get<SoundGroup>(view, "_chestUpgradeSound"), 0);
+                var animator = Get<Animator>(view, "_chestAnimator");
+                animator.gameObject.AddComponent<SoundAnimationEvent>();
+                var particles = Get<ParticleSystem>(view, "_upgradeParticles").main;
+                particles.loop = false;
+                particles.duration = 0.1f;
+                var done = false;
+                page.Show(view.gameObject, data).Done(() => done = true);
+                choose();
+                Until(() =>
+                {
+                    animator.Play(frame++ % 2 == 0 ? "Base Layer.ChestOpens" : "RevealLayer.ChestItemReveals", 0, 1f);
+                    return done;
+                });
+                Assert.True(done);
+            }
+
+            Show(() => Get<Button>(page, "_adButton").onClick.Invoke());
+            Show(() => Get<Button>(page, "_openButton").onClick.Invoke());
+            Until(() => errors > 0, 30);
+            Assert.Equal(0, errors);
+            Assert.Empty(_server.Player(backend.AuthToken).Me.rewardCollections.Where(c => c.amount > 0));
         }
 
         [Fact]

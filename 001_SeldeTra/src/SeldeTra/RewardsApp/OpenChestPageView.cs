@@ -106,8 +106,7 @@ namespace SeldeTra.RewardsApp
 			SetInteractable(true);
 			_chest = chest;
 
-			// Listeners are added on every Show and removed only in Hide, so Show must not run
-			// twice before Hide or clicks fire twice.
+			// Listeners are added on every Show and removed in Hide, which each path ends with.
 			_openButton.onClick.AddListener(OpenChest);
 			_adButton.onClick.AddListener(UpgradeChestWithAd);
 			_spraypaintButton.onClick.AddListener(UpgradeChestWithSpraypaint);
@@ -189,7 +188,7 @@ namespace SeldeTra.RewardsApp
 
 					this._rewardController.UpgradeChestWithAd(this._chest)
 							.Then(() => this._chestRewardView.UpgradeChest(this._chest))
-							.Then(() => this._chestRewardView.OpenChest()).Done(() => this._openChestPromise.Resolve());
+							.Then(() => this._chestRewardView.OpenChest()).Done(Hide);
 				}
 				else
 				{
@@ -207,7 +206,7 @@ namespace SeldeTra.RewardsApp
 
 			this._rewardController.UpgradeChest(this._chest)
 				.Then(() => this._chestRewardView.UpgradeChest(this._chest))
-				.Then(() => this._chestRewardView.OpenChest()).Done(() => this._openChestPromise.Resolve());
+				.Then(() => this._chestRewardView.OpenChest()).Done(Hide);
 		}
 
 		private void UnleashUpgradeSlimes()
