@@ -36,7 +36,7 @@ namespace SeldeTra.Tests
 
         // Opens the app (its scene is not written), then puts in it what the scene holds: the installer on a SceneContext
         // and the given scene views, each view field wired to a screen-sized child holding that view (a field whose view has
-        // a Factory is a prefab, kept under an inactive holder); the launch listener passes launch args on to the main view.
+        // a Factory is a prefab, kept under an inactive holder out of the scene); the launch listener passes launch args on to the main view.
         public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, params Type[] views) where TInstaller : MonoInstaller
         {
             container.Resolve<LaunchAppCommand>().Execute(app, null);
@@ -45,6 +45,7 @@ namespace SeldeTra.Tests
             scene.SetActive(false);
             _prefabs = new GameObject("Prefabs").transform;
             _prefabs.gameObject.SetActive(false);
+            Object.DontDestroyOnLoad(_prefabs.gameObject);
             var installer = scene.AddComponent<TInstaller>();
             Wire(installer, 0);
             var listener = (QuavaVioLaunchListener)View(typeof(QuavaVioLaunchListener), scene.transform, 0);
@@ -70,7 +71,7 @@ namespace SeldeTra.Tests
             return view;
         }
 
-        private static void Wire(object view, int depth)
+        public static void Wire(object view, int depth)
         {
             for (var type = view.GetType(); type != null; type = type.BaseType)
             {

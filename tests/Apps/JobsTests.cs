@@ -123,6 +123,23 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
+        public void JobBoard_ACompletedJobsRow_ShowsItsClaimedPageNotItsStartPage()
+        {
+            // A new player who has done job 701; its rewards left out (their views are prefabs the start holds blank).
+            _server.Content["start_state"]["jobs"]["completed"] = new JArray(701);
+            _server.Content["job"].First(j => (uint)j["id"] == 701)["rewards"] = new JArray();
+            var container = SignedIn(_server, NewUser("done"));
+            var repository = container.Resolve<PlayerJobRepository>();
+            Until(() => repository.GetPlayerJobById(701) != null);
+            var scene = OpenApp<ForHireInstaller>(container, container.Resolve<AllSeldeTra>().ForHireApp);
+
+            var row = scene.GetComponent<SceneContext>().Container.Resolve<PlayerJobItemView.Factory>().Create(repository.GetPlayerJobById(701));
+            Until(() => false, 60);
+            Assert.True(Get<RectTransform>(row, "_collectedRect").gameObject.activeSelf);
+            Assert.False(Get<RectTransform>(row, "_inactiveRect").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void JobValidator_MarksAJobWhoseQuestGiverIsLockedInvalid()
         {
             var container = SignedIn(_server, NewUser("valid"));
