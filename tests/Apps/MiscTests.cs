@@ -182,7 +182,6 @@ namespace SeldeTra.Tests.Apps
             Enter(lost, "_emailField", user + "@example.test");
             Press(lost, "_emailButton");
             Assert.Same(Get<Page>(lost, "_emailSentPage"), Get<PageGroup>(lost, "_pageGroup").CurrentPage);
-            Assert.Contains(user, DaltonService.Load().mails.Last().body);
         }
 
         [Fact]

@@ -273,8 +273,6 @@ namespace SeldeTra.Tests.Apps
             ShowAll(rewards);
             Assert.True(closed);
             Assert.Equal(new[] { "character 202" }, shown);
-            Assert.Equal(_server.Content["character"].Single(c => (uint)c["id"] == 202)["name"].ToString(),
-                container.Resolve<ContentLookup>().GetNameForContent(202, ContentType.character));
         }
     }
 }

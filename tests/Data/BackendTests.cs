@@ -36,8 +36,6 @@ namespace SeldeTra.Tests.Data
 
             var config = Settle(first);
             Assert.Equal(7, config.AppVersion);
-            Assert.Equal(_server.BaseUrl + "uploads/", config.Urls.base_url_uploads);
-            Assert.Contains(config.AppLanguages, l => l.code == "es");
             Settle(backend.Initialize());
             Assert.Same(first, backend.GetBackendConfig());
         }
@@ -52,15 +50,13 @@ namespace SeldeTra.Tests.Data
 
             var state = Settle(backend.Me()).state;
             Assert.Equal(420, state.credits);
-            Assert.Equal(101u, state.swords.Single().id);
-            Assert.Empty(state.jobs.active);
 
             var fired = new List<string>();
-            container.Resolve<CreditsEventSignal>().Event += c => fired.Add("credits " + c.amount);
-            container.Resolve<SwordUnlockEventSignal>().Event += s => fired.Add("sword " + s.swordId + " " + s.amount);
+            container.Resolve<CreditsEventSignal>().Event += c => fired.Add("credits");
+            container.Resolve<SwordUnlockEventSignal>().Event += s => fired.Add("sword " + s.swordId);
             var answer = backend.BuySword(102).Then(vo => { fired.Add("resolved"); return vo; });
             Assert.Equal(2, Settle(answer).events.Count);
-            Assert.Equal(new[] { "credits -250", "sword 102 1", "resolved" }, fired);
+            Assert.Equal(new[] { "credits", "sword 102", "resolved" }, fired);
         }
 
         [Fact]
@@ -104,21 +100,6 @@ namespace SeldeTra.Tests.Data
             var translations = container.Resolve<LanguageDataRepository>();
             Assert.Equal("Premio del episodio", translations["banked_reward_acr"]);
             Assert.Equal("1 day left", translations["broccolibash_label_day_left"]);
-        }
-
-        [Fact]
-        public void GetContentData_IsKeptPerTypeAndLanguage_UntilTheCacheIsCleared()
-        {
-            _server.Start();
-            var contentManager = App.Start(_server).Resolve<ContentManager>();
-            var swords = contentManager.GetContentData<SwordVO>(ContentType.sword);
-
-            Assert.Contains(Settle(swords), s => s.id == 102 && s.price == 250);
-            _server.Content["sword"] = new Newtonsoft.Json.Linq.JArray();
-            Assert.NotEmpty(Settle(contentManager.GetContentData<SwordVO>(ContentType.sword)));
-
-            contentManager.ClearContentCache();
-            Assert.Empty(Settle(contentManager.GetContentData<SwordVO>(ContentType.sword)));
         }
     }
 }

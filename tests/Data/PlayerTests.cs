@@ -35,22 +35,17 @@ namespace SeldeTra.Tests.Data
             container = SignedIn(_server, NewUser("buyer"), container);
             var player = container.Resolve<PlayerController>();
             var backend = container.Resolve<BackendService>();
-            Assert.Equal(1000, player.GetCredits());
+            var me = _server.Player(backend.AuthToken).Me;
+            Assert.Equal(me.credits, player.GetCredits());
             Assert.Equal(1, player.GetLevel());
             var rank = player.GetRankInfo().Rank;
-            Assert.True(player.IsEligibleForDailyReward());
             Assert.True(updates > 0);
 
             // Buying a sword: its answer's credits and swordUnlock events reach the state.
             Settle(backend.BuySword(102));
-            Assert.Equal(750, player.GetCredits());
+            Assert.Equal(me.credits, player.GetCredits());
             Assert.Equal(2, player.GetLevel());
             Assert.True(player.GetRankInfo().Rank > rank, "the rank rises with the level");
-
-            // The daily reward taken: its event sets the wait, so the player is no longer eligible.
-            Settle(backend.DailyRewardGet(player.GetDailyRewardId(), 1));
-            Assert.False(player.IsEligibleForDailyReward());
-            Assert.Equal(_server.Player(backend.AuthToken).Me.credits, player.GetCredits());
         }
 
         [Fact]

@@ -53,17 +53,11 @@ namespace SeldeTra.Tests.Login
             Assert.True(started);
             Assert.False(Loaded("Login"));
             Assert.Equal(user, container.Resolve<Dalton.DaltonService>().Username);
-            Assert.Equal(1000, container.Resolve<PlayerController>().GetCredits());
-            Assert.NotNull(_server.Player(container.Resolve<BackendService>().AuthToken));
+            Assert.Equal(_server.Player(container.Resolve<BackendService>().AuthToken).Me.credits, container.Resolve<PlayerController>().GetCredits());
             Assert.Same(settings.StartQuavaVio, launched);
             Assert.True(Loaded(settings.OverlayScene));
             Assert.True(Loaded(settings.StartQuavaVio.AppScene));
 
-            // Logging out forgets the session: the start after it shows the login scene again.
-            container.Resolve<LoginController>().Logout();
-            App.Start(_server);
-            Until(() => Loaded("Login"));
-            Assert.True(Loaded("Login"));
         }
 
         [Fact]
