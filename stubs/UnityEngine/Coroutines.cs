@@ -17,6 +17,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal object _wait;
         internal float _waitUntil;
+        internal int _waitFrame;
         internal bool _done;
         internal string _methodName;
     }
@@ -158,6 +159,7 @@ namespace UnityEngine
                     continue;
                 }
                 object cur = top.Current;
+                c._waitFrame = Time.frameCount;
                 switch (cur)
                 {
                     case WaitForSeconds w:
@@ -204,15 +206,16 @@ namespace UnityEngine
                 case WaitForEndOfFrame _:
                     return endOfFrame;
                 case WaitForSeconds _:
-                    return !endOfFrame && Time.time >= c._waitUntil;
+                    return !endOfFrame && Time.frameCount > c._waitFrame && Time.time >= c._waitUntil;
                 case CustomYieldInstruction ci:
-                    return !endOfFrame && !ci.keepWaiting;
+                    return !endOfFrame && Time.frameCount > c._waitFrame && !ci.keepWaiting;
                 case Coroutine other:
                     return !endOfFrame && other._done;
                 case AsyncOperation op:
                     return !endOfFrame && op.isDone;
                 default:
-                    return !endOfFrame;
+                    // Resumed on a later frame than the one it yielded in, as the engine does.
+                    return !endOfFrame && Time.frameCount > c._waitFrame;
             }
         }
 
