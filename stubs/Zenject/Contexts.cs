@@ -229,8 +229,9 @@ namespace Zenject
         }
     }
 
-    // Add it to a scene object, fill Installers, then call Run() (or let its Start do it). Its container's
-    // parent is the ProjectContext's; the scene's MonoBehaviours are injected before NonLazy and Initialize.
+    // Add it to an inactive scene object, fill Installers, then call Run() or activate it (its Awake runs it, as a scene's
+    // does). Its container's parent is the ProjectContext's; the scene's MonoBehaviours are injected before NonLazy and
+    // Initialize.
     public class SceneContext : MonoBehaviour
     {
         public List<MonoInstaller> Installers = new List<MonoInstaller>();
@@ -273,7 +274,7 @@ namespace Zenject
             return false;
         }
 
-        private void Start()
+        private void Awake()
         {
             if (!HasRun)
             {

@@ -147,9 +147,10 @@ namespace SeldeTra.Tests.Apps
             var installer = root.AddComponent<EpisodeListenerInstaller>();
             Set(installer, "_mainView", view);
             Set(installer, "_acrListener", root.AddComponent<AcrCloudListener>());
-            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-            context.Installers.Add(installer);
-            context.Run();
+            var scene = new GameObject("SceneContext");
+            scene.SetActive(false);
+            scene.AddComponent<SceneContext>().Installers.Add(installer);
+            scene.SetActive(true);
             root.SetActive(true);
             return view;
         }

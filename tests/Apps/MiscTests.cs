@@ -89,9 +89,10 @@ namespace SeldeTra.Tests.Apps
         // The scene's SceneContext injects its objects, then they wake.
         private static void RunScene(params Component[] roots)
         {
-            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-            context.Installers.AddRange(roots.OfType<MonoInstaller>());
-            context.Run();
+            var scene = new GameObject("SceneContext");
+            scene.SetActive(false);
+            scene.AddComponent<SceneContext>().Installers.AddRange(roots.OfType<MonoInstaller>());
+            scene.SetActive(true);
             foreach (var root in roots) root.gameObject.SetActive(true);
             EngineHost.Tick();
         }

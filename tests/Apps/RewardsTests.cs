@@ -60,9 +60,10 @@ namespace SeldeTra.Tests.Apps
         {
             var container = SignedIn(_server, NewUser("shopper"));
             var scene = new GameObject("ShopApp");
+            scene.SetActive(false);
             var context = scene.AddComponent<SceneContext>();
             context.Installers.Add(scene.AddComponent<ShopAppInstaller>());
-            context.Run();
+            scene.SetActive(true);
             var shop = context.Container.Resolve<ShopController>();
             var rewards = container.Resolve<RewardController>();
             var shown = Shown(rewards);
