@@ -63,6 +63,7 @@ namespace SeldeTra.Start
         {
             var globalInstaller = new GameObject("GlobalInstaller").AddComponent<GlobalInstaller>();
             JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("GlobalInstaller").text, globalInstaller);
+            EngineHost.FillSerializedDefaults(globalInstaller);
             StandInPrefabs(globalInstaller);
             var game = typeof(GlobalInstaller).Assembly;
             var installers = ScriptableObjectInstallers
@@ -101,6 +102,7 @@ namespace SeldeTra.Start
                             var component = prefab.AddComponent(AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
                                 .First(t => t.Name == entry.Name && typeof(Component).IsAssignableFrom(t)));
                             JsonUtility.FromJsonOverwrite(entry.Value.ToString(), component);
+                            EngineHost.FillSerializedDefaults(component);
                             BlankAssets(component);
                         }
                         field.SetValue(holder, field.FieldType == typeof(GameObject) ? prefab : prefab.GetComponent(field.FieldType));

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Serialization;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -82,6 +83,32 @@ namespace UnityEngine
             finally
             {
                 InFrame = false;
+            }
+        }
+
+        // What the engine's serializer gives the serialized fields that a loaded asset's data leaves out: a string is "",
+        // a [Serializable] class a new instance, whose own fields are filled the same way (to the engine's depth limit).
+        public static void FillSerializedDefaults(object target, int depth = 0)
+        {
+            var contract = (JsonObjectContract)JsonUtility.Settings.ContractResolver.ResolveContract(target.GetType());
+            foreach (JsonProperty p in contract.Properties.Where(p => p.Readable && depth < 10))
+            {
+                Type t = p.PropertyType;
+                object value = p.ValueProvider.GetValue(target);
+                if (t == typeof(string) && value == null)
+                {
+                    p.ValueProvider.SetValue(target, "");
+                }
+                else if (t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)
+                    && !typeof(Object).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    if (value == null)
+                    {
+                        value = Activator.CreateInstance(t);
+                        p.ValueProvider.SetValue(target, value);
+                    }
+                    FillSerializedDefaults(value, depth + 1);
+                }
             }
         }
 
