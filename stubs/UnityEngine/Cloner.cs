@@ -255,6 +255,11 @@ namespace UnityEngine
             {
                 return value;
             }
+            if (t.IsGenericType && (t.GetGenericTypeDefinition() == typeof(HashSet<>) || t.GetGenericTypeDefinition() == typeof(Dictionary<,>)))
+            {
+                // Each copy gets its own set or table (an Animator's parameters), as the engine gives each copy its own.
+                return Activator.CreateInstance(t, value);
+            }
             if (depth < 10 && IsSerializableType(t))
             {
                 object copy = Create(t);
