@@ -1,5 +1,6 @@
 // Stand-in for the Dalton/Melvevia sign-in service client: the service itself, answering from its own store, a JSON
-// file signin-service.json under Application.persistentDataPath (apart from the game's profile). It creates accounts
+// file that every device reaches (SELDETRA_SIGNIN, else signin-service.json beside the devices' data folder,
+// Application.persistentDataPath); only the session is the device's. It creates accounts
 // (unique usernames, PINs kept hashed), signs them in (each account has one session token that the game hands to its
 // backend, so the same account is the same player there), issues and checks the parent e-mail confirmation codes and
 // the PIN reset codes ("mailed" into the store's outbox, where a test can read them), keeps display names, and answers
@@ -81,7 +82,16 @@ namespace Dalton
             _validationFailed = validationFailed;
         }
 
-        public static string StorePath => Path.Combine(UnityEngine.Application.persistentDataPath, StoreFile);
+        public static string StorePath
+        {
+            get
+            {
+                var path = Environment.GetEnvironmentVariable("SELDETRA_SIGNIN");
+                return string.IsNullOrEmpty(path)
+                    ? Path.Combine(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(UnityEngine.Application.persistentDataPath)), StoreFile)
+                    : path;
+            }
+        }
 
         // The signed-in session's token (null when signed out): the game's backend auth token.
         public string SessionToken => CurrentAccount(Load())?.token;
