@@ -141,13 +141,17 @@ namespace SeldeTra.Stubs.GameServer
         #endregion
 
         #region time games
-        /// <summary>A time game runs for its content duration with swords the player owns.</summary>
+        /// <summary>
+        /// A time game runs with swords the player owns for its content duration, less 5% for each whole level of each
+        /// sword sent (the rule the game's sword picker shows).
+        /// </summary>
         public List<Event> TimeGameStart(uint id, List<uint> swords)
         {
             var vo = _server.Item("time_game", id);
             Require(Me.timeGames.active.All(g => g.id != id), "error_time_game_active");
             Require(swords.All(s => Me.swords.Any(o => o.id == s)), "error_sword_not_owned");
-            var game = new ActiveTimeGame { id = id, swordIds = swords, Ends = _server.Now.AddSeconds((int)vo["duration"]) };
+            var share = 1 - swords.Sum(s => Math.Floor(SwordLevel(Me.swords.First(o => o.id == s).xp))) * 0.05;
+            var game = new ActiveTimeGame { id = id, swordIds = swords, Ends = _server.Now.AddSeconds((int)vo["duration"] * share) };
             Me.timeGames.active.Add(game);
             return Done("timeGameStarted", new { timeGameId = id, duration = Left(game) });
         }

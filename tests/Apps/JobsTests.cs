@@ -9,7 +9,9 @@ using GalnoRex;
 using CalvaVan.SeldeTra.SwordCollectionApp;
 using SeldeTra.ForHireApp;
 using SeldeTra.Stubs.GameServer;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Zenject;
 using static SeldeTra.Tests.App;
@@ -120,36 +122,65 @@ namespace SeldeTra.Tests.Apps
             Assert.True(Loaded("MapsApp"));
         }
 
+        // The job board as the ForHireApp scene holds it, with its adventure tab (blank art); returns the tab.
+        private static TabButton Board(DiContainer container)
+        {
+            var tab = SceneParts.Child(null, "AdventureTab").AddComponent<TabButton>();
+            SceneParts.Set(tab, "_image", tab.gameObject.AddComponent<Image>());
+            SceneParts.Set(tab, "_labelText", SceneParts.Child(tab.gameObject, "Label").AddComponent<TextMeshProUGUI>());
+            var art = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            foreach (var sprite in new[] { "_activeSprite", "_inactiveSprite", "_lockedSprite" }) SceneParts.Set(tab, sprite, art);
+            var board = new GameObject("ForHireMainView").AddComponent<ForHireMainView>();
+            SceneParts.Set(board, "_adventureJobButton", tab);
+            container.Inject(board);
+            EngineHost.Tick();
+            return tab;
+        }
+
         [Fact]
-        public void AdventureJob_StartedWithTwoSwords_CompletesAfterItsTime()
+        public void AdventureJob_OpenAtSixSwords_StartedWithTwo_TakesTheTimeTheirLevelsLeave_ThenCompletes()
         {
             var container = SignedIn(_server, NewUser("adventurer"));
             var backend = container.Resolve<BackendService>();
             var player = container.Resolve<PlayerController>();
             var me = _server.Player(backend.AuthToken).Me;
-            Settle(backend.BuySword(102));
             var jobs = container.Resolve<AdventureJobController>();
             var repository = container.Resolve<AdventureJobRepository>();
-            Until(() => repository.GetAdventureJobById(801) != null);
-            var job = repository.GetAdventureJobById(801);
-            var swords = container.Resolve<SwordAppController>().GetAdventureJobSwords(job.Id, 6).ToArray();
+            var swords = container.Resolve<SwordRepository>();
+            Until(() => repository.GetAdventureJobById(801) != null && swords.GetSwordById(107) != null
+                && Loaded(container.Resolve<AppSettings>().StartQuavaVio.AppScene));
+            var tab = Board(container);
+            Assert.True(tab.IsLocked);
 
-            Settle(jobs.StartJob(job, swords));
+            // Five more swords as play gives them: two from the shop, one for an ad, a level 3 chest's, a heard episode's.
+            Settle(backend.BuySword(102));
+            Settle(backend.BuySword(107));
+            Settle(backend.GetSwordFromAd(105));
+            Settle(backend.BuyRewardCollection(1301, 3));
+            Settle(backend.RewardCollectionOpen(1301, 3, null));
+            Assert.True(tab.IsLocked);
+            Settle(backend.EpisodeIdentify(501));
+            Until(() => !tab.IsLocked);
+            Assert.False(tab.IsLocked);
+
+            // Two level 1 swords: 5% off the 600 s each.
+            var job = repository.GetAdventureJobById(801);
+            Settle(jobs.StartJob(job, swords.GetSwordById(101), swords.GetSwordById(102)));
             Assert.Equal(new[] { 101u, 102u }, me.timeGames.active.Single().swordIds);
             Assert.Equal(new[] { 101u, 102u }, jobs.GetJobState(job).swordIds);
             jobs.UpdateJobTimes();
-            Assert.InRange(job.TimeRemaining, 590, 600);
+            Assert.InRange(job.TimeRemaining, 530, 540);
 
             // Not before its time; shortening with credits halves the wait for 200 credits.
             Assert.ThrowsAny<Exception>(() => Settle(jobs.CompleteJob(job)));
             Settle(jobs.ShortenJobWithCredit(job));
-            Assert.InRange(jobs.GetJobState(job).duration, 299, 300);
+            Assert.InRange(jobs.GetJobState(job).duration, 269, 270);
 
-            _server.Advance(TimeSpan.FromSeconds(300));
+            _server.Advance(TimeSpan.FromSeconds(270));
             Settle(jobs.CompleteJob(job));
             Assert.Equal(new[] { 801u }, me.timeGames.completed);
             Assert.True(jobs.IsJobCompleted(job) && !jobs.IsAnyJobActive());
-            Assert.Equal(1000 - 250 - 200 + 50, player.GetCredits());
+            Assert.Equal(1000 - 250 - 150 - 300 + 100 + 25 - 200 + 50, player.GetCredits());
         }
 
         [Fact]
@@ -164,8 +195,9 @@ namespace SeldeTra.Tests.Apps
             Settle(jobs.StartJob(job, container.Resolve<SwordAppController>().GetAdventureJobSwords(job.Id, 6).ToArray()));
             jobs.UpdateJobTimes();
 
+            // The start's level 1 sword takes 5% off the hour; an ad halves what is left.
             Settle(jobs.ShortenJobWithAd(job));
-            Assert.InRange(jobs.GetJobState(job).duration, 1799, 1800);
+            Assert.InRange(jobs.GetJobState(job).duration, 1709, 1710);
             Assert.Equal(1000, container.Resolve<PlayerController>().GetCredits());
 
             Settle(jobs.StopAllActiveJobs());
