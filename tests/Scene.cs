@@ -169,9 +169,11 @@ namespace SeldeTra.Tests
         // The scene's SceneContext injects its objects, then they wake.
         public static void RunScene(params Component[] roots)
         {
-            var context = new GameObject("SceneContext").AddComponent<SceneContext>();
-            context.Installers.AddRange(roots.OfType<MonoInstaller>());
-            context.Run();
+            var scene = new GameObject("SceneContext");
+            scene.SetActive(false);
+            SceneManager.MoveGameObjectToScene(scene, roots[0].gameObject.scene);
+            scene.AddComponent<SceneContext>().Installers.AddRange(roots.OfType<MonoInstaller>());
+            scene.SetActive(true);
             foreach (var root in roots) root.gameObject.SetActive(true);
             EngineHost.Tick();
         }

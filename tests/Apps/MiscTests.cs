@@ -313,7 +313,7 @@ namespace SeldeTra.Tests.Apps
             Until(() => Loaded(container.Resolve<AppSettings>().OverlayScene));
             // The overlay scene's drawer is injected with its scene and first shown later.
             var credits = Make<InventoryCredits>();
-            new GameObject("SceneContext").AddComponent<SceneContext>().Run();
+            new GameObject("SceneContext").AddComponent<SceneContext>();
             Settle(container.Resolve<BackendService>().BuySword(102));
 
             credits.gameObject.SetActive(true);
