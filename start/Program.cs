@@ -23,13 +23,14 @@ namespace SeldeTra.Start
     {
         private const float FrameTime = 1f / 60f;
 
-        // The ScriptableObject installers the ProjectContext holds, in its order: the overrides come last.
+        // The ScriptableObject installers the ProjectContext holds, in its order (the settings overrides' installer is not
+        // built: README, "Left out").
         public static readonly string[] ScriptableObjectInstallers =
         {
             "QuavaVioGlobalInstaller", "HistoryInstaller", "LocalizationInstaller", "MitezaInstaller",
             "AnalyticsSignalsInstaller", "TrophyGlobalInstaller", "RepositoryInstaller", "HelpshiftInstaller",
             "ForHireGlobalInstaller", "EpisodeListenerGlobalInstaller", "RewardOverlayGlobalInstaller",
-            "RewardGlobalInstaller", "SettingsOverrideInstaller",
+            "RewardGlobalInstaller",
         };
 
         public static void Main(string[] args)
@@ -67,10 +68,8 @@ namespace SeldeTra.Start
             StandInPrefabs(globalInstaller);
             var game = typeof(GlobalInstaller).Assembly;
             var installers = ScriptableObjectInstallers
-                .Select(name => game.GetTypes().FirstOrDefault(t => t.Name == name && typeof(ScriptableObjectInstaller).IsAssignableFrom(t)) is Type type
-                    ? (ScriptableObjectInstaller)Resources.Load(name, type)
-                    : null)
-                .Where(installer => installer != null)
+                .Select(name => (ScriptableObjectInstaller)Resources.Load(name,
+                    game.GetTypes().First(t => t.Name == name && typeof(ScriptableObjectInstaller).IsAssignableFrom(t))))
                 .ToList();
             installers.ForEach(StandInPrefabs);
             return ProjectContext.Create(new MonoInstaller[] { globalInstaller }, installers);

@@ -58,11 +58,6 @@ namespace GalnoRex.Content
             return GetContent(contentType, languageCodeOverride).Then(content => content.First.ToObject<T>());
         }
 
-        public void ClearContentCache()
-        {
-            _cache.Clear();
-        }
-
         private IPromise<JToken> GetContent(ContentType contentType, string languageCodeOverride)
         {
             // The current language is sent as empty when it is the fallback, so both share one entry.

@@ -1,9 +1,0 @@
-using System;
-
-namespace Common
-{
-	[Serializable]
-	public class TermsSettingsOverride : SettingsOverride<TermsAndPrivacyController.Settings>
-	{
-	}
-}
