@@ -28,11 +28,6 @@ namespace Zenject
             return this;
         }
 
-        public ConcreteBinder ToSelf()
-        {
-            return this;
-        }
-
         public ConcreteBinder FromInstance(object instance)
         {
             if (instance != null)
@@ -65,12 +60,6 @@ namespace Zenject
         public ConcreteBinder WithGameObjectName(string gameObjectName)
         {
             Info.GameObjectName = gameObjectName;
-            return this;
-        }
-
-        public ConcreteBinder WithId(object identifier)
-        {
-            Info.Id = identifier;
             return this;
         }
 
@@ -130,12 +119,6 @@ namespace Zenject
         public ScopeBinder AsSingle()
         {
             _info.Scope = Scope.Single;
-            return this;
-        }
-
-        public ScopeBinder AsTransient()
-        {
-            _info.Scope = Scope.Transient;
             return this;
         }
     }

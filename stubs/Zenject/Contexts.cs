@@ -140,11 +140,6 @@ namespace Zenject
             get { return _container; }
         }
 
-        public static bool HasInstance
-        {
-            get { return _instance != null; }
-        }
-
         // Like the library without a ProjectContext prefab: an empty context is made on first use.
         public static ProjectContext Instance
         {

@@ -202,23 +202,6 @@ namespace Zenject
             return ResolveCore(new InjectContext { MemberType = type });
         }
 
-        public T TryResolve<T>() where T : class
-        {
-            object value;
-            return TryResolveCore(new InjectContext { MemberType = typeof(T), Optional = true }, out value) ? (T)value : null;
-        }
-
-        public List<T> ResolveAll<T>()
-        {
-            var ctx = new InjectContext { MemberType = typeof(T) };
-            return AllMatches(ctx).Select(m => (T)m.Item1.GetInstance(m.Item2.Info, null)).ToList();
-        }
-
-        public bool HasBinding<T>()
-        {
-            return AllMatches(new InjectContext { MemberType = typeof(T) }).Any();
-        }
-
         public void Inject(object injectable)
         {
             _injected.Add(injectable);
@@ -228,16 +211,6 @@ namespace Zenject
         public T Instantiate<T>(params object[] extraArgs)
         {
             return (T)Create(new BindInfo { Concrete = typeof(T) }, Pairs(extraArgs), null);
-        }
-
-        public GameObject InstantiatePrefab(UnityEngine.Object prefab)
-        {
-            return (GameObject)Create(new BindInfo { Concrete = typeof(GameObject), Kind = CreateKind.Prefab, Prefab = prefab }, new List<TypeValuePair>(), null);
-        }
-
-        public T InstantiatePrefabForComponent<T>(UnityEngine.Object prefab, params object[] extraArgs)
-        {
-            return (T)Create(new BindInfo { Concrete = typeof(T), Kind = CreateKind.Prefab, Prefab = prefab }, Pairs(extraArgs), null);
         }
 
         private static List<TypeValuePair> Pairs(object[] args)

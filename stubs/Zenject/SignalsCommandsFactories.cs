@@ -68,18 +68,6 @@ namespace Zenject
 
         public abstract class TriggerBase
         {
-            private Signal<TParam1, TParam2> _signal;
-
-            [Inject]
-            private void BindToSignal(DiContainer container)
-            {
-                _signal = TriggerLookup.SignalFor<Signal<TParam1, TParam2>>(container, GetType());
-            }
-
-            public void Fire(TParam1 p1, TParam2 p2)
-            {
-                _signal.Event?.Invoke(p1, p2);
-            }
         }
     }
 
