@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's built-in components as plain state holders (no rendering, physics or sound output):
-// Camera, Canvas, CanvasGroup, CanvasRenderer, renderers, 2D colliders; plus RectOffset, RectTransformUtility,
+// Camera, Canvas, CanvasGroup, CanvasRenderer, renderers, colliders; plus RectOffset, RectTransformUtility,
 // Gizmos, LayerMask and Physics2D queries against the live colliders.
 using System;
 using System.Collections.Generic;
@@ -41,41 +41,7 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        static readonly List<Camera> _cameras = new List<Camera>();
-
-        public Camera()
-        {
-            lock (_cameras)
-            {
-                _cameras.Add(this);
-            }
-        }
-
-        public static Camera main
-        {
-            get
-            {
-                lock (_cameras)
-                {
-                    _cameras.RemoveAll(c => ReferenceEquals(c, null) || c._destroyed);
-                    return _cameras.FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera")) ?? _cameras.FirstOrDefault(c => c.isActiveAndEnabled);
-                }
-            }
-        }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                lock (_cameras)
-                {
-                    return _cameras.Where(c => !c._destroyed && c.isActiveAndEnabled).ToArray();
-                }
-            }
-        }
-
         public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
@@ -137,7 +103,6 @@ namespace UnityEngine
         public bool cull { get; set; }
 
         public float GetAlpha() => _alpha;
-        public void SetAlpha(float alpha) { _alpha = alpha; }
     }
 
     public static class RectTransformUtility
@@ -172,7 +137,6 @@ namespace UnityEngine
     {
         Material[] _materials = new Material[0];
 
-        public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
@@ -190,12 +154,6 @@ namespace UnityEngine
         {
             get { return _materials.Length > 0 ? _materials[0] : null; }
             set { _materials = new[] { value }; }
-        }
-
-        public Material[] materials
-        {
-            get { return (Material[])_materials.Clone(); }
-            set { _materials = value ?? new Material[0]; }
         }
 
     }
@@ -223,12 +181,6 @@ namespace UnityEngine
     {
         Vector3[] _positions = new Vector3[0];
 
-        public int positionCount
-        {
-            get { return _positions.Length; }
-            set { Array.Resize(ref _positions, Math.Max(0, value)); }
-        }
-
         [Obsolete]
         public void SetWidth(float start, float end)
         {
@@ -238,8 +190,6 @@ namespace UnityEngine
 
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
 
         public void SetPositions(Vector3[] positions) { _positions = (Vector3[])positions.Clone(); }
     }
@@ -269,52 +219,19 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
         public virtual bool OverlapPoint(Vector2 point)
         {
             return false;
         }
     }
 
-    public class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = Vector2.one;
-
-        public override bool OverlapPoint(Vector2 point)
-        {
-            Vector3 c = transform.TransformPoint(offset);
-            Vector3 s = Vector3.Scale(transform.lossyScale, size);
-            return Math.Abs(point.x - c.x) <= Math.Abs(s.x) / 2f && Math.Abs(point.y - c.y) <= Math.Abs(s.y) / 2f;
-        }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-
-        public override bool OverlapPoint(Vector2 point)
-        {
-            Vector3 c = transform.TransformPoint(offset);
-            float r = radius * Math.Max(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y));
-            return ((Vector2)c - point).sqrMagnitude <= r * r;
-        }
-    }
-
     public struct RaycastHit2D
     {
-        public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
-        public Vector2 centroid { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Collider2D collider { get; set; }
     }
 
@@ -349,7 +266,7 @@ namespace UnityEngine
                     Vector2 probe = toCenter.sqrMagnitude > radius * radius ? p + toCenter.normalized * radius : (Vector2)c.transform.position;
                     if (c.OverlapPoint(p) || c.OverlapPoint(probe))
                     {
-                        hits.Add(new RaycastHit2D { collider = c, point = p, centroid = p, distance = d, fraction = len == 0f ? 0f : d / len, normal = -dir });
+                        hits.Add(new RaycastHit2D { collider = c, distance = d });
                         break;
                     }
                 }
