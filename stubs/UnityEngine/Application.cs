@@ -7,41 +7,16 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19, WSAPlayerARM = 20, tvOS = 31
-    }
-
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public class AsyncOperation : YieldInstruction
     {
         volatile bool _done;
         float _progress;
-        Action<AsyncOperation> _completed;
 
         public bool isDone => _done;
         public float progress => _done ? 1f : _progress;
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (_done)
-                {
-                    value?.Invoke(this);
-                }
-                else
-                {
-                    _completed += value;
-                }
-            }
-            remove { _completed -= value; }
-        }
 
         internal void SetProgress(float p)
         {
@@ -52,9 +27,6 @@ namespace UnityEngine
         {
             _progress = 1f;
             _done = true;
-            Action<AsyncOperation> c = _completed;
-            _completed = null;
-            c?.Invoke(this);
         }
     }
 
@@ -65,13 +37,8 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
-        public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
-        public static event Action<bool> focusChanged;
 
-        // logMessageReceived runs on the main thread (a message logged elsewhere is handed over to the next frame);
-        // logMessageReceivedThreaded runs on the logging thread.
+        // logMessageReceived runs on the main thread (a message logged elsewhere is handed over to the next frame).
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             if (EngineHost.OnMainThread)
@@ -82,12 +49,6 @@ namespace UnityEngine
             {
                 EngineHost.RunOnMainThread(() => logMessageReceived?.Invoke(condition, stackTrace, type));
             }
-            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
-        }
-
-        internal static void RaiseQuitting()
-        {
-            quitting?.Invoke();
         }
 
         // SELDETRA_DATA if set, else a folder under the system temp dir.
@@ -109,32 +70,12 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath
-        {
-            get
-            {
-                string p = Path.Combine(persistentDataPath, "cache");
-                Directory.CreateDirectory(p);
-                return p;
-            }
-        }
-
-        public static string dataPath => EngineHost.AssetsPath ?? Path.Combine(AppContext.BaseDirectory, "Assets");
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string version { get; set; } = "1.0.0";
-        public static string identifier { get; set; } = "com.seldetra.app";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static string LastOpenedUrl { get; private set; }
-        public static bool Paused { get; internal set; }
 
         public static void OpenURL(string url)
         {
-            LastOpenedUrl = url;
             Debug.Log("Application.OpenURL: " + url);
         }
 
@@ -146,22 +87,7 @@ namespace UnityEngine
         public static void Quit(int exitCode)
         {
             Debug.Log("Application.Quit(" + exitCode + ")");
-            if (wantsToQuit != null)
-            {
-                foreach (Func<bool> f in wantsToQuit.GetInvocationList())
-                {
-                    if (!f())
-                    {
-                        return;
-                    }
-                }
-            }
             EngineHost.Quit();
-        }
-
-        internal static void RaiseFocus(bool focus)
-        {
-            focusChanged?.Invoke(focus);
         }
     }
 
@@ -231,7 +157,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
@@ -241,16 +166,6 @@ namespace UnityEngine
             lock (_lock)
             {
                 return Data.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-            }
-        }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (_lock)
-            {
-                return Data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
             }
         }
 
@@ -280,23 +195,6 @@ namespace UnityEngine
                 {
                     Write();
                 }
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (_lock)
-            {
-                Data.Clear();
-                Write();
-            }
-        }
-
-        public static void Save()
-        {
-            lock (_lock)
-            {
-                Write();
             }
         }
     }

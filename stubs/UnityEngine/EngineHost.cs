@@ -1,5 +1,5 @@
 // Stand-in for the engine's native host: the frame loop (EngineHost.Tick), object registry, destroy queue,
-// application pause/quit messages, and Time / Debug.
+// application quit messages, and Time / Debug.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,8 +20,6 @@ namespace UnityEngine
         static string _assetsPath;
         static readonly System.Collections.Concurrent.ConcurrentQueue<Action> _mainThread = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 
-        public static event Action Quitting;
-
         public static string AssetsPath
         {
             get
@@ -36,7 +34,6 @@ namespace UnityEngine
                 }
                 return _assetsPath;
             }
-            set { _assetsPath = value; }
         }
 
         static string FindAssets(string start)
@@ -157,51 +154,7 @@ namespace UnityEngine
             Input._keysBefore.Clear();
             Array.Clear(Input._mouse, 0, 3);
             Array.Clear(Input._mouseBefore, 0, 3);
-            Application.Paused = false;
             IsQuitting = false;
-        }
-
-        // Input state for the frames that follow (the device's touches, keys, mouse and accelerometer).
-        public static void SetTouches(params Touch[] touches)
-        {
-            Input._touches = touches ?? new Touch[0];
-        }
-
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (down)
-            {
-                Input._keys.Add(key);
-            }
-            else
-            {
-                Input._keys.Remove(key);
-            }
-        }
-
-        public static void SetMouse(int button, bool down, Vector3 position)
-        {
-            Input._mouse[button] = down;
-            Input.mousePosition = position;
-        }
-
-        public static void SetAcceleration(Vector3 acceleration)
-        {
-            Input.acceleration = acceleration;
-        }
-
-        public static void SetPaused(bool paused)
-        {
-            Application.Paused = paused;
-            Application.RaiseFocus(!paused);
-            foreach (MonoBehaviour mb in Behaviours())
-            {
-                if (mb._awoken && !mb._destroyed)
-                {
-                    Lifecycle.Call(mb, "OnApplicationFocus", !paused);
-                    Lifecycle.Call(mb, "OnApplicationPause", paused);
-                }
-            }
         }
 
         public static void Quit()
@@ -211,8 +164,6 @@ namespace UnityEngine
                 return;
             }
             IsQuitting = true;
-            Application.RaiseQuitting();
-            Quitting?.Invoke();
             foreach (MonoBehaviour mb in Behaviours())
             {
                 if (mb._awoken && !mb._destroyed)

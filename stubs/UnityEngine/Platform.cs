@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine's device side: Screen, Input (state that a test or the start sets through
-// EngineHost.SetTouches/SetKey/SetMouse/SetAcceleration), SystemInfo, Handheld, Microphone (a recording clip whose
+// Stand-in for UnityEngine's device side: Screen, Input (no touches, keys or mouse buttons down), SystemInfo, Handheld, Microphone (a recording clip whose
 // position advances with time, silent unless ACRCLOUD_HEARS names content playing), GUIUtility.
 using System;
 using System.Collections.Generic;
@@ -68,7 +67,6 @@ namespace UnityEngine
             return _touches[index];
         }
 
-        public static bool GetKey(KeyCode key) => _keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _keys.Contains(key) && !_keysBefore.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !_keys.Contains(key) && _keysBefore.Contains(key);
         public static bool GetMouseButton(int button) => button >= 0 && button < 3 && _mouse[button];
