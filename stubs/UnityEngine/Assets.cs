@@ -21,7 +21,6 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         byte[] _bytes;
-        Color32[] _pixels;
 
         public Texture2D(int width, int height)
             : this(width, height, TextureFormat.RGBA32, true)
@@ -32,12 +31,7 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
-            mipmapCount = mipChain ? 1 : 0;
         }
-
-        public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
 
         internal byte[] RawBytes => _bytes;
 
@@ -54,7 +48,6 @@ namespace UnityEngine
                 return false;
             }
             _bytes = data;
-            _pixels = null;
             if (ImageSize.TryRead(data, out int w, out int h))
             {
                 width = w;
@@ -66,23 +59,6 @@ namespace UnityEngine
                 height = 8;
             }
             return true;
-        }
-
-        public byte[] EncodeToPNG()
-        {
-            return _bytes ?? new byte[0];
-        }
-
-        Color32[] Pixels()
-        {
-            return _pixels ?? (_pixels = Enumerable.Repeat(new Color32(255, 255, 255, 255), Math.Max(0, width * height)).ToArray());
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            Color32[] p = Pixels();
-            int i = Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
-            return i >= 0 && i < p.Length ? (Color)p[i] : Color.clear;
         }
 
     }
@@ -129,11 +105,7 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -148,11 +120,7 @@ namespace UnityEngine
             }
             return new Sprite
             {
-                texture = texture,
                 rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit,
-                border = border,
                 name = texture.name
             };
         }
@@ -193,8 +161,6 @@ namespace UnityEngine
             return text;
         }
     }
-
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
 
     public sealed class AudioClip : Object
     {
@@ -243,25 +209,13 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-
         public int renderQueue { get; set; } = 2000;
-
-        T Get<T>(string n, T def) => _props.TryGetValue(n, out object v) && v is T t ? t : def;
-        public void SetColor(string n, Color v) { _props[n] = v; }
-        public Color GetColor(string n) => Get(n, Color.white);
-        public void SetTexture(string n, Texture v) { _props[n] = v; }
-        public Texture GetTexture(string n) => Get<Texture>(n, null);
-        public void SetTextureOffset(string n, Vector2 v) { _props[n + "_Offset"] = v; }
-        public Vector2 GetTextureOffset(string n) => Get(n + "_Offset", Vector2.zero);
     }
 
     public sealed class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector3[] normals { get; set; } = new Vector3[0];
-        public Color[] colors { get; set; } = new Color[0];
         public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
         public void RecalculateBounds()

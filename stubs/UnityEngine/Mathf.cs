@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Mathf, Random, Color and Color32.
+// Stand-in for UnityEngine.Mathf, Random and Color.
 using System;
 using System.Globalization;
 
@@ -36,13 +36,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
         public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-        public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-
-        public static float DeltaAngle(float current, float target)
-        {
-            float d = Repeat(target - current, 360f);
-            return d > 180f ? d - 360f : d;
-        }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
@@ -118,15 +111,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double a = Next() * Math.PI * 2, r = Math.Sqrt(Next());
-                return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r));
-            }
-        }
-
     }
 
     [Serializable]
@@ -155,9 +139,6 @@ namespace UnityEngine
         public static Color blue => new Color(0f, 0f, 1f, 1f);
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-        public static Color cyan => new Color(0f, 1f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f, 1f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color clear => new Color(0f, 0f, 0f, 0f);
 
@@ -165,40 +146,10 @@ namespace UnityEngine
         public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
-        public static bool operator ==(Color a, Color b) => (new Vector4(a.r, a.g, a.b, a.a) - new Vector4(b.r, b.g, b.b, b.a)).sqrMagnitude < 9.99999944E-11f;
-        public static bool operator !=(Color a, Color b) => !(a == b);
-
         public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-    }
-
-    [Serializable]
-    public struct Color32 : IEquatable<Color32>
-    {
-        public byte r;
-        public byte g;
-        public byte b;
-        public byte a;
-
-        public Color32(byte r, byte g, byte b, byte a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
-
-        static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-
-        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-
-        public bool Equals(Color32 o) => r == o.r && g == o.g && b == o.b && a == o.a;
-        public override bool Equals(object o) => o is Color32 c && Equals(c);
-        public override int GetHashCode() => (r << 24) | (g << 16) | (b << 8) | a;
-        public override string ToString() => string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
     }
 
 }

@@ -162,11 +162,6 @@ namespace UnityEngine
             return cur;
         }
 
-        public Transform FindChild(string n)
-        {
-            return Find(n);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return _children.ToList().GetEnumerator();
@@ -240,24 +235,6 @@ namespace UnityEngine
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = _localRotation * Vector3.Scale(_localScale, p) + _localPosition;
@@ -269,11 +246,6 @@ namespace UnityEngine
             Vector3 v = _parent == null ? p : _parent.InverseTransformPoint(p);
             v = Quaternion.Inverse(_localRotation) * (v - _localPosition);
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
-        }
-
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
         }
 
         public void Rotate(Vector3 eulers)
@@ -318,8 +290,6 @@ namespace UnityEngine
     {
         public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
-        public enum Axis { Horizontal = 0, Vertical = 1 }
-
         Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
         Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
         Vector2 _sizeDelta = new Vector2(100f, 100f);
@@ -353,12 +323,6 @@ namespace UnityEngine
         {
             get { return _sizeDelta; }
             set { _sizeDelta = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return _pivot; }
-            set { _pivot = value; }
         }
 
         public Vector2 anchoredPosition
@@ -416,15 +380,6 @@ namespace UnityEngine
                 _sizeDelta += offset;
                 anchoredPosition += Vector2.Scale(offset, _pivot);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Rect pr = ParentRect();
-            int i = (int)axis;
-            Vector2 sd = _sizeDelta;
-            sd[i] = size - (i == 0 ? pr.width : pr.height) * (_anchorMax[i] - _anchorMin[i]);
-            _sizeDelta = sd;
         }
 
         public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
