@@ -117,7 +117,6 @@ namespace UnityEngine
         public static void LogErrorFormat(Object context, string format, params object[] args) { LogErrorFormat(format, args); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogAssertion(object message) { Write(LogType.Assert, Str(message), null); }
 
         public static void Assert(bool condition)
         {

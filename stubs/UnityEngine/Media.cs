@@ -112,7 +112,6 @@ namespace UnityEngine
     }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
 
     public sealed class ParticleSystem : Component
@@ -144,39 +143,14 @@ namespace UnityEngine
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
-        [Serializable]
-        public struct MinMaxGradient
-        {
-            public MinMaxGradient(Color color)
-            {
-                colorMin = colorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public Color color { get { return colorMax; } set { colorMin = colorMax = value; } }
-            public Color colorMin { get; set; }
-            public Color colorMax { get; set; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-        }
-
         internal sealed class Settings
         {
             public float Duration = 5f;
             public bool Loop = true;
-            public bool PlayOnAwake = true;
             public MinMaxCurve StartLifetime = 5f;
-            public MinMaxCurve StartSpeed = 5f;
-            public MinMaxCurve StartSize = 1f;
             public MinMaxCurve StartDelay = 0f;
-            public MinMaxGradient StartColor = Color.white;
             public float SimulationSpeed = 1f;
             public int MaxParticles = 1000;
-            public ParticleSystemSimulationSpace SimulationSpace;
             public bool EmissionEnabled = true;
             public MinMaxCurve RateOverTime = 10f;
         }
@@ -188,49 +162,18 @@ namespace UnityEngine
             internal Settings s;
             public float duration { get { return s.Duration; } set { s.Duration = value; } }
             public bool loop { get { return s.Loop; } set { s.Loop = value; } }
-            public bool playOnAwake { get { return s.PlayOnAwake; } set { s.PlayOnAwake = value; } }
-            public MinMaxCurve startLifetime { get { return s.StartLifetime; } set { s.StartLifetime = value; } }
-            public MinMaxCurve startSpeed { get { return s.StartSpeed; } set { s.StartSpeed = value; } }
-            public MinMaxCurve startSize { get { return s.StartSize; } set { s.StartSize = value; } }
-            public MinMaxCurve startDelay { get { return s.StartDelay; } set { s.StartDelay = value; } }
-            public MinMaxGradient startColor { get { return s.StartColor; } set { s.StartColor = value; } }
-            public float simulationSpeed { get { return s.SimulationSpeed; } set { s.SimulationSpeed = value; } }
-            public int maxParticles { get { return s.MaxParticles; } set { s.MaxParticles = value; } }
-            public ParticleSystemSimulationSpace simulationSpace { get { return s.SimulationSpace; } set { s.SimulationSpace = value; } }
-        }
-
-        public struct EmissionModule
-        {
-            internal Settings s;
-            public bool enabled { get { return s.EmissionEnabled; } set { s.EmissionEnabled = value; } }
-            public MinMaxCurve rateOverTime { get { return s.RateOverTime; } set { s.RateOverTime = value; } }
-            public float rateOverTimeMultiplier { get { return s.RateOverTime.constantMax; } set { s.RateOverTime = value; } }
         }
 
         public MainModule main => new MainModule { s = _settings };
-        public EmissionModule emission => new EmissionModule { s = _settings };
         public float duration => _settings.Duration;
-        [Obsolete] public bool loop { get { return _settings.Loop; } set { _settings.Loop = value; } }
         [Obsolete] public float startLifetime { get { return _settings.StartLifetime.constantMax; } set { _settings.StartLifetime = value; } }
         [Obsolete] public float startDelay { get { return _settings.StartDelay.constantMax; } set { _settings.StartDelay = value; } }
-        [Obsolete] public Color startColor { get { return _settings.StartColor.color; } set { _settings.StartColor = value; } }
-        [Obsolete] public float playbackSpeed { get { return _settings.SimulationSpeed; } set { _settings.SimulationSpeed = value; } }
-        [Obsolete] public bool enableEmission { get { return _settings.EmissionEnabled; } set { _settings.EmissionEnabled = value; } }
 
         float Elapsed => _playStart < 0f ? 0f : (Time.time - _playStart) * _settings.SimulationSpeed;
 
-        public float time
-        {
-            get { return _playStart < 0f ? 0f : _settings.Loop ? Elapsed % Math.Max(0.0001f, _settings.Duration) : Math.Min(Elapsed, _settings.Duration); }
-            set { _playStart = Time.time - value / Math.Max(0.0001f, _settings.SimulationSpeed); }
-        }
-
         public bool isPlaying => _playStart >= 0f && !_paused && (_settings.Loop || Elapsed < _settings.Duration + _settings.StartLifetime.constantMax);
         public bool isEmitting => isPlaying && _settings.EmissionEnabled && (_settings.Loop || Elapsed < _settings.Duration);
-        public bool isPaused => _paused;
         public bool isStopped => !isPlaying && !_paused;
-        public bool IsAlive() => IsAlive(true);
-        public bool IsAlive(bool withChildren) => isPlaying || particleCount > 0;
 
         public int particleCount
         {
@@ -279,16 +222,6 @@ namespace UnityEngine
             }
         }
 
-        public void Pause() { Pause(true); }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (ParticleSystem p in Systems(withChildren))
-            {
-                p._paused = p._playStart >= 0f;
-            }
-        }
-
         public void Clear() { Clear(true); }
 
         public void Clear(bool withChildren)
@@ -297,11 +230,6 @@ namespace UnityEngine
             {
                 p._emitted = 0;
             }
-        }
-
-        public void Emit(int count)
-        {
-            _emitted = Math.Min(_settings.MaxParticles, _emitted + count);
         }
 
         public void Simulate(float t) { Simulate(t, true, true); }

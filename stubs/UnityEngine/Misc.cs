@@ -1,55 +1,11 @@
-// Stand-in for the small UnityEngine sub-namespaces the project imports: Assertions (Assert raising
-// AssertionException), CrashLog (CrashReporting.Init), Analytics and WSA.
-using System;
-using System.Collections.Generic;
+// Stand-in for the small UnityEngine sub-namespaces the project imports: Assertions, CrashLog
+// (CrashReporting.Init) and Analytics.
 
 namespace UnityEngine.Assertions
 {
-    public class AssertionException : Exception
-    {
-        public AssertionException(string message, string userMessage)
-            : base(userMessage == null ? message : message + "\n" + userMessage)
-        {
-        }
-    }
-
+    // Kept so that the namespace two project files name in a using exists.
     public static class Assert
     {
-        public static bool raiseExceptions = true;
-
-        static void Fail(string message, string userMessage)
-        {
-            if (raiseExceptions)
-            {
-                throw new AssertionException(message, userMessage);
-            }
-            Debug.LogAssertion(message + (userMessage == null ? "" : "\n" + userMessage));
-        }
-
-        public static void IsTrue(bool condition, string message = null)
-        {
-            if (!condition)
-            {
-                Fail("Value was False", message);
-            }
-        }
-
-        public static void IsNotNull<T>(T value, string message = null) where T : class
-        {
-            if (value is Object o ? o == null : value == null)
-            {
-                Fail("Value was Null", message);
-            }
-        }
-
-        public static void AreEqual<T>(T expected, T actual, string message = null)
-        {
-            if (!EqualityComparer<T>.Default.Equals(expected, actual))
-            {
-                Fail("Values are not equal.\nExpected: " + expected + " == " + actual, message);
-            }
-        }
-
     }
 }
 
@@ -71,15 +27,4 @@ namespace UnityEngine.CrashLog
 namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult { Ok = 0, NotInitialized = 1, AnalyticsDisabled = 2, TooManyItems = 3, SizeLimitReached = 4, TooManyRequests = 5, InvalidData = 6, UnsupportedPlatform = 7 }
-}
-
-namespace UnityEngine.WSA
-{
-    public static class Launcher
-    {
-        public static void LaunchUri(string uri, bool showWarning)
-        {
-            Application.OpenURL(uri);
-        }
-    }
 }
