@@ -95,8 +95,6 @@ namespace UnityEngine
             go._activeSelf = src._activeSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.isStatic = src.isStatic;
-            go.hideFlags = src.hideFlags;
             map[src] = go;
             map[src.transform] = tr;
             if (parent != null)

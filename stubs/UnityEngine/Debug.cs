@@ -5,74 +5,9 @@ namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    public interface ILogHandler
-    {
-        void LogFormat(LogType logType, Object context, string format, params object[] args);
-        void LogException(Exception exception, Object context);
-    }
-
-    public interface ILogger : ILogHandler
-    {
-        bool logEnabled { get; set; }
-        LogType filterLogType { get; set; }
-        void Log(object message);
-    }
-
-    public class Logger : ILogger
-    {
-        public Logger(ILogHandler logHandler)
-        {
-            this.logHandler = logHandler;
-        }
-
-        public ILogHandler logHandler { get; set; }
-        public bool logEnabled { get; set; } = true;
-        public LogType filterLogType { get; set; } = LogType.Log;
-
-        public void Log(object message)
-        {
-            if (logEnabled)
-            {
-                logHandler.LogFormat(LogType.Log, null, "{0}", message);
-            }
-        }
-
-        public void LogFormat(LogType logType, Object context, string format, params object[] args)
-        {
-            if (logEnabled)
-            {
-                logHandler.LogFormat(logType, context, format, args);
-            }
-        }
-
-        public void LogException(Exception exception, Object context)
-        {
-            if (logEnabled)
-            {
-                logHandler.LogException(exception, context);
-            }
-        }
-    }
-
     public static class Debug
     {
         static readonly object _lock = new object();
-
-        sealed class ConsoleHandler : ILogHandler
-        {
-            public void LogFormat(LogType logType, Object context, string format, params object[] args)
-            {
-                Write(logType, args == null || args.Length == 0 ? format : string.Format(format, args), null);
-            }
-
-            public void LogException(Exception exception, Object context)
-            {
-                Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
-            }
-        }
-
-        public static ILogger unityLogger { get; } = new Logger(new ConsoleHandler());
-        public static ILogger logger => unityLogger;
 
         internal static void Write(LogType type, string message, string stack)
         {
@@ -117,24 +52,6 @@ namespace UnityEngine
         public static void LogErrorFormat(Object context, string format, params object[] args) { LogErrorFormat(format, args); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, "Assertion failed", null);
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, Str(message), null);
-            }
-        }
-
-        public static void Assert(bool condition, object message, Object context) { Assert(condition, message); }
 
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         static readonly List<ScriptableObject> _scriptables = new List<ScriptableObject>();
         static readonly List<(Object obj, float at)> _pendingDestroy = new List<(Object, float)>();
-        static readonly HashSet<MonoBehaviour> _invokers = new HashSet<MonoBehaviour>();
         static string _assetsPath;
         static readonly System.Collections.Concurrent.ConcurrentQueue<Action> _mainThread = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 
@@ -70,7 +69,6 @@ namespace UnityEngine
                 ForEachActive("FixedUpdate");
                 RunStarts();
                 ForEachActive("Update");
-                RunInvokes();
                 Coroutines.Run(false);
                 ForEachActive("LateUpdate");
                 Coroutines.Run(true);
@@ -142,7 +140,6 @@ namespace UnityEngine
                 _behaviours.Clear();
                 _scriptables.Clear();
                 _pendingDestroy.Clear();
-                _invokers.Clear();
             }
             Coroutines.Clear();
             SceneManager.ResetAll();
@@ -208,52 +205,6 @@ namespace UnityEngine
                 if (mb._started && !mb._destroyed && mb._onEnableCalled && mb.isActiveAndEnabled && Lifecycle.Has(mb, message))
                 {
                     Lifecycle.Call(mb, message);
-                }
-            }
-        }
-
-        internal static void TrackInvokes(MonoBehaviour mb)
-        {
-            lock (_lock)
-            {
-                _invokers.Add(mb);
-            }
-        }
-
-        static void RunInvokes()
-        {
-            MonoBehaviour[] invokers;
-            lock (_lock)
-            {
-                invokers = _invokers.ToArray();
-            }
-            foreach (MonoBehaviour mb in invokers)
-            {
-                foreach (InvokeEntry e in mb._invokes.ToArray())
-                {
-                    if (mb._destroyed || Time.time < e.At || !mb._invokes.Contains(e))
-                    {
-                        continue;
-                    }
-                    if (e.Repeat > 0f)
-                    {
-                        e.At += e.Repeat;
-                    }
-                    else
-                    {
-                        mb._invokes.Remove(e);
-                    }
-                    if (mb.isActiveAndEnabled || e.Repeat <= 0f)
-                    {
-                        Lifecycle.Call(mb, e.Method);
-                    }
-                }
-                if (mb._invokes.Count == 0 || mb._destroyed)
-                {
-                    lock (_lock)
-                    {
-                        _invokers.Remove(mb);
-                    }
                 }
             }
         }
@@ -408,7 +359,6 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in behaviours)
                 {
                     _behaviours.Remove(mb);
-                    _invokers.Remove(mb);
                 }
             }
         }

@@ -171,7 +171,6 @@ namespace UnityEngine
                 Call(mb, "OnDisable");
             }
             Coroutines.Stop(mb, c => true);
-            mb._invokes.Clear();
             if (mb._awoken)
             {
                 Call(mb, "OnDestroy");

@@ -9,12 +9,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
-
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
     public class Object
@@ -29,8 +23,6 @@ namespace UnityEngine
             get { return _name; }
             set { _name = value; }
         }
-
-        public HideFlags hideFlags { get; set; }
 
         internal Object CloneRaw()
         {
@@ -277,8 +269,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public bool isStatic { get; set; }
-
         public Scene scene
         {
             get { return _scene; }
@@ -293,11 +283,6 @@ namespace UnityEngine
             var before = Lifecycle.Snapshot(this);
             _activeSelf = value;
             Lifecycle.Apply(before);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _tag == tag;
         }
 
         public T AddComponent<T>() where T : Component
@@ -362,12 +347,6 @@ namespace UnityEngine
         public T[] GetComponents<T>()
         {
             return _components.Where(c => !c._destroyed).OfType<T>().ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
         }
 
         public Component[] GetComponents(Type type)
@@ -484,21 +463,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;
@@ -540,16 +504,6 @@ namespace UnityEngine
             return EngineHost.LiveGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineHost.LiveGameObjects().Where(g => g._tag == tag && g.activeInHierarchy).ToArray();
-        }
-
     }
 
     public class Component : Object
@@ -582,16 +536,9 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
@@ -637,7 +584,6 @@ namespace UnityEngine
         internal bool _started;
         internal bool _onEnableCalled;
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        internal readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -696,49 +642,6 @@ namespace UnityEngine
         {
             Coroutines.Stop(this, c => true);
         }
-
-        public void Invoke(string methodName, float time)
-        {
-            InvokeRepeating(methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            _invokes.Add(new InvokeEntry { Method = methodName, At = Time.time + Math.Max(0f, time), Repeat = repeatRate });
-            EngineHost.TrackInvokes(this);
-        }
-
-        public void CancelInvoke()
-        {
-            _invokes.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            _invokes.RemoveAll(i => i.Method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return _invokes.Count > 0;
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return _invokes.Any(i => i.Method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-    }
-
-    internal class InvokeEntry
-    {
-        public string Method;
-        public float At;
-        public float Repeat;
     }
 
     public class ScriptableObject : Object
