@@ -9,18 +9,11 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal int _nameHash;
         internal float _normalizedTime;
-        internal float _length;
-        internal float _speed;
 
-        public bool IsName(string name) => Animator.StringToHash(name) == _nameHash || name.EndsWith("." + _name) || name == _name;
         internal string _name;
-        public int shortNameHash => _nameHash;
         public int fullPathHash => Animator.StringToHash(_name.Contains(".") ? _name : "Base Layer." + _name);
         public float normalizedTime => _normalizedTime;
-        public float length => _length;
-        public float speed => _speed;
     }
 
     public sealed class Animator : Behaviour
@@ -49,24 +42,15 @@ namespace UnityEngine
         }
 
         public float speed { get; set; } = 1f;
-        public bool isInitialized => gameObject != null && gameObject.activeInHierarchy;
 
         public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { _floats[id] = value; }
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => _floats.TryGetValue(id, out float v) ? v : 0f;
         public void SetInteger(string name, int value) { _ints[StringToHash(name)] = value; }
         public void SetInteger(int id, int value) { _ints[id] = value; }
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => _ints.TryGetValue(id, out int v) ? v : 0;
         public void SetBool(string name, bool value) { _bools[StringToHash(name)] = value; }
         public void SetBool(int id, bool value) { _bools[id] = value; }
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => _bools.TryGetValue(id, out bool v) && v;
         public void SetTrigger(string name) { _triggers.Add(StringToHash(name)); }
         public void SetTrigger(int id) { _triggers.Add(id); }
-        public void ResetTrigger(string name) { _triggers.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { _triggers.Remove(id); }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
@@ -88,25 +72,8 @@ namespace UnityEngine
             return new AnimatorStateInfo
             {
                 _name = _state,
-                _nameHash = StringToHash(_state),
-                _length = 1f,
-                _speed = speed,
                 _normalizedTime = _stateOffset + (Time.time - _stateStart) * speed
             };
-        }
-
-        public void Rebind()
-        {
-            _floats.Clear();
-            _ints.Clear();
-            _bools.Clear();
-            _triggers.Clear();
-            Play("Entry");
-        }
-
-        public void Update(float deltaTime)
-        {
-            _stateStart -= deltaTime;
         }
 
     }
@@ -262,12 +229,6 @@ namespace UnityEngine
 
         public bool isPlaying => _startTime >= 0f && _pausedAt < 0f && clip != null && (loop || Position < clip.length);
 
-        public float time
-        {
-            get { return clip == null || clip.length <= 0f ? 0f : loop ? Position % clip.length : Math.Min(Position, clip.length); }
-            set { _startTime = (_pausedAt >= 0f ? _pausedAt : Time.unscaledTime) - value / Math.Max(0.0001f, Math.Abs(pitch)); }
-        }
-
         public void Play()
         {
             _startTime = Time.unscaledTime;
@@ -290,23 +251,6 @@ namespace UnityEngine
         {
             _startTime = -1f;
             _pausedAt = -1f;
-        }
-
-        public void Pause()
-        {
-            if (_startTime >= 0f && _pausedAt < 0f)
-            {
-                _pausedAt = Time.unscaledTime;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (_pausedAt >= 0f)
-            {
-                _startTime += Time.unscaledTime - _pausedAt;
-                _pausedAt = -1f;
-            }
         }
 
     }

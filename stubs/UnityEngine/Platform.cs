@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's device side: Screen, Input (no touches, keys or mouse buttons down), SystemInfo, Handheld, Microphone (a recording clip whose
-// position advances with time, silent unless ACRCLOUD_HEARS names content playing), GUIUtility.
+// position advances with time, silent unless ACRCLOUD_HEARS names content playing).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,14 +17,6 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
-    }
-
     public static class Screen
     {
         public static int width { get; set; } = 1080;
@@ -32,8 +24,6 @@ namespace UnityEngine
         public static float dpi { get; set; } = 420f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; } = true;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
     }
 
@@ -132,8 +122,6 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static string LastMovie { get; private set; }
-
         public static bool PlayFullScreenMovie(string path)
         {
             return PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit);
@@ -151,7 +139,6 @@ namespace UnityEngine
 
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
         {
-            LastMovie = path;
             Debug.Log("Handheld.PlayFullScreenMovie: " + path);
             return true;
         }
@@ -204,11 +191,6 @@ namespace UnityEngine
             return r.Loop ? e % r.Clip.samples : Math.Min(e, r.Clip.samples);
         }
 
-    }
-
-    public static class GUIUtility
-    {
-        public static string systemCopyBuffer { get; set; } = "";
     }
 
 }
