@@ -75,32 +75,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public class TextAreaAttribute : PropertyAttribute
-    {
-        public readonly int minLines;
-        public readonly int maxLines;
-
-        public TextAreaAttribute()
-        {
-            minLines = 3;
-            maxLines = 3;
-        }
-
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-        public readonly int lines;
-
-        public MultilineAttribute()
-        {
-            lines = 3;
-        }
-
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {

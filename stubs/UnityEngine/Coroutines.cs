@@ -70,21 +70,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return _predicate(); }
-        }
-    }
-
     internal static class Coroutines
     {
         static readonly List<Coroutine> _all = new List<Coroutine>();
