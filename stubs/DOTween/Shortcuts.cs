@@ -91,11 +91,6 @@ namespace DG.Tweening
             return DOTween.Kill(target, complete);
         }
 
-        public static int DORewind(this Component target, bool includeDelay = true)
-        {
-            return DOTween.Rewind(target, includeDelay);
-        }
-
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
             return Float(target, () => target.position.y, v =>

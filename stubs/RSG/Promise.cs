@@ -90,14 +90,6 @@ namespace RSG
 
         public PromiseState CurState { get; private set; }
 
-        public static IEnumerable<IPromiseInfo> GetPendingPromises()
-        {
-            lock (Pending)
-            {
-                return Pending.ToArray();
-            }
-        }
-
         internal static int NewId()
         {
             return System.Threading.Interlocked.Increment(ref _nextId);

@@ -29,8 +29,6 @@ namespace RSG
         IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved);
 
         IPromise<TConverted> Then<TConverted>(Func<T, TConverted> transform);
-
-        IPromise Finally(Action onComplete);
     }
 
     public class Promise<T> : IPromise<T>, IPendingPromise<T>, IPromiseInfo

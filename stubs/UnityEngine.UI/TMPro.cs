@@ -145,13 +145,11 @@ namespace TMPro
         public OnChangeEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public SubmitEvent onEndEdit
         {
             get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
         }
 
         // Setting a different text (cut to the character limit, if any) shows it and fires onValueChanged.
