@@ -57,13 +57,6 @@ namespace UnityEngine.EventSystems
         {
             m_EventSystem = eventSystem;
         }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
-        }
     }
 
     public class PointerEventData : BaseEventData
@@ -201,14 +194,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return s_Systems.Count > 0 ? s_Systems[0] : null; }
-            set
-            {
-                s_Systems.Remove(value);
-                if (value != null)
-                {
-                    s_Systems.Insert(0, value);
-                }
-            }
         }
 
         public int pixelDragThreshold

@@ -21,7 +21,6 @@ namespace UnityEngine.UI
         public Graphic targetGraphic
         {
             get { return m_TargetGraphic; }
-            set { m_TargetGraphic = value; }
         }
 
         protected override void Awake()
@@ -71,7 +70,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -131,12 +129,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public SliderEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
         public float value
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
@@ -177,19 +169,16 @@ namespace UnityEngine.UI
         public RectTransform content
         {
             get { return m_Content; }
-            set { m_Content = value; }
         }
 
         public ScrollRectEvent onValueChanged
         {
             get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
         }
 
         public Vector2 velocity
         {
             get { return m_Velocity; }
-            set { m_Velocity = value; }
         }
 
         public Vector2 normalizedPosition
@@ -211,7 +200,6 @@ namespace UnityEngine.UI
         public float verticalNormalizedPosition
         {
             get { return GetNormalizedPosition(1); }
-            set { SetNormalizedPosition(value, 1); }
         }
 
         private RectTransform viewRect
