@@ -94,7 +94,6 @@ namespace Dalton
         }
 
         // The signed-in session's token (null when signed out): the game's backend auth token.
-        public string SessionToken => CurrentAccount(Load())?.token;
         public string Username => CurrentAccount(Load())?.username;
         public string Displayname => CurrentAccount(Load())?.displayName;
 
