@@ -76,17 +76,6 @@ namespace UnityEngine
         static System.Random _rng = new System.Random();
         static readonly object _lock = new object();
 
-        static int _seed;
-
-        public static void InitState(int seed)
-        {
-            lock (_lock)
-            {
-                _seed = seed;
-                _rng = new System.Random(seed);
-            }
-        }
-
         static double Next()
         {
             lock (_lock)

@@ -11,14 +11,11 @@ namespace UnityEngine.Assertions
 
 namespace UnityEngine.CrashLog
 {
-    // Records that crash reporting was started (no reports are sent).
+    // Logs that crash reporting was started (no reports are sent).
     public static class CrashReporting
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(string cloudProjectId, string appVersion = "", string appName = "")
         {
-            IsInitialized = true;
             Debug.Log("CrashReporting.Init(" + cloudProjectId + ", " + appVersion + ", " + appName + ")");
         }
     }

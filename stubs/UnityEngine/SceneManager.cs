@@ -29,7 +29,6 @@ namespace UnityEngine.SceneManagement
         internal SceneData Data => SceneManager.Find(_handle);
 
         public string name => Data?.Name;
-        public int buildIndex => Data?.BuildIndex ?? -1;
         public bool isLoaded => Data != null && Data.IsLoaded;
 
         public bool IsValid()
@@ -182,30 +181,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
             return LoadSceneAsync(NameOf(sceneBuildIndex), mode);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            return UnloadSceneAsync(GetSceneByName(sceneName));
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (!scene.IsValid() || !scene.isLoaded)
-            {
-                Debug.LogError("Scene to unload is invalid");
-                return null;
-            }
-            var op = new AsyncOperation();
-            lock (_lock)
-            {
-                _pending.Add(() =>
-                {
-                    Unload(scene.Data);
-                    op.Complete();
-                });
-            }
-            return op;
         }
 
         [Obsolete("Use UnloadSceneAsync")]
