@@ -37,7 +37,11 @@ namespace SeldeTra.Tests
         // Opens the app (its scene is not written), then puts in it what the scene holds: the installer on a SceneContext
         // and the given scene views, each view field wired to a screen-sized child holding that view (a field whose view has
         // a Factory is a prefab, kept under an inactive holder out of the scene); the launch listener passes launch args on to the main view.
-        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, params Type[] views) where TInstaller : MonoInstaller
+        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, params Type[] views) where TInstaller : MonoInstaller =>
+            OpenApp<TInstaller>(container, app, null, views);
+
+        // The same, holds (if given) putting in the prefabs' art before the context runs.
+        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
         {
             container.Resolve<LaunchAppCommand>().Execute(app, null);
             Until(() => Loaded(app.AppScene));
@@ -50,6 +54,7 @@ namespace SeldeTra.Tests
             Wire(installer, 0);
             var listener = (QuavaVioLaunchListener)View(typeof(QuavaVioLaunchListener), scene.transform, 0);
             foreach (var view in views) View(view, scene.transform, 0);
+            holds?.Invoke(installer);
             var context = scene.AddComponent<SceneContext>();
             context.Installers.Add(installer);
             context.Run();
@@ -176,70 +181,6 @@ namespace SeldeTra.Tests
             scene.SetActive(true);
             foreach (var root in roots) root.gameObject.SetActive(true);
             EngineHost.Tick();
-        }
-    
-        // An app's scene as its scene file would hold it: the installer on a SceneContext and the given scene views, each
-        // unset serialized reference a child holding that component (in the scene, a view made through a Factory or holding
-        // one, or a field named ...Prefab, is a prefab: under an inactive holder, its own parts inside it), arrays empty; the
-        // context runs (after holds, if given, puts in the prefabs' art), then the scene wakes.
-        public static GameObject AppScene<TInstaller>(Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
-        {
-            var scene = Child(null, "Scene");
-            scene.SetActive(false);
-            var prefabs = Child(null, "Prefabs").transform;
-            prefabs.gameObject.SetActive(false);
-            var installer = scene.AddComponent<TInstaller>();
-            Wire(installer, prefabs, 0);
-            foreach (var view in views) Wire(scene.AddComponent(view), prefabs, 0);
-            holds?.Invoke(installer);
-            var context = scene.AddComponent<SceneContext>();
-            context.Installers.Add(installer);
-            context.Run();
-            scene.SetActive(true);
-            EngineHost.Tick();
-            return scene;
-        }
-
-        // A prefab of the project's as it holds its parts: each unset serialized reference a child of its own, arrays empty.
-        public static void Prefab(Component prefab) => Wire(prefab, null, 0);
-
-        // A view made through a Factory.
-        private static bool Made(Type type) => type.GetNestedType("Factory") != null;
-
-        // The serialized fields of a type and its base types.
-        private static System.Collections.Generic.IEnumerable<FieldInfo> Fields(Type type)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.IsPublic || field.IsDefined(typeof(SerializeField))) yield return field;
-                }
-            }
-        }
-
-        private static void Wire(object owner, Transform prefabs, int depth)
-        {
-            if (depth < 5)
-            {
-                foreach (var field in Fields(owner.GetType()).Where(f => f.GetValue(owner) == null))
-                {
-                    var t = field.FieldType;
-                    // An abstract component (TMP_Text, Graphic) is held as its first concrete kind.
-                    t = t.IsAbstract ? t.Assembly.GetTypes().First(s => s.IsSubclassOf(t) && !s.IsAbstract) : t;
-                    if ((t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && owner is Component)
-                    {
-                        var prefab = prefabs != null && (Made(t) || field.Name.EndsWith("Prefab") || Fields(t).Any(f => Made(f.FieldType)));
-                        var go = Child((prefab ? prefabs : ((Component)owner).transform).gameObject, field.Name);
-                        var component = t == typeof(GameObject) ? null : go.GetComponent(t) ?? go.AddComponent(t);
-                        if (component != null) Wire(component, prefab ? null : prefabs, depth + 1);
-                        field.SetValue(owner, (object)component ?? go);
-                    }
-                    else if (typeof(ScriptableObject).IsAssignableFrom(t)) { var asset = ScriptableObject.CreateInstance(t); Wire(asset, prefabs, depth + 1); field.SetValue(owner, asset); }
-                    else if (t.IsArray) field.SetValue(owner, Array.CreateInstance(t.GetElementType(), 0));
-                    else if (t.IsClass && t != typeof(string) && t.GetConstructor(Type.EmptyTypes) != null) field.SetValue(owner, Activator.CreateInstance(t));
-                }
-            }
         }
     }
 }

@@ -166,12 +166,9 @@ namespace SeldeTra.Tests.Apps
             var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
             Until(() => container.Resolve<PlayerJobRepository>().GetAllPlayerJobs().Count() == 2);
             var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
-            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_chestRewardView" }) Prefab(Get<Component>(rewardViews, view));
-            var app = container.Resolve<AllSeldeTra>().ForHireApp;
-            container.Resolve<LaunchAppCommand>().Execute(app, null);
-            Until(() => Loaded(app.AppScene));
+            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_chestRewardView" }) Wire(Get<Component>(rewardViews, view), 0);
 
-            var scene = AppScene<ForHireInstaller>(null, typeof(PlayerJobListView));
+            var scene = OpenApp<ForHireInstaller>(container, container.Resolve<AllSeldeTra>().ForHireApp, typeof(PlayerJobListView));
             Get<ForHireMainView>(scene.GetComponent<ForHireInstaller>(), "_mainView").ShowPlayerJobList();
             var rows = scene.GetComponentsInChildren<PlayerJobItemView>();
             Assert.Equal(new[] { "First Steps", "Treasure Hunt" }, rows.Select(r => Get<TMP_Text>(r, "_jobTitle").text));

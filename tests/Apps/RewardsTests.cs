@@ -104,12 +104,9 @@ namespace SeldeTra.Tests.Apps
             var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
             var player = container.Resolve<PlayerController>();
             Until(() => container.Resolve<RewardCollectionUpgradeRepository>().GetAllRewardCollectionsUpgrades().Any());
-            var app = container.Resolve<AllSeldeTra>().ShopApp;
-            container.Resolve<LaunchAppCommand>().Execute(app, null);
-            Until(() => Loaded(app.AppScene));
 
             // The shop's scene, its chest and spray paint prefabs holding their art by level.
-            var scene = AppScene<ShopAppInstaller>(installer =>
+            var scene = OpenApp<ShopAppInstaller>(container, container.Resolve<AllSeldeTra>().ShopApp, installer =>
             {
                 Set(Get<ShopChestView>(installer, "_shopChestItem"), "_chestPrefabs", new[] { Child(null, "Chest") });
                 Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_spraySprites", new Sprite[2]);
