@@ -42,14 +42,17 @@ namespace SeldeTra.ContactsApp
         private SoundGroup _swishSounds;
 
         private SoundManager _soundManager;
+        private Common.ConversationRepository _conversationRepository;
         private Common.Repositories.CharacterRepository _characterRepository;
         private Common.User.PlayerController _playerController;
 
         [Inject]
-        public void Construct(Common.Repositories.CharacterRepository characterRepository,
+        public void Construct(Common.ConversationRepository conversationRepository,
+                              Common.Repositories.CharacterRepository characterRepository,
                               Common.User.PlayerController playerController,
                               SoundManager soundManager)
         {
+            _conversationRepository = conversationRepository;
             _characterRepository = characterRepository;
             _playerController = playerController;
             _soundManager = soundManager;
@@ -119,6 +122,7 @@ namespace SeldeTra.ContactsApp
 
         public void ShowChatDetails(Common.Content.Character character)
         {
+            ShowChatDetails(_conversationRepository.GetConversationForCharacter(character));
         }
 
         public void ShowChatDetails(Conversation conversation)
