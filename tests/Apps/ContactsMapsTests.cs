@@ -110,6 +110,50 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
+        public void Chats_AnUnlockedCharactersRowAndChatButtonOpenItsTenMessagesOnTheirSides_ALockedOneHasNoRow()
+        {
+            var container = SignedIn(_server, NewUser("chat"));
+            var characters = container.Resolve<CharacterRepository>();
+            Until(() => characters.GetCharacterById(203) != null);
+            // The bubble prefabs hold the user's and the character's kind of bubble.
+            var scene = OpenApp<ContactsAppInstaller>(container, container.Resolve<AllSeldeTra>().ContactsApp, installer =>
+            {
+                foreach (var field in new[] { "_userChatMessageView", "_botChatMessageView" }) Object.DestroyImmediate(Get<Component>(installer, field).gameObject);
+                Set(installer, "_userChatMessageView", Make<UserChatMessageView>());
+                Set(installer, "_botChatMessageView", Make<BotChatMessageView>());
+            });
+            var main = In<ContactsMainView>(scene);
+            var chat = Get<ChatDetailView>(main, "_chatDetailView");
+            var unlocked = new[] { characters.GetCharacterById(201), characters.GetCharacterById(203) };
+            var messages = unlocked.Select(c => Get<Common.ConversationRepository>(main, "_conversationRepository").GetConversationForCharacter(c).Messages
+                .Select(m => (m.IsRecievedMessage, m.Text)).ToArray()).ToArray();
+            void Shows(int i)
+            {
+                EngineHost.Tick();
+                Assert.Equal(unlocked[i].Name, Get<TMP_Text>(chat, "_recipientName").text);
+                Assert.Equal(10, messages[i].Length);
+                Assert.Equal(messages[i], Get<Transform>(chat, "_messages").GetComponentsInChildren<ChatMessageBubbleView>()
+                    .Select(b => (b is BotChatMessageView, Get<TMP_Text>(b, "_text").text)));
+            }
+
+            // Mordo is locked: no row.
+            var rows = In<ChatListView>(scene).GetComponentsInChildren<ChatListItemView>();
+            Assert.Equal(unlocked.Select((c, i) => (c.Name, messages[i].Last().Text)),
+                rows.Select(r => (Get<TMP_Text>(r, "_recipientName").text, Get<TMP_Text>(r, "_lastMessage").text)));
+            for (var i = 0; i < 2; i++)
+            {
+                rows[i].ShowChatDetailPage();
+                Shows(i);
+            }
+            for (var i = 0; i < 2; i++)
+            {
+                main.ShowContactDetails(unlocked[i]);
+                Get<ContactDetailView>(main, "_contactDetailView").ShowChatDetailPage();
+                Shows(i);
+            }
+        }
+
+        [Fact]
         public void WorldMapMarker_OpensItsLocationInTheCarousel()
         {
             var container = SignedIn(_server, NewUser("marker"));
