@@ -307,6 +307,21 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
+        public void ScreenNameWheel_AnotherRoll_ShowsTheNameThatConfirmSaves()
+        {
+            var container = SignedIn(_server, NewUser("roll"));
+            Until(() => Loaded(container.Resolve<AppSettings>().OverlayScene));
+            var wheel = Make<ScreenNameWheel>();
+            RunScene(wheel);
+
+            wheel.JumpToRandom();
+            wheel.ConfirmScreenName();
+            Until(() => container.Resolve<PlayerController>().HasDisplayName());
+            // The server keeps the three parts joined.
+            Assert.Equal(container.Resolve<DaltonService>().Displayname, Get<TMP_Text>(wheel, "_previewNameText").text.Replace(" ", ""));
+        }
+
+        [Fact]
         public void DrawerCredits_OnTheFirstOpening_ShowTheCreditsOfThatTime()
         {
             var container = SignedIn(_server, NewUser("drawer"));

@@ -110,9 +110,10 @@ namespace HomeOverlay
             _rightEnhancedScroller.JumpToDataIndex(rightIndex, 0.5f, 0.5f);
 
             // hacky ass force update of text every time
+            // The shared snap guard is cleared first, so the left call writes the whole new name;
+            // the right call then hits the guard with its word already in the text.
+            _lastSnapIndex = -1;
             SetName(_leftEnhancedScroller, 0, leftIndex);
-            // The cell view index 0 here, repeated for both wheels, means the right call hits the
-            // _lastSnapIndex guard whenever the left call just stored 0.
             SetName(_rightEnhancedScroller, 0, rightIndex);
         }
 
