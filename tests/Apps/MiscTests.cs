@@ -285,6 +285,31 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
+        public void Browser_APageThatFails_OpensTheErrorAppWithNoWebViewOverIt_AndAfterRecoveryTheNextLinkLoadsTheBrowserScene()
+        {
+            var us = _server.Content["country"]["configs"]["US"];
+            us["TermsOfUseUrl"] = _server.BaseUrl + "legal/terms-us";
+            us["PrivacyUrl"] = _server.BaseUrl + "uploads/privacy-us";
+            var container = SignedIn(_server, NewUser("404"));
+            var apps = container.Resolve<AppSettings>();
+            var open = false;
+            Application.logMessageReceived += (message, stack, type) =>
+                open = message.StartsWith("[EtceteraAndroid] inline web view shows") || open && !message.StartsWith("[EtceteraAndroid] inline web view closed");
+
+            Press(OpenSettings(container), "_termsOfUseButton");
+            Until(() => Loaded(apps.ErrorApp.AppScene) && !Loaded(apps.BrowserScene));
+            Assert.True(Loaded(apps.ErrorApp.AppScene));
+            Assert.False(open);
+
+            container.Resolve<AppController>().RecoverFromError(null);
+            Until(() => Loaded(apps.StartQuavaVio.AppScene));
+            Press(OpenSettings(container), "_privacyPolicyButton");
+            Until(() => open);
+            Assert.True(open);
+            Assert.True(Loaded(apps.BrowserScene));
+        }
+
+        [Fact]
         public void TopBar_ShowsCreditsAndLevel_AndTheChosenScreenName()
         {
             var container = SignedIn(_server, NewUser("bar"));

@@ -28,6 +28,8 @@ namespace Common.Browser
             _wwwAdapter = wwwAdapter;
             _diskCache = diskCache;
             _browserSceneName = appSettings.BrowserScene;
+            // The web view goes with its scene, also when an app launch (the error app) unloads it.
+            SceneManager.sceneUnloaded += scene => { if (scene.name == _browserSceneName) _inlineBrowser.Close(); };
         }
 
         /// <summary>
