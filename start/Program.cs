@@ -76,7 +76,8 @@ namespace SeldeTra.Start
         }
 
         // A prefab is the asset "Prefabs/<Name>" (the field's name): its components by type name, each with its fields.
-        // An empty prefab field gets that prefab, or without the asset a blank one holding only the field's component.
+        // An empty prefab field gets that prefab, or without the asset a blank one holding only the field's component; an
+        // empty slot of a prefab list likewise, named by the field and the slot's index.
         private static void StandInPrefabs(object holder)
         {
             var game = typeof(GlobalInstaller).Assembly;
@@ -85,26 +86,21 @@ namespace SeldeTra.Start
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var value = field.GetValue(holder);
-                    if ((field.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(field.FieldType)) && value as Object == null)
+                    string name = field.Name.TrimStart('_');
+                    name = char.ToUpperInvariant(name[0]) + name.Substring(1);
+                    if (IsPrefab(field.FieldType) && value as Object == null)
                     {
-                        string name = field.Name.TrimStart('_');
-                        var prefab = new GameObject(char.ToUpperInvariant(name[0]) + name.Substring(1));
-                        prefab.transform.SetParent(Prefabs(), false);
-                        var asset = Resources.Load<TextAsset>("Prefabs/" + prefab.name);
-                        var components = asset == null ? new JObject() : JObject.Parse(asset.text);
-                        if (field.FieldType != typeof(GameObject) && components[field.FieldType.Name] == null)
+                        field.SetValue(holder, Prefab(name, field.FieldType));
+                    }
+                    else if (value is Array slots && IsPrefab(field.FieldType.GetElementType()))
+                    {
+                        for (var i = 0; i < slots.Length; i++)
                         {
-                            components.AddFirst(new JProperty(field.FieldType.Name, new JObject()));
+                            if (slots.GetValue(i) as Object == null)
+                            {
+                                slots.SetValue(Prefab(name + i, field.FieldType.GetElementType()), i);
+                            }
                         }
-                        foreach (var entry in components.Properties())
-                        {
-                            var component = prefab.AddComponent(AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-                                .First(t => t.Name == entry.Name && typeof(Component).IsAssignableFrom(t)));
-                            JsonUtility.FromJsonOverwrite(entry.Value.ToString(), component);
-                            EngineHost.FillSerializedDefaults(component);
-                            BlankAssets(component);
-                        }
-                        field.SetValue(holder, field.FieldType == typeof(GameObject) ? prefab : prefab.GetComponent(field.FieldType));
                     }
                     else if (value != null && field.FieldType.Assembly == game && field.FieldType.IsClass && field.FieldType.IsDefined(typeof(SerializableAttribute)))
                     {
@@ -112,6 +108,29 @@ namespace SeldeTra.Start
                     }
                 }
             }
+        }
+
+        private static bool IsPrefab(Type type) => type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+
+        private static Object Prefab(string name, Type type)
+        {
+            var prefab = new GameObject(name);
+            prefab.transform.SetParent(Prefabs(), false);
+            var asset = Resources.Load<TextAsset>("Prefabs/" + prefab.name);
+            var components = asset == null ? new JObject() : JObject.Parse(asset.text);
+            if (type != typeof(GameObject) && components[type.Name] == null)
+            {
+                components.AddFirst(new JProperty(type.Name, new JObject()));
+            }
+            foreach (var entry in components.Properties())
+            {
+                var component = prefab.AddComponent(AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                    .First(t => t.Name == entry.Name && typeof(Component).IsAssignableFrom(t)));
+                JsonUtility.FromJsonOverwrite(entry.Value.ToString(), component);
+                EngineHost.FillSerializedDefaults(component);
+                BlankAssets(component);
+            }
+            return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
         }
 
         // A prefab is in no scene: it sits under an inactive holder, so it runs nothing itself, and its copies come out active.
