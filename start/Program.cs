@@ -118,7 +118,7 @@ namespace SeldeTra.Start
             prefab.transform.SetParent(Prefabs(), false);
             var asset = Resources.Load<TextAsset>("Prefabs/" + prefab.name);
             var components = asset == null ? new JObject() : JObject.Parse(asset.text);
-            if (type != typeof(GameObject) && components[type.Name] == null)
+            if (type != typeof(GameObject) && type != typeof(Transform) && components[type.Name] == null)
             {
                 components.AddFirst(new JProperty(type.Name, new JObject()));
             }
