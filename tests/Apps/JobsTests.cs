@@ -159,22 +159,31 @@ namespace SeldeTra.Tests.Apps
         [Fact]
         public void StoryPage_ListsTheStoryJobs_AndOneIsStartedFromItsRow()
         {
-            // The rows show their rewards through the reward views' prefabs, as those prefabs hold their parts; a spray paint
-            // reward's view needs the spray paint art, which no asset here holds, so the job that gives one is left out.
-            ((JArray)_server.Content["job"]).Single(j => (uint)j["id"] == 703).Remove();
             var container = SignedIn(_server, NewUser("board"));
             var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
-            Until(() => container.Resolve<PlayerJobRepository>().GetAllPlayerJobs().Count() == 2);
+            var jobs = container.Resolve<PlayerJobController>();
+            var repository = container.Resolve<PlayerJobRepository>();
+            Until(() => repository.GetAllPlayerJobs().Count() == 3 && container.Resolve<SwordRepository>().GetSwordById(101) != null);
+            // The rows show their rewards through the reward views' prefabs, as those prefabs hold their parts.
             var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
-            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_chestRewardView" }) Wire(Get<Component>(rewardViews, view), 0);
+            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_contentItemRewardView", "_chestRewardView", "_spraypaintRewardView" })
+                Wire(Get<Component>(rewardViews, view), 0);
 
             var scene = OpenApp<ForHireInstaller>(container, container.Resolve<AllSeldeTra>().ForHireApp, typeof(PlayerJobListView));
             Get<ForHireMainView>(scene.GetComponent<ForHireInstaller>(), "_mainView").ShowPlayerJobList();
-            var rows = scene.GetComponentsInChildren<PlayerJobItemView>();
-            Assert.Equal(new[] { "First Steps", "Treasure Hunt" }, rows.Select(r => Get<TMP_Text>(r, "_jobTitle").text));
+            Func<string[]> titles = () => scene.GetComponentsInChildren<PlayerJobItemView>().Select(r => Get<TMP_Text>(r, "_jobTitle").text).ToArray();
+            Assert.Equal(new[] { "First Steps", "Treasure Hunt", "Movie Night" }, titles());
+
+            // A job collected: the list is made again, the collected job last.
+            Settle(jobs.StartJob(repository.GetPlayerJobById(701)));
+            container.Resolve<SwordDetailsViewedSignal.Trigger>().Fire(container.Resolve<SwordRepository>().GetSwordById(101));
+            Until(() => jobs.GetJobState(repository.GetPlayerJobById(701)).nr == 1);
+            Settle(jobs.CompleteJob(repository.GetPlayerJobById(701)));
+            EngineHost.Tick();
+            Assert.Equal(new[] { "Treasure Hunt", "Movie Night", "First Steps" }, titles());
 
             // The row's start button: the row turns from its inactive page to its active one, at the top of the list.
-            var row = rows[1];
+            var row = scene.GetComponentsInChildren<PlayerJobItemView>()[0];
             Func<string, bool> shows = page => Get<RectTransform>(row, page).gameObject.activeSelf;
             Until(() => shows("_inactiveRect") && !shows("_activeRect"));
             row.SelectJob();
