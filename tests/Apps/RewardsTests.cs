@@ -4,6 +4,7 @@ using System.Linq;
 using Common.Content;
 using Common.Repositories;
 using Common.RewardOverlay;
+using Common.RewardOverlay.Installers;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
@@ -206,7 +207,7 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void ChestPage_AfterAChestUpgradedWithAnAd_TheNextChestIsOpenedOnce()
+        public void ChestPage_AfterAChestUpgradedWithAnAd_TheNextChestIsOpenedOnce_AndAHeldSprayPaintUpgradesTheNext()
         {
             var container = SignedIn(_server, NewUser("twice"));
             var backend = container.Resolve<BackendService>();
@@ -215,8 +216,9 @@ namespace SeldeTra.Tests.Apps
             var errors = 0;
             container.Resolve<BackendErrorSignal>().Event += (error, full, response) => errors++;
             Until(() => container.Resolve<RewardCollectionSkinRepository>().GetSkinWithId(1351) != null);
-            // The overlay scene's chest page, and each chest view from the rewards installer's prefab, with their parts;
-            // the chest's animator plays each state to its end at once.
+            // The overlay scene's chest page, and each chest and spray paint view from the rewards installer's prefabs, with
+            // their parts; the chest's animator plays each state to its end at once.
+            Wire(Get<Component>(Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller"), "_spraypaintRewardView"), 0);
             var page = Child(null, "ChestPage").AddComponent<OpenChestPageView>();
             Wire(page, 0);
             container.Inject(page);
@@ -247,9 +249,19 @@ namespace SeldeTra.Tests.Apps
 
             Show(() => Get<Button>(page, "_adButton").onClick.Invoke());
             Show(() => Get<Button>(page, "_openButton").onClick.Invoke());
+
+            // A held spray paint: the page offers it (its view beside the button), and the button spends it on the chest's upgrade.
+            Settle(backend.BuyRewardCollection(1301, 1));
+            Settle(backend.BuyRewardCollectionUpgrade(1401));
+            Show(() =>
+            {
+                Assert.True(Get<Button>(page, "_spraypaintButton").gameObject.activeSelf);
+                Get<Button>(page, "_spraypaintButton").onClick.Invoke();
+            });
             Until(() => errors > 0, 30);
             Assert.Equal(0, errors);
             Assert.Empty(_server.Player(backend.AuthToken).Me.rewardCollections.Where(c => c.amount > 0));
+            Assert.Equal(0, _server.Player(backend.AuthToken).Me.upgrades.Single(u => u.level == 2).amount);
         }
 
         [Fact]
