@@ -14,8 +14,10 @@ using SeldeTra.RewardsApp;
 using SeldeTra.RewardsApp.RewardViews;
 using SeldeTra.ShopApp;
 using SeldeTra.Stubs.GameServer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -158,6 +160,42 @@ namespace SeldeTra.Tests.Apps
             Assert.Empty(me.rewardCollections.Where(c => c.amount > 0));
             ShowAll(rewards);
             Assert.Equal(new[] { "chest 1301 level 1", "credits 50", "sword 102", "banked sword 101 sword-external-unlock" }, shown);
+            Assert.False(Loaded("RewardOverlay"));
+        }
+
+        [Fact]
+        public void Overlay_ABoughtSprayPaintsPage_ShowsItsModel_ThenTheNextRewardsPage()
+        {
+            var container = SignedIn(_server, NewUser("painted"));
+            var backend = container.Resolve<BackendService>();
+            var shown = Shown(container.Resolve<RewardController>());
+            Settle(backend.BuyRewardCollectionUpgrade(1401));
+            Settle(backend.GetCreditsFromAd(200));
+            Until(() => Loaded("RewardOverlay"));
+
+            // The overlay scene with its views and their parts, the reward views from the rewards installer's prefabs.
+            var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
+            foreach (var view in new[] { "_spraypaintRewardView", "_creditsRewardView" }) Wire(Get<Component>(rewardViews, view), 0);
+            var installer = Make<RewardOverlayInstaller>();
+            SceneManager.MoveGameObjectToScene(installer.gameObject, SceneManager.GetSceneByName("RewardOverlay"));
+            RunScene(installer);
+            var page = Get<RewardPageView>(Get<RewardMainView>(installer, "_mainView"), "_rewardPageView");
+            var spray = In<SpraypaintRewardView>(page.gameObject);
+            Assert.Equal(1, Get<Transform>(spray, "_spraypaintRoot").childCount);
+            Assert.Equal("x1", Get<TMP_Text>(spray, "_amountText").text);
+
+            // The page's skip button, then its item animation played to the end: the next reward's page.
+            void Collect()
+            {
+                Get<Button>(page, "_skipButton").onClick.Invoke();
+                Get<Animator>(page, "_itemAnimator").Play("Base Layer.ItemObtained", 0, 1f);
+            }
+            Collect();
+            Until(() => shown.Count == 2);
+            Assert.Equal("200", Get<TMP_Text>(In<CreditsRewardView>(page.gameObject), "_amountText").text);
+            Collect();
+            Until(() => !Loaded("RewardOverlay"));
+            Assert.Equal(new[] { "spray level 2", "credits 200" }, shown);
             Assert.False(Loaded("RewardOverlay"));
         }
 
