@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common;
 using Common.Content;
 using Common.Repositories;
 using Common.RewardOverlay;
@@ -9,6 +10,7 @@ using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
 using GalnoRex.Signals;
+using SeldeTra.BigBroccoliBashApp;
 using SeldeTra.History;
 using SeldeTra.RewardsApp;
 using SeldeTra.RewardsApp.RewardViews;
@@ -99,6 +101,25 @@ namespace SeldeTra.Tests.Apps
             Assert.False(Loaded("RewardOverlay"));
         }
 
+        // The shop's scene: its chest and spray paint prefabs holding their art by level, the free sword's carousel its hidden
+        // claim page and four cells (a sword image each, stacked one cell apart) that its reel moves.
+        private static GameObject OpenShop(DiContainer container) => OpenApp<ShopAppInstaller>(container, container.Resolve<AllSeldeTra>().ShopApp, installer =>
+        {
+            Set(Get<ShopChestView>(installer, "_shopChestItem"), "_chestPrefabs", new[] { Child(null, "Chest") });
+            Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_spraySprites", new Sprite[2]);
+            Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_inkSprites", new Sprite[2]);
+            var carousel = Get<ShopRandomSwordCarousel>(installer, "_randomSwordCarousel");
+            Get<GameObject>(carousel, "_ClaimPage").SetActive(false);
+            Set(carousel, "_children", Enumerable.Range(0, 4).Select(i =>
+            {
+                var cell = (RectTransform)Make<LorviVoSlotMachineItem>(carousel.transform).transform;
+                cell.gameObject.AddComponent<RawImage>();
+                cell.sizeDelta = new Vector2(100, 100);
+                cell.anchoredPosition = new Vector2(0, 150 - 100 * i);
+                return cell;
+            }).ToList());
+        });
+
         [Fact]
         public void Shop_ASprayPaintIsBoughtFromItsTile_AndRefusedWithoutEnoughCredits()
         {
@@ -108,13 +129,7 @@ namespace SeldeTra.Tests.Apps
             var player = container.Resolve<PlayerController>();
             Until(() => container.Resolve<RewardCollectionUpgradeRepository>().GetAllRewardCollectionsUpgrades().Any());
 
-            // The shop's scene, its chest and spray paint prefabs holding their art by level.
-            var scene = OpenApp<ShopAppInstaller>(container, container.Resolve<AllSeldeTra>().ShopApp, installer =>
-            {
-                Set(Get<ShopChestView>(installer, "_shopChestItem"), "_chestPrefabs", new[] { Child(null, "Chest") });
-                Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_spraySprites", new Sprite[2]);
-                Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_inkSprites", new Sprite[2]);
-            });
+            var scene = OpenShop(container);
             var panel = scene.GetComponentInChildren<ItemPanel>();
             var confirm = Get<Button>(panel, "_confirmButton");
             confirm.onClick.AddListener(() => panel.ConfirmPurchase(true));
@@ -133,6 +148,25 @@ namespace SeldeTra.Tests.Apps
             Until(() => false, 20); // time enough for a request to be answered
             Assert.Equal(1, me.upgrades.Single(u => u.level == 2).amount);
             Assert.Equal(50, me.credits);
+        }
+
+        [Fact]
+        public void Shop_TheFreeSwordTile_AfterItsAd_GivesOneOfTheFourAdSwords()
+        {
+            var container = SignedIn(_server, NewUser("lucky"));
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            Until(() => container.Resolve<SwordRepository>().GetSwordById(107) != null
+                && container.Resolve<RewardCollectionUpgradeRepository>().GetAllRewardCollectionsUpgrades().Any());
+            var scene = OpenShop(container);
+
+            // The tile's button plays an ad; after it the carousel spins, and its claim button takes the sword it stops on.
+            scene.GetComponentInChildren<ShopRandomSword>().OnFreeSwordClick();
+            var carousel = In<ShopRandomSwordCarousel>(scene);
+            Until(() => Get<GameObject>(carousel, "_ClaimPage").activeSelf);
+            carousel.OnClaimSword();
+            Until(() => me.swords.Count == 2);
+            Assert.Contains(me.swords.Last().id, new uint[] { 103, 104, 105, 107 });
+            Assert.True(container.Resolve<CooldownController>().GetDuration(2) > 0);
         }
 
         [Fact]
