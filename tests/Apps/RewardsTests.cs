@@ -1,20 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common;
 using Common.Content;
 using Common.Repositories;
 using Common.RewardOverlay;
+using Common.RewardOverlay.Installers;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
 using GalnoRex.Signals;
+using SeldeTra.BigBroccoliBashApp;
 using SeldeTra.History;
 using SeldeTra.RewardsApp;
 using SeldeTra.RewardsApp.RewardViews;
 using SeldeTra.ShopApp;
 using SeldeTra.Stubs.GameServer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -96,6 +101,25 @@ namespace SeldeTra.Tests.Apps
             Assert.False(Loaded("RewardOverlay"));
         }
 
+        // The shop's scene: its chest and spray paint prefabs holding their art by level, the free sword's carousel its hidden
+        // claim page and four cells (a sword image each, stacked one cell apart) that its reel moves.
+        private static GameObject OpenShop(DiContainer container) => OpenApp<ShopAppInstaller>(container, container.Resolve<AllSeldeTra>().ShopApp, installer =>
+        {
+            Set(Get<ShopChestView>(installer, "_shopChestItem"), "_chestPrefabs", new[] { Child(null, "Chest") });
+            Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_spraySprites", new Sprite[2]);
+            Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_inkSprites", new Sprite[2]);
+            var carousel = Get<ShopRandomSwordCarousel>(installer, "_randomSwordCarousel");
+            Get<GameObject>(carousel, "_ClaimPage").SetActive(false);
+            Set(carousel, "_children", Enumerable.Range(0, 4).Select(i =>
+            {
+                var cell = (RectTransform)Make<LorviVoSlotMachineItem>(carousel.transform).transform;
+                cell.gameObject.AddComponent<RawImage>();
+                cell.sizeDelta = new Vector2(100, 100);
+                cell.anchoredPosition = new Vector2(0, 150 - 100 * i);
+                return cell;
+            }).ToList());
+        });
+
         [Fact]
         public void Shop_ASprayPaintIsBoughtFromItsTile_AndRefusedWithoutEnoughCredits()
         {
@@ -105,13 +129,7 @@ namespace SeldeTra.Tests.Apps
             var player = container.Resolve<PlayerController>();
             Until(() => container.Resolve<RewardCollectionUpgradeRepository>().GetAllRewardCollectionsUpgrades().Any());
 
-            // The shop's scene, its chest and spray paint prefabs holding their art by level.
-            var scene = OpenApp<ShopAppInstaller>(container, container.Resolve<AllSeldeTra>().ShopApp, installer =>
-            {
-                Set(Get<ShopChestView>(installer, "_shopChestItem"), "_chestPrefabs", new[] { Child(null, "Chest") });
-                Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_spraySprites", new Sprite[2]);
-                Set(Get<ShopSprayView>(installer, "_shopSprayItem"), "_inkSprites", new Sprite[2]);
-            });
+            var scene = OpenShop(container);
             var panel = scene.GetComponentInChildren<ItemPanel>();
             var confirm = Get<Button>(panel, "_confirmButton");
             confirm.onClick.AddListener(() => panel.ConfirmPurchase(true));
@@ -130,6 +148,25 @@ namespace SeldeTra.Tests.Apps
             Until(() => false, 20); // time enough for a request to be answered
             Assert.Equal(1, me.upgrades.Single(u => u.level == 2).amount);
             Assert.Equal(50, me.credits);
+        }
+
+        [Fact]
+        public void Shop_TheFreeSwordTile_AfterItsAd_GivesOneOfTheFourAdSwords()
+        {
+            var container = SignedIn(_server, NewUser("lucky"));
+            var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
+            Until(() => container.Resolve<SwordRepository>().GetSwordById(107) != null
+                && container.Resolve<RewardCollectionUpgradeRepository>().GetAllRewardCollectionsUpgrades().Any());
+            var scene = OpenShop(container);
+
+            // The tile's button plays an ad; after it the carousel spins, and its claim button takes the sword it stops on.
+            scene.GetComponentInChildren<ShopRandomSword>().OnFreeSwordClick();
+            var carousel = In<ShopRandomSwordCarousel>(scene);
+            Until(() => Get<GameObject>(carousel, "_ClaimPage").activeSelf);
+            carousel.OnClaimSword();
+            Until(() => me.swords.Count == 2);
+            Assert.Contains(me.swords.Last().id, new uint[] { 103, 104, 105, 107 });
+            Assert.True(container.Resolve<CooldownController>().GetDuration(2) > 0);
         }
 
         [Fact]
@@ -157,6 +194,42 @@ namespace SeldeTra.Tests.Apps
             Assert.Empty(me.rewardCollections.Where(c => c.amount > 0));
             ShowAll(rewards);
             Assert.Equal(new[] { "chest 1301 level 1", "credits 50", "sword 102", "banked sword 101 sword-external-unlock" }, shown);
+            Assert.False(Loaded("RewardOverlay"));
+        }
+
+        [Fact]
+        public void Overlay_ABoughtSprayPaintsPage_ShowsItsModel_ThenTheNextRewardsPage()
+        {
+            var container = SignedIn(_server, NewUser("painted"));
+            var backend = container.Resolve<BackendService>();
+            var shown = Shown(container.Resolve<RewardController>());
+            Settle(backend.BuyRewardCollectionUpgrade(1401));
+            Settle(backend.GetCreditsFromAd(200));
+            Until(() => Loaded("RewardOverlay"));
+
+            // The overlay scene with its views and their parts, the reward views from the rewards installer's prefabs.
+            var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
+            foreach (var view in new[] { "_spraypaintRewardView", "_creditsRewardView" }) Wire(Get<Component>(rewardViews, view), 0);
+            var installer = Make<RewardOverlayInstaller>();
+            SceneManager.MoveGameObjectToScene(installer.gameObject, SceneManager.GetSceneByName("RewardOverlay"));
+            RunScene(installer);
+            var page = Get<RewardPageView>(Get<RewardMainView>(installer, "_mainView"), "_rewardPageView");
+            var spray = In<SpraypaintRewardView>(page.gameObject);
+            Assert.Equal(1, Get<Transform>(spray, "_spraypaintRoot").childCount);
+            Assert.Equal("x1", Get<TMP_Text>(spray, "_amountText").text);
+
+            // The page's skip button, then its item animation played to the end: the next reward's page.
+            void Collect()
+            {
+                Get<Button>(page, "_skipButton").onClick.Invoke();
+                Get<Animator>(page, "_itemAnimator").Play("Base Layer.ItemObtained", 0, 1f);
+            }
+            Collect();
+            Until(() => shown.Count == 2);
+            Assert.Equal("200", Get<TMP_Text>(In<CreditsRewardView>(page.gameObject), "_amountText").text);
+            Collect();
+            Until(() => !Loaded("RewardOverlay"));
+            Assert.Equal(new[] { "spray level 2", "credits 200" }, shown);
             Assert.False(Loaded("RewardOverlay"));
         }
 
@@ -206,7 +279,7 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void ChestPage_AfterAChestUpgradedWithAnAd_TheNextChestIsOpenedOnce()
+        public void ChestPage_AfterAChestUpgradedWithAnAd_TheNextChestIsOpenedOnce_AndAHeldSprayPaintUpgradesTheNext()
         {
             var container = SignedIn(_server, NewUser("twice"));
             var backend = container.Resolve<BackendService>();
@@ -215,8 +288,9 @@ namespace SeldeTra.Tests.Apps
             var errors = 0;
             container.Resolve<BackendErrorSignal>().Event += (error, full, response) => errors++;
             Until(() => container.Resolve<RewardCollectionSkinRepository>().GetSkinWithId(1351) != null);
-            // The overlay scene's chest page, and each chest view from the rewards installer's prefab, with their parts;
-            // the chest's animator plays each state to its end at once.
+            // The overlay scene's chest page, and each chest and spray paint view from the rewards installer's prefabs, with
+            // their parts; the chest's animator plays each state to its end at once.
+            Wire(Get<Component>(Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller"), "_spraypaintRewardView"), 0);
             var page = Child(null, "ChestPage").AddComponent<OpenChestPageView>();
             Wire(page, 0);
             container.Inject(page);
@@ -247,9 +321,19 @@ namespace SeldeTra.Tests.Apps
 
             Show(() => Get<Button>(page, "_adButton").onClick.Invoke());
             Show(() => Get<Button>(page, "_openButton").onClick.Invoke());
+
+            // A held spray paint: the page offers it (its view beside the button), and the button spends it on the chest's upgrade.
+            Settle(backend.BuyRewardCollection(1301, 1));
+            Settle(backend.BuyRewardCollectionUpgrade(1401));
+            Show(() =>
+            {
+                Assert.True(Get<Button>(page, "_spraypaintButton").gameObject.activeSelf);
+                Get<Button>(page, "_spraypaintButton").onClick.Invoke();
+            });
             Until(() => errors > 0, 30);
             Assert.Equal(0, errors);
             Assert.Empty(_server.Player(backend.AuthToken).Me.rewardCollections.Where(c => c.amount > 0));
+            Assert.Equal(0, _server.Player(backend.AuthToken).Me.upgrades.Single(u => u.level == 2).amount);
         }
 
         [Fact]
