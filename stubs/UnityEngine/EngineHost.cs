@@ -1,5 +1,5 @@
 // Stand-in for the engine's native host: the frame loop (EngineHost.Tick), object registry, destroy queue,
-// application quit messages, and Time / Debug.
+// application pause/focus and quit messages, the device's input for the frames that follow, and Time / Debug.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -152,6 +152,54 @@ namespace UnityEngine
             Array.Clear(Input._mouse, 0, 3);
             Array.Clear(Input._mouseBefore, 0, 3);
             IsQuitting = false;
+        }
+
+        // Input state for the frames that follow (the device's touches, keys, mouse and accelerometer).
+        public static void SetTouches(params Touch[] touches)
+        {
+            Input._touches = touches ?? new Touch[0];
+        }
+
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down)
+            {
+                Input._keys.Add(key);
+            }
+            else
+            {
+                Input._keys.Remove(key);
+            }
+        }
+
+        public static void SetMouse(int button, bool down, Vector3 position)
+        {
+            Input._mouse[button] = down;
+            Input.mousePosition = position;
+        }
+
+        public static void SetAcceleration(Vector3 acceleration)
+        {
+            Input.acceleration = acceleration;
+        }
+
+        // The app goes to the background or comes back: the next frame sends focus and pause to the live behaviours.
+        public static void SetPaused(bool paused)
+        {
+            RunOnMainThread(() =>
+            {
+                // Going: focus lost, then paused; coming back: resumed, then focus.
+                foreach (string message in paused ? new[] { "OnApplicationFocus", "OnApplicationPause" } : new[] { "OnApplicationPause", "OnApplicationFocus" })
+                {
+                    foreach (MonoBehaviour mb in Behaviours())
+                    {
+                        if (mb._awoken && !mb._destroyed)
+                        {
+                            Lifecycle.Call(mb, message, message == "OnApplicationPause" ? paused : !paused);
+                        }
+                    }
+                }
+            });
         }
 
         public static void Quit()

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's device side: Screen, Input (no touches, keys or mouse buttons down), SystemInfo, Handheld, Microphone (a recording clip whose
+// Stand-in for UnityEngine's device side: Screen, Input (state that a test or the start sets through
+// EngineHost.SetTouches/SetKey/SetMouse/SetAcceleration), SystemInfo, Handheld, Microphone (a recording clip whose
 // position advances with time, silent unless ACRCLOUD_HEARS names content playing).
 using System;
 using System.Collections.Generic;
