@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's built-in components as plain state holders (no rendering, physics or sound output):
-// Camera, Canvas, CanvasGroup, CanvasRenderer, renderers, colliders; plus RectOffset, RectTransformUtility,
+// Camera, Canvas, CanvasGroup, CanvasRenderer, renderers, colliders (a 2D circle's overlap test); plus RectOffset, RectTransformUtility,
 // Gizmos, LayerMask and Physics2D queries against the live colliders.
 using System;
 using System.Collections.Generic;
@@ -223,9 +223,23 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
+        public Vector2 offset { get; set; }
+
         public virtual bool OverlapPoint(Vector2 point)
         {
             return false;
+        }
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+
+        public override bool OverlapPoint(Vector2 point)
+        {
+            Vector3 c = transform.TransformPoint(offset);
+            float r = radius * Math.Max(Math.Abs(transform.lossyScale.x), Math.Abs(transform.lossyScale.y));
+            return ((Vector2)c - point).sqrMagnitude <= r * r;
         }
     }
 
