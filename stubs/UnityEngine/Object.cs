@@ -11,6 +11,11 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
+    public class MissingReferenceException : SystemException
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Object
     {
         static int _nextId;
@@ -515,9 +520,17 @@ namespace UnityEngine
             get { return _gameObject; }
         }
 
+        // As in the engine, a destroyed component's transform is no longer there.
         public Transform transform
         {
-            get { return _gameObject?._transform; }
+            get
+            {
+                if (_destroyed)
+                {
+                    throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+                }
+                return _gameObject?._transform;
+            }
         }
 
         public override string name
