@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CalvaVan.UI;
 using Common.Content;
 using Common.Repositories;
 using Common.RewardOverlay;
+using Common.Signals;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
@@ -13,8 +15,10 @@ using SeldeTra.RewardsApp;
 using SeldeTra.RewardsApp.RewardViews;
 using SeldeTra.ShopApp;
 using SeldeTra.Stubs.GameServer;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -271,6 +275,49 @@ namespace SeldeTra.Tests.Apps
             ShowAll(rewards);
             Assert.True(closed);
             Assert.Equal(new[] { "character 202" }, shown);
+        }
+
+        // The reward overlay's scene as it holds its views, built in it once it has loaded: the installer's main view
+        // showing each reward on its page group's pages, the sword page played by the installer's sword views.
+        private static SwordAnimationsMainView OverlayViews()
+        {
+            var name = Resources.Load<AppSettings>("AppSettings").RewardScene;
+            Until(() => Loaded(name));
+            var installer = Make<RewardOverlayInstaller>();
+            var main = Get<RewardMainView>(installer, "_mainView");
+            var swordView = Get<SwordAnimationsMainView>(installer, "_swordAnimationsMainView");
+            swordView.gameObject.AddComponent<CanvasGroup>();
+            Wire(swordView, 1);
+            Set(main, "_swordPageView", Get<SwordAnimationsController>(installer, "_swordAnimationsMainController"));
+            foreach (var page in new[] { "_rewardPage", "_swordPage", "_chestPage" })
+                Get<Page>(main, page).transform.SetParent(Get<PageGroup>(main, "_rewardsPageGroup").transform, false);
+            SceneManager.MoveGameObjectToScene(installer.gameObject, SceneManager.GetSceneByName(name));
+            RunScene(installer);
+            return swordView;
+        }
+
+        [Fact]
+        public void SwordPage_AnOwnedSwordBoughtAcrossAWholeLevel_ShowsTheLevelUp_AlsoAfterAnAppLaunchUnloadedAnEarlierPage()
+        {
+            // The start sword is one xp short of level 2.
+            _server.Content["start_state"]["swords"][0]["xp"] = 4;
+            var container = SignedIn(_server, NewUser("leveller"));
+            var backend = container.Resolve<BackendService>();
+            var levelled = new List<uint>();
+            container.Resolve<SwordLevelledUpSignal>().Event += sword => levelled.Add(sword.Id);
+
+            // A new sword's page plays; an app launch unloads the overlay before it ends.
+            Settle(backend.BuySword(102));
+            var first = OverlayViews();
+            Until(() => first.GetComponent<CanvasGroup>().alpha == 1f);
+            container.Resolve<LaunchAppCommand>().Execute(container.Resolve<AllSeldeTra>().ShopApp, null);
+            Until(() => !Loaded("RewardOverlay"));
+
+            Settle(backend.BuySword(101));
+            var page = OverlayViews();
+            Until(() => levelled.Any(), 2000);
+            Assert.Equal(new[] { 101u }, levelled);
+            Assert.Equal("2", Get<TextMeshProUGUI>(page, "_level").text);
         }
     }
 }
