@@ -42,9 +42,9 @@ namespace SeldeTra.Tests.Apps
 
         // The minigame launched as the launchpad does, its scene holding the parts: one object per part of the game's own
         // types (the controller's parts shared by the fields that name them), blank objects, components and assets for the
-        // rest; injected from the ProjectContext (the scene has no installer), then shown. The tree's item pools are not
-        // set up, so its spawning logs errors: only the start screen's, game over's and claim's paths are used.
-        private static LorviVoMinigameController Minigame(DiContainer container)
+        // rest; injected from the ProjectContext (the scene has no installer), then shown. Unless holds puts in the tree's
+        // items and pool, the tree's spawning logs errors: only the start screen's, game over's and claim's paths are used.
+        private static LorviVoMinigameController Minigame(DiContainer container, Action<LorviVoMinigameController> holds = null)
         {
             var app = container.Resolve<AllSeldeTra>().CommunityChallengeApp;
             container.Resolve<LaunchAppCommand>().Execute(app, null);
@@ -59,6 +59,7 @@ namespace SeldeTra.Tests.Apps
             var pay = Child(Get<GameObject>(begin, "_delayedContinue"), "Pay").AddComponent<Button>();
             Child(pay.gameObject, "Label").AddComponent<TextMeshProUGUI>();
             Set(begin, "_payButtons", new[] { pay });
+            holds?.Invoke(controller);
             foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true)) container.Inject(mb);
             root.SetActive(true);
             EngineHost.Tick();
@@ -222,6 +223,46 @@ namespace SeldeTra.Tests.Apps
             // One play: 30 credits; 60 points: a level 2 chest.
             Assert.Equal(credits + 30, player.GetCredits());
             Assert.Contains(_server.Player(backend.AuthToken).Me.rewardCollections, c => c.id == 1301 && c.level == 2);
+        }
+
+        [Fact]
+        public void ASwipeAcrossASpawnedItem_CutsIt_AndTheRoundsScoreRises()
+        {
+            var container = SignedIn(_server, NewUser("cutter"));
+            var game = Minigame(container, controller =>
+            {
+                // What the scene holds: a tier of a minute, pieces two units apart, a trunk three units wide, level swipes,
+                // and a pool of the tree's branch (a circle of half a unit) and the combo's number.
+                var manager = controller.ObjectManager;
+                Set(Get<List<LorviVoTier>>(Get<LorviVoTiers>(manager, "_tiers"), "_tiers").Single(), "_duration", 60);
+                Set(manager, "_verticalDistance", new AnimationCurve(new Keyframe(0f, 2f)));
+                Set(controller.Swipe, "_trunkTopLeft", new Vector2(-1.5f, 20f));
+                Set(controller.Swipe, "_trunkBotRight", new Vector2(1.5f, -5f));
+                var prefabs = Child(null, "Prefabs");
+                prefabs.SetActive(false);
+                var branch = Child(prefabs, "Branch");
+                branch.AddComponent<LorviVoObject>();
+                branch.AddComponent<CircleCollider2D>().radius = 0.5f;
+                Set(Get<LorviVoItem>(manager, "_branchItem"), "_prefab", branch);
+                var number = Child(prefabs, "ComboNumber");
+                Child(number, "Text").AddComponent<TextMeshPro>();
+                Child(controller.gameObject, "Pool").AddComponent<CalvaVan.Utils.ObjectPool>().Pools.AddRange(new[] { branch, number }.Select(p => new Pool { Prefab = p, PreloadAmount = 3 }));
+            });
+            game.IsPlayable = true;
+            var tree = Get<List<GameObject>>(game.ObjectManager, "_treeObjects");
+            var item = tree.OrderBy(o => o.transform.position.y).First();
+
+            // The finger drags fast across the trunk, passing just under the item.
+            var camera = game.Camera;
+            var y = item.transform.position.y - 0.6f;
+            EngineHost.SetMouse(0, true, camera.WorldToScreenPoint(new Vector3(-2f, y, 0f)));
+            EngineHost.Tick();
+            EngineHost.SetMouse(0, true, camera.WorldToScreenPoint(new Vector3(2f, y, 0f)));
+            EngineHost.Tick();
+            EngineHost.SetMouse(0, false, camera.WorldToScreenPoint(new Vector3(2f, y, 0f)));
+            Until(() => game.Score.CurrentScore > 0);
+            Assert.Equal(1, game.Score.CurrentScore);
+            Assert.DoesNotContain(item, tree);
         }
     }
 }
