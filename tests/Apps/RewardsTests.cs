@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CalvaVan.UI;
 using Common;
 using Common.Content;
 using Common.Repositories;
 using Common.RewardOverlay;
 using Common.RewardOverlay.Installers;
+using Common.Signals;
 using Common.User;
 using GalnoRex;
 using GalnoRex.Content;
@@ -210,10 +212,7 @@ namespace SeldeTra.Tests.Apps
             // The overlay scene with its views and their parts, the reward views from the rewards installer's prefabs.
             var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
             foreach (var view in new[] { "_spraypaintRewardView", "_creditsRewardView" }) Wire(Get<Component>(rewardViews, view), 0);
-            var installer = Make<RewardOverlayInstaller>();
-            SceneManager.MoveGameObjectToScene(installer.gameObject, SceneManager.GetSceneByName("RewardOverlay"));
-            RunScene(installer);
-            var page = Get<RewardPageView>(Get<RewardMainView>(installer, "_mainView"), "_rewardPageView");
+            var page = Get<RewardPageView>(Get<RewardMainView>(OverlayViews(), "_mainView"), "_rewardPageView");
             var spray = In<SpraypaintRewardView>(page.gameObject);
             Assert.Equal(1, Get<Transform>(spray, "_spraypaintRoot").childCount);
             Assert.Equal("x1", Get<TMP_Text>(spray, "_amountText").text);
@@ -355,6 +354,49 @@ namespace SeldeTra.Tests.Apps
             ShowAll(rewards);
             Assert.True(closed);
             Assert.Equal(new[] { "character 202" }, shown);
+        }
+
+        // The reward overlay's scene as it holds its views, built in it once it has loaded: the installer's main view
+        // showing each reward on its page group's pages, the sword page played by the installer's sword views.
+        private static RewardOverlayInstaller OverlayViews()
+        {
+            var name = Resources.Load<AppSettings>("AppSettings").RewardScene;
+            Until(() => Loaded(name));
+            var installer = Make<RewardOverlayInstaller>();
+            var main = Get<RewardMainView>(installer, "_mainView");
+            var swordView = Get<SwordAnimationsMainView>(installer, "_swordAnimationsMainView");
+            swordView.gameObject.AddComponent<CanvasGroup>();
+            Wire(swordView, 1);
+            Set(main, "_swordPageView", Get<SwordAnimationsController>(installer, "_swordAnimationsMainController"));
+            foreach (var page in new[] { "_rewardPage", "_swordPage", "_chestPage" })
+                Get<Page>(main, page).transform.SetParent(Get<PageGroup>(main, "_rewardsPageGroup").transform, false);
+            SceneManager.MoveGameObjectToScene(installer.gameObject, SceneManager.GetSceneByName(name));
+            RunScene(installer);
+            return installer;
+        }
+
+        [Fact]
+        public void SwordPage_AnOwnedSwordBoughtAcrossAWholeLevel_ShowsTheLevelUp_AlsoAfterAnAppLaunchUnloadedAnEarlierPage()
+        {
+            // The start sword is one xp short of level 2.
+            _server.Content["start_state"]["swords"][0]["xp"] = 4;
+            var container = SignedIn(_server, NewUser("leveller"));
+            var backend = container.Resolve<BackendService>();
+            var levelled = new List<uint>();
+            container.Resolve<SwordLevelledUpSignal>().Event += sword => levelled.Add(sword.Id);
+
+            // A new sword's page plays; an app launch unloads the overlay before it ends.
+            Settle(backend.BuySword(102));
+            var first = Get<SwordAnimationsMainView>(OverlayViews(), "_swordAnimationsMainView");
+            Until(() => first.GetComponent<CanvasGroup>().alpha == 1f);
+            container.Resolve<LaunchAppCommand>().Execute(container.Resolve<AllSeldeTra>().ShopApp, null);
+            Until(() => !Loaded("RewardOverlay"));
+
+            Settle(backend.BuySword(101));
+            var page = Get<SwordAnimationsMainView>(OverlayViews(), "_swordAnimationsMainView");
+            Until(() => levelled.Any(), 2000);
+            Assert.Equal(new[] { 101u }, levelled);
+            Assert.Equal("2", Get<TextMeshProUGUI>(page, "_level").text);
         }
     }
 }
