@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Common.RewardOverlay.Installers;
 using SeldeTra.History;
 using Xunit;
 using Zenject;
@@ -91,6 +92,13 @@ namespace SeldeTra.Tests
                     else if (t.IsClass && t != typeof(string) && t.GetConstructor(Type.EmptyTypes) != null) field.SetValue(view, Activator.CreateInstance(t));
                 }
             }
+        }
+
+        // The rewards installer's reward view prefabs, their parts put in as the prefabs hold them.
+        public static void RewardViews(params string[] views)
+        {
+            var installer = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
+            foreach (var view in views) Wire(Get<Component>(installer, view), 0);
         }
 
         public static T In<T>(GameObject scene) where T : Component => scene.GetComponentsInChildren<T>(true).First();

@@ -165,9 +165,7 @@ namespace SeldeTra.Tests.Apps
             var repository = container.Resolve<PlayerJobRepository>();
             Until(() => repository.GetAllPlayerJobs().Count() == 3 && container.Resolve<SwordRepository>().GetSwordById(101) != null);
             // The rows show their rewards through the reward views' prefabs, as those prefabs hold their parts.
-            var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
-            foreach (var view in new[] { "_creditsRewardView", "_swordRewardView", "_contentItemRewardView", "_chestRewardView", "_spraypaintRewardView" })
-                Wire(Get<Component>(rewardViews, view), 0);
+            RewardViews("_creditsRewardView", "_swordRewardView", "_contentItemRewardView", "_chestRewardView", "_spraypaintRewardView");
 
             var scene = OpenApp<ForHireInstaller>(container, container.Resolve<AllSeldeTra>().ForHireApp, typeof(PlayerJobListView));
             Get<ForHireMainView>(scene.GetComponent<ForHireInstaller>(), "_mainView").ShowPlayerJobList();

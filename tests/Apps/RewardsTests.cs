@@ -210,8 +210,7 @@ namespace SeldeTra.Tests.Apps
             Until(() => Loaded("RewardOverlay"));
 
             // The overlay scene with its views and their parts, the reward views from the rewards installer's prefabs.
-            var rewardViews = Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller");
-            foreach (var view in new[] { "_spraypaintRewardView", "_creditsRewardView" }) Wire(Get<Component>(rewardViews, view), 0);
+            RewardViews("_spraypaintRewardView", "_creditsRewardView");
             var page = Get<RewardPageView>(Get<RewardMainView>(OverlayViews(), "_mainView"), "_rewardPageView");
             var spray = In<SpraypaintRewardView>(page.gameObject);
             Assert.Equal(1, Get<Transform>(spray, "_spraypaintRoot").childCount);
@@ -289,7 +288,7 @@ namespace SeldeTra.Tests.Apps
             Until(() => container.Resolve<RewardCollectionSkinRepository>().GetSkinWithId(1351) != null);
             // The overlay scene's chest page, and each chest and spray paint view from the rewards installer's prefabs, with
             // their parts; the chest's animator plays each state to its end at once.
-            Wire(Get<Component>(Resources.Load<RewardGlobalInstaller>("RewardGlobalInstaller"), "_spraypaintRewardView"), 0);
+            RewardViews("_spraypaintRewardView");
             var page = Child(null, "ChestPage").AddComponent<OpenChestPageView>();
             Wire(page, 0);
             container.Inject(page);
