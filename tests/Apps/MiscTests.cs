@@ -5,6 +5,7 @@ using Common.Login;
 using Common.Repositories;
 using Common.User;
 using Dalton;
+using EnhancedUI.EnhancedScroller;
 using GalnoRex;
 using GalnoRex.Signals;
 using HomeOverlay;
@@ -332,18 +333,33 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void ScreenNameWheel_AnotherRoll_ShowsTheNameThatConfirmSaves()
+        public void ScreenNameWheel_TheLowestRollAndSnapsByHand_ShowTheNameThatConfirmSaves()
         {
             var container = SignedIn(_server, NewUser("roll"));
             Until(() => Loaded(container.Resolve<AppSettings>().OverlayScene));
             var wheel = Make<ScreenNameWheel>();
             RunScene(wheel);
 
-            wheel.JumpToRandom();
+            // The engine's random gives its lowest value: the first words and the lowest number.
+            var random = typeof(UnityEngine.Random).GetField("_rng", BindingFlags.Static | BindingFlags.NonPublic);
+            var engineRandom = random.GetValue(null);
+            random.SetValue(null, new LowestRandom());
+            try { wheel.JumpToRandom(); }
+            finally { random.SetValue(null, engineRandom); }
+            // Both wheels turned by hand to their second word, which is the same cell index on both.
+            foreach (var scroller in new[] { "_rightEnhancedScroller", "_leftEnhancedScroller" }.Select(f => Get<EnhancedScroller>(wheel, f)))
+                scroller.scrollerSnapped(scroller, 1, 1);
             wheel.ConfirmScreenName();
             Until(() => container.Resolve<PlayerController>().HasDisplayName());
             // The server keeps the three parts joined.
-            Assert.Equal(container.Resolve<DaltonService>().Displayname, Get<TMP_Text>(wheel, "_previewNameText").text.Replace(" ", ""));
+            var shown = Get<List<string>>(wheel, "_leftNames")[1] + Get<List<string>>(wheel, "_rightNames")[1] + "0001";
+            Assert.Equal(shown, container.Resolve<DaltonService>().Displayname);
+            Assert.Equal(shown, Get<TMP_Text>(wheel, "_previewNameText").text.Replace(" ", ""));
+        }
+
+        private class LowestRandom : System.Random
+        {
+            public override int Next(int minValue, int maxValue) => minValue;
         }
 
         [Fact]

@@ -32,12 +32,6 @@ namespace HomeOverlay
 
         #region Properties
 
-        /// <summary>
-        /// Shared by both wheels, so a snap on one wheel at the same cell view index as the last
-        /// snap on the other is ignored.
-        /// </summary>
-        private int _lastSnapIndex = -1;
-
         private PlayerController _playerController;
         private string _leftPart;
         private string _rightPart;
@@ -102,17 +96,14 @@ namespace HomeOverlay
 
             _leftPart = _leftNames[leftIndex];
             _rightPart = _rightNames[rightIndex];
-            // Range with ints excludes the maximum, so this yields 0 to 9998; formatted with
+            // Range with ints excludes the maximum, so this yields 1 to 9999; formatted with
             // "0000", 42 shows as "0042".
-            _randomNumber = UnityRandom.Range(0, 9999);
+            _randomNumber = UnityRandom.Range(1, 10000);
 
             _leftEnhancedScroller.JumpToDataIndex(leftIndex, 0.5f, 0.5f);
             _rightEnhancedScroller.JumpToDataIndex(rightIndex, 0.5f, 0.5f);
 
             // hacky ass force update of text every time
-            // The shared snap guard is cleared first, so the left call writes the whole new name;
-            // the right call then hits the guard with its word already in the text.
-            _lastSnapIndex = -1;
             SetName(_leftEnhancedScroller, 0, leftIndex);
             SetName(_rightEnhancedScroller, 0, rightIndex);
         }
@@ -145,7 +136,7 @@ namespace HomeOverlay
 
         public void ConfirmScreenName()
         {
-            // A random number of 0 is treated as not chosen, so a roll of 0 blocks confirmation.
+            // A random number of 0 is treated as not chosen.
             if (string.IsNullOrEmpty(_leftPart) || string.IsNullOrEmpty(_rightPart) || _randomNumber == 0) return;
 
             // The server receives the three parts separately; the number is zero-padded to four
@@ -156,9 +147,6 @@ namespace HomeOverlay
 
         private void SetName(EnhancedScroller scroller, int snapCellViewIndex, int snapDataIndex)
         {
-            if (snapCellViewIndex == _lastSnapIndex) return;
-            _lastSnapIndex = snapCellViewIndex;
-
             var name = GetNames(scroller)[snapDataIndex];
 
             if (scroller == _leftEnhancedScroller)
