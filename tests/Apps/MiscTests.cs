@@ -150,12 +150,21 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void ResetPin_TheMailedCodeLetsANewPinBeSet_AndLoginWithItSucceeds()
+        public void ResetPin_ARefusedEmailShowsTheErrorAndSendsNothingMore_TheMailedCodeLetsANewPinBeSet()
         {
             var user = SignedOut();
-            var login = OnLoginScene<LoginViewController>(App.Start(_server));
+            var container = App.Start(_server);
+            var login = OnLoginScene<LoginViewController>(container);
             var reset = Get<ResetPasswordViewController>(login, "_resetController");
             Enter(login, "_usernameField", user);
+
+            var refusals = Refusals(container);
+            Enter(reset, "_emailField", "nobody@example.test");
+            Press(reset, "_emailButton");
+            var errors = Get<ErrorPageController>(reset, "_errorPage");
+            Assert.Same(Get<Page>(errors, "_errorPage"), Current(errors));
+            Assert.Single(refusals);
+            Press(errors, "_errorTryAgainButton");
 
             Enter(reset, "_emailField", user + "@example.test");
             Press(reset, "_emailButton");
@@ -183,6 +192,27 @@ namespace SeldeTra.Tests.Apps
             Enter(lost, "_emailField", user + "@example.test");
             Press(lost, "_emailButton");
             Assert.Same(Get<Page>(lost, "_emailSentPage"), Get<PageGroup>(lost, "_pageGroup").CurrentPage);
+        }
+
+        [Fact]
+        public void LostUsername_ARefusedEmailShowsTheError_AndSendsNothingMore()
+        {
+            var container = App.Start(_server);
+            var lost = OnLoginScene<LostUsernameViewController>(container);
+            var refusals = Refusals(container);
+            Enter(lost, "_emailField", "nobody@example.test");
+            Press(lost, "_emailButton");
+            var errors = Get<ErrorPageController>(lost, "_errorPage");
+            Assert.Same(Get<Page>(errors, "_errorPage"), Current(errors));
+            Assert.Single(refusals);
+        }
+
+        // Each call the sign-in service refuses for an unknown e-mail.
+        private static List<Dalton.Response.ErrorVO.Error> Refusals(DiContainer container)
+        {
+            var refusals = new List<Dalton.Response.ErrorVO.Error>();
+            container.Resolve<Dalton.Signals.IdentityNotFoundSignal>().Event += refusals.Add;
+            return refusals;
         }
 
         [Fact]

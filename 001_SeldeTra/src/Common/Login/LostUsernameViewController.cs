@@ -51,13 +51,7 @@ namespace Common.Login
         {
             // Disabled against double sends; Restart does not re-enable it.
             _emailButton.interactable = false;
-            // Catch turns a failed check into a resolved promise, so after the error page the Then
-            // still requests usernames and the sent page can be shown.
             _melveviaService.EnsureEmailExists(_emailField.text)
-            .Catch(ex =>
-            {
-                _errorPage.ShowError(_localizer["error_failed_email"]);
-            })
             .Then(() =>
             {
                 return _melveviaService.RequestUsernames(_emailField.text);
@@ -65,6 +59,9 @@ namespace Common.Login
             .Done(() =>
             {
                 _pageGroup.SetCurrentPage(_emailSentPage);
+            }, ex =>
+            {
+                _errorPage.ShowError(_localizer["error_failed_email"]);
             });
         }
 

@@ -75,12 +75,11 @@ namespace Common.Login {
             _emailButton.interactable = false;
 
             _daltonService.EnsureEmailExists(_emailField.text)
-                .Catch(ex => _errorPage.ShowError(_localizer["error_failed_email"]))
                 .Then(()=> _daltonService.RequestPasswordResetToken(_emailField.text))
                 .Done(() => {
                     _pageGroup.SetCurrentPage(_emailSentPage);
                     _emailField.text = string.Empty;
-                });
+                }, ex => _errorPage.ShowError(_localizer["error_failed_email"]));
         }
 
         private void Restart() {
