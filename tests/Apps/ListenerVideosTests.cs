@@ -95,7 +95,7 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void PlayingAnEpisode_WithASwordChoice_CreatesTheStory()
+        public void PlayingAnEpisode_WithASwordChoice_CreatesTheStory_AndClosingALaterClipReportsTheStop()
         {
             var container = SignedIn(_server, NewUser("vid"));
             var choice = VideoPlayerPrefab();
@@ -113,6 +113,21 @@ namespace SeldeTra.Tests.Apps
             var player = _server.Player(container.Resolve<BackendService>().AuthToken);
             Until(() => player.Me.storyCombinations.Any());
             Assert.Equal(new[] { "102" }, player.Me.storyCombinations.Single(s => s.id == 401).combinations);
+
+            // Played again and closed during the clip after the choice: the stop is reported, not a view.
+            Common.Content.EpisodeVideo stopped = null;
+            container.Resolve<EpisodeVideoStoppedSignal>().Event += v => stopped = v;
+            viewed = null;
+            container.Resolve<VideoController>().Play(episode);
+            var videoPlayer = container.Resolve<VideoPlayer>();
+            Until(() => videoPlayer.GetComponentInChildren<PageGroup>(true).CurrentPage == options[0].transform.parent.GetComponent<Page>());
+            var started = false;
+            videoPlayer.VideoStartedPlaying += () => started = true;
+            options[0].GetComponentInChildren<Button>(true).onClick.Invoke();
+            Until(() => started);
+            videoPlayer.Hide();
+            Assert.Same(episode, stopped);
+            Assert.Null(viewed);
         }
 
         // The listener scene as the EpisodeListenerApp scene holds it: its installer, the ACRCloud listener, the main view

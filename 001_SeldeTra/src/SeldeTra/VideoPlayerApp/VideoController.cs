@@ -92,9 +92,9 @@ namespace SeldeTra.VideoPlayerApp {
       }
 
       if (item.HasNextItem) {
-        // Later items have no Catch. A cancel after the first item does not fire the stopped
-        // signal, and the rejection goes unhandled in Done.
-        item.NextItem.Start().Done(args => {
+        item.NextItem.Start().Catch(exception => {
+          HandleVideoStopped(video);
+        }).Done(args => {
           HandleSequenceCompleted(video, item.NextItem, args);
         });
       } else {
