@@ -90,6 +90,26 @@ namespace SeldeTra.Tests.Apps
             return part;
         }
 
+        // What the scene holds for the tree: a tier of a minute, pieces two units apart, a trunk three units wide, level
+        // swipes, and a pool of the tree's branch (a circle of half a unit) and the combo's number.
+        private static void Tree(LorviVoMinigameController controller)
+        {
+            var manager = controller.ObjectManager;
+            Set(Get<List<LorviVoTier>>(Get<LorviVoTiers>(manager, "_tiers"), "_tiers").Single(), "_duration", 60);
+            Set(manager, "_verticalDistance", new AnimationCurve(new Keyframe(0f, 2f)));
+            Set(controller.Swipe, "_trunkTopLeft", new Vector2(-1.5f, 20f));
+            Set(controller.Swipe, "_trunkBotRight", new Vector2(1.5f, -5f));
+            var prefabs = Child(null, "Prefabs");
+            prefabs.SetActive(false);
+            var branch = Child(prefabs, "Branch");
+            branch.AddComponent<LorviVoObject>();
+            branch.AddComponent<CircleCollider2D>().radius = 0.5f;
+            Set(Get<LorviVoItem>(manager, "_branchItem"), "_prefab", branch);
+            var number = Child(prefabs, "ComboNumber");
+            Child(number, "Text").AddComponent<TextMeshPro>();
+            Child(controller.gameObject, "Pool").AddComponent<CalvaVan.Utils.ObjectPool>().Pools.AddRange(new[] { branch, number }.Select(p => new Pool { Prefab = p, PreloadAmount = 3 }));
+        }
+
         // A scene's toast: a shower of the given type over a NotificationController with its panel and text.
         private static TMP_Text Toast<T>(DiContainer container) where T : MonoBehaviour
         {
@@ -156,6 +176,8 @@ namespace SeldeTra.Tests.Apps
         [Fact]
         public void ARound_PostsItsScore_ThenCoolsDown_AndCreditsShortenTheWait()
         {
+            // The running event ends in a day and five and a half hours.
+            _server.Content["community_game"][0]["endDate"] = DateTimeOffset.UtcNow.AddHours(29.5).ToString("o");
             var container = SignedIn(_server, NewUser("basher"));
             var backend = container.Resolve<BackendService>();
             var game = Minigame(container);
@@ -165,6 +187,8 @@ namespace SeldeTra.Tests.Apps
             var begin = Get<LorviVoBeginView>(game, "_beginView");
             begin.Restart();
             Assert.Equal("Shorten for 200 credits", Get<Button[]>(begin, "_payButtons").Single().GetComponentInChildren<TMP_Text>(true).text);
+            // Below two days the event's time left is given in whole hours.
+            Assert.Equal("Unlocks in 29 hours", Get<TextMeshProUGUI>(begin, "_durationText").text);
 
             // The round ends (energy out) with 120 cut.
             game.Score.Add(120);
@@ -184,12 +208,21 @@ namespace SeldeTra.Tests.Apps
         }
 
         [Fact]
-        public void BeforeTheEvent_TheNoGamePageCountsDownToItsStart_AndARoundEndedOnceItRunsIsPostedToIt()
+        public void BeforeTheEvent_TheNoGamePageCountsDownToItsStart_ARoundEndedWhileItRunsIsPostedToIt_AndOnceItEndsItsRewardPageShows()
         {
             var start = DateTimeOffset.FromUnixTimeSeconds(DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 6);
+            var end = start.AddSeconds(3);
             _server.Content["community_game"][0]["startDate"] = start.ToString("o");
+            _server.Content["community_game"][0]["endDate"] = end.ToString("o");
             var container = SignedIn(_server, NewUser("early"));
-            var game = Minigame(container);
+            var game = Minigame(container, controller =>
+            {
+                // The tree, and the reward ladder's credit and sword prefabs with their label and image.
+                Tree(controller);
+                var rewards = Get<LorviVoRewards>(controller, "_lorviVoRewards");
+                Child(Get<GameObject>(rewards, "_creditRewardPrefab"), "Label").AddComponent<TextMeshProUGUI>();
+                Child(Get<GameObject>(rewards, "_swordPrefab"), "Image").AddComponent<RawImage>();
+            });
             var begin = Get<LorviVoBeginView>(game, "_beginView");
             begin.ShowWaitForGame();
             Assert.True(Get<GameObject>(begin, "_noGamePage").activeSelf);
@@ -203,6 +236,14 @@ namespace SeldeTra.Tests.Apps
             var me = _server.Player(container.Resolve<BackendService>().AuthToken).Me;
             Until(() => me.communityGames.Any());
             Assert.Equal(1101u, me.communityGames.Single().id);
+
+            // Back on the start screen (game over's restart) while it runs; it ends with the screen open, and the next
+            // restart shows its reward page.
+            game.RestartGame();
+            Until(() => game.GetTotalPlays() == 1);
+            while (DateTimeOffset.UtcNow <= end) Thread.Sleep(50);
+            game.RestartGame();
+            Assert.True(Get<GameObject>(begin, "_rewardPage").activeSelf);
         }
 
         [Fact]
@@ -229,25 +270,7 @@ namespace SeldeTra.Tests.Apps
         public void ASwipeAcrossASpawnedItem_CutsIt_AndTheRoundsScoreRises()
         {
             var container = SignedIn(_server, NewUser("cutter"));
-            var game = Minigame(container, controller =>
-            {
-                // What the scene holds: a tier of a minute, pieces two units apart, a trunk three units wide, level swipes,
-                // and a pool of the tree's branch (a circle of half a unit) and the combo's number.
-                var manager = controller.ObjectManager;
-                Set(Get<List<LorviVoTier>>(Get<LorviVoTiers>(manager, "_tiers"), "_tiers").Single(), "_duration", 60);
-                Set(manager, "_verticalDistance", new AnimationCurve(new Keyframe(0f, 2f)));
-                Set(controller.Swipe, "_trunkTopLeft", new Vector2(-1.5f, 20f));
-                Set(controller.Swipe, "_trunkBotRight", new Vector2(1.5f, -5f));
-                var prefabs = Child(null, "Prefabs");
-                prefabs.SetActive(false);
-                var branch = Child(prefabs, "Branch");
-                branch.AddComponent<LorviVoObject>();
-                branch.AddComponent<CircleCollider2D>().radius = 0.5f;
-                Set(Get<LorviVoItem>(manager, "_branchItem"), "_prefab", branch);
-                var number = Child(prefabs, "ComboNumber");
-                Child(number, "Text").AddComponent<TextMeshPro>();
-                Child(controller.gameObject, "Pool").AddComponent<CalvaVan.Utils.ObjectPool>().Pools.AddRange(new[] { branch, number }.Select(p => new Pool { Prefab = p, PreloadAmount = 3 }));
-            });
+            var game = Minigame(container, Tree);
             game.IsPlayable = true;
             var tree = Get<List<GameObject>>(game.ObjectManager, "_treeObjects");
             var item = tree.OrderBy(o => o.transform.position.y).First();

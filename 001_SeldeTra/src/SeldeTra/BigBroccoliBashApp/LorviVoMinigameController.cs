@@ -167,12 +167,8 @@ namespace SeldeTra.BigBroccoliBashApp
         {
             var hasGame = _communityGameRepository.GetCurrentGameId();
             _hasCurrentGame = hasGame != null;
-            if (hasGame != null)
-            {
-                // Left unchanged when there is no current game, so it can still hold the previous
-                // id.
-                _currentGameId = (uint) hasGame;
-            }
+            // With no current game no id counts as current, as in a freshly opened app.
+            _currentGameId = hasGame ?? 0;
 
             _gameOver.IsGameOver = false;
             
@@ -320,8 +316,8 @@ namespace SeldeTra.BigBroccoliBashApp
         }
 
         /// <summary>
-        /// Whole days are shown only above one day; from exactly one day down it falls through to
-        /// hours, so 1 day 5 hours shows as 5 hours.
+        /// Whole days are shown only above one day; below two days the whole hours left are shown,
+        /// so 1 day 5 hours shows as 29 hours.
         /// </summary>
         public string GetTimeLeft()
         {
@@ -340,7 +336,7 @@ namespace SeldeTra.BigBroccoliBashApp
                     return _localizer["broccolibash_unlocks_in_days"].WithParam("days", days);
                 }
 
-                int hours = timeLeft.Value.Hours;
+                int hours = (int) timeLeft.Value.TotalHours;
                 if (hours > 1)
                 {
                     return _localizer["broccolibash_unlocks_in_hours"].WithParam("hours", hours);
