@@ -174,13 +174,33 @@ namespace SeldeTra.Tests.Apps
         }
     
         [Fact]
-        public void ARound_PostsItsScore_ThenCoolsDown_AndCreditsShortenTheWait()
+        public void ARound_CountsInWithEveryReelStopped_PostsItsScore_ThenCoolsDown_AndCreditsShortenTheWait()
         {
             // The running event ends in a day and five and a half hours.
             _server.Content["community_game"][0]["endDate"] = DateTimeOffset.UtcNow.AddHours(29.5).ToString("o");
             var container = SignedIn(_server, NewUser("basher"));
             var backend = container.Resolve<BackendService>();
-            var game = Minigame(container);
+            var game = Minigame(container, controller =>
+            {
+                // What the scene holds for the intro: four power-ups in the tier, a reel of four cells for each.
+                var tier = Get<List<LorviVoTier>>(Get<LorviVoTiers>(controller.ObjectManager, "_tiers"), "_tiers").Single();
+                var machine = Get<LorviVoSlotMachine>(Get<LorviVoBeginView>(controller, "_beginView"), "_slotMachine");
+                machine.gameObject.AddComponent<CanvasGroup>();
+                Set(machine, "_contentFields", Enumerable.Range(0, 4).Select(i =>
+                {
+                    tier.PowerUps.Add(ScriptableObject.CreateInstance<LorviVoItem>());
+                    var reel = Child(machine.gameObject, "Reel");
+                    var column = reel.AddComponent<LorviVoSlotMachineColumn>();
+                    Set(column, "_lock", Child(reel, "Lock"));
+                    Set(column, "_children", Enumerable.Range(0, 4).Select(j =>
+                    {
+                        var cell = Child(reel, "Cell");
+                        Set(cell.AddComponent<LorviVoSlotMachineItem>(), "_image", Child(cell, "Image").AddComponent<Image>());
+                        return (RectTransform)cell.transform;
+                    }).ToList());
+                    return (RectTransform)reel.transform;
+                }).ToArray());
+            });
             Assert.Equal(0, game.GetTotalPlays());
             Assert.Equal(0, game.GetDuration());
             // The start screen with no wait yet, as the controller shows it: its hidden pay button is priced.
@@ -189,6 +209,13 @@ namespace SeldeTra.Tests.Apps
             Assert.Equal("Shorten for 200 credits", Get<Button[]>(begin, "_payButtons").Single().GetComponentInChildren<TMP_Text>(true).text);
             // Below two days the event's time left is given in whole hours.
             Assert.Equal("Unlocks in 29 hours", Get<TextMeshProUGUI>(begin, "_durationText").text);
+
+            // Play: the intro counts up to the player's level, 1, and that count stops all four reels.
+            begin.OnPlay();
+            var reels = Get<RectTransform[]>(Get<LorviVoSlotMachine>(begin, "_slotMachine"), "_contentFields")
+                .Select(r => r.GetComponent<LorviVoSlotMachineColumn>()).ToList();
+            Until(() => reels.All(r => Get<object>(r, "_state").ToString() != "Move"), 200);
+            Assert.DoesNotContain("Move", reels.Select(r => Get<object>(r, "_state").ToString()));
 
             // The round ends (energy out) with 120 cut.
             game.Score.Add(120);

@@ -108,7 +108,7 @@ namespace SeldeTra.BigBroccoliBashApp
                 _infoText.transform.DOPunchScale(puchScale, 0.1f);
                 // The small tolerance keeps float rounding from delaying the last reel past the
                 // final level.
-                if (playerLevel >= count - 0.001f)
+                while (playerLevel >= count - 0.001f)
                 {
                     count += addition;
                     _contentFields[wheel].GetComponent<LorviVoSlotMachineColumn>().Stop();
