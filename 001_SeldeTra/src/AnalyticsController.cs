@@ -266,16 +266,16 @@ public sealed class AnalyticsController : IDisposable
 	void HandleVlogStopped(VlogVideo vlog)
 	{
 		var pageDict = GetVideoDictionairy(AnalyticsContentType.video_start,"vlog",vlog.Title,"video:vod:non tve:vlog:vlog:content");
-		// The key starts with a space, so the stored name differs from "event_video_complete". The
-		// same spaced key appears in every stop and viewed handler.
-		pageDict.Add(" event_video_complete","1");
+		// The key is "event_video_complete", and the same key appears in every stop and viewed
+		// handler.
+		pageDict.Add("event_video_complete","1");
 		TrackAction("magiswords:video",pageDict);
 	}
 
 	void HandleVlogViewed(VlogVideo vlog)
 	{
 		var pageDict = GetVideoDictionairy(AnalyticsContentType.video_start,"vlog",vlog.Title,"video:vod:non tve:vlog:vlog:content");
-		pageDict.Add(" event_video_complete","1");
+		pageDict.Add("event_video_complete","1");
 		TrackAction("magiswords:video",pageDict);
 	}
 
@@ -289,14 +289,14 @@ public sealed class AnalyticsController : IDisposable
 	void HandleEpisodeVideoStopped(EpisodeVideo video)
 	{
 		var pageDict = GetVideoDictionairy(AnalyticsContentType.video_start,"minisode",video.Title,"video:vod:non tve:minisode:minisode:content");
-		pageDict.Add(" event_video_complete","1");
+		pageDict.Add("event_video_complete","1");
 		TrackAction("magiswords:video",pageDict);
 	}
 
 	void HandleEpisodeVideoViewed(EpisodeVideo video)
 	{
 		var pageDict = GetVideoDictionairy(AnalyticsContentType.video_start,"minisode", video.Title, "video:vod:non tve:minisode:minisode:content");
-		pageDict.Add(" event_video_complete","1");
+		pageDict.Add("event_video_complete","1");
 		TrackAction("magiswords:video",pageDict);
 	}
 
