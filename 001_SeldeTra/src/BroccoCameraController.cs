@@ -132,13 +132,13 @@ public class BroccoCameraController : MonoBehaviour
 
         // Y is never hard-clamped: during a drag it is pulled back with rubber resistance, after
         // release it is eased back toward the bound.
-        if (_fingerId != -1)
+        if (_useY && _fingerId != -1)
         {
             float offset = BoundsOffset(1);
             if (offset != 0)
                 pos.y -= RubberDelta(-offset, _cameraExtent.y) * 1.1f;
         }
-        else
+        else if (_useY)
         {
             float offset = BoundsOffset(1);
             float velocityY = _velocity.y;

@@ -120,7 +120,7 @@ namespace SeldeTra.BigBroccoliBashApp
       var position = _transform.position;
       // While dragging, Y beyond bounds is pulled back with rubber-band resistance instead of a
       // hard clamp.
-      if(_fingerId != -1)
+      if(_useY && _fingerId != -1)
       {
         float offset = BoundsOffset(1);
         if(offset != 0)
@@ -128,7 +128,7 @@ namespace SeldeTra.BigBroccoliBashApp
           position.y -= RubberDelta(-offset, _cameraExtent.y) * 1.1f;
         }
       }
-      else
+      else if(_useY)
       {
         float boundsOffset = BoundsOffset(1);
         var currentV = _velocity.y;
