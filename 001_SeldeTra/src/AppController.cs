@@ -171,7 +171,6 @@ public sealed class AppController : IDisposable,
         // the old app scene is unloaded.
         var loadingPromise = _sceneLoader.LoadScenes(_settings.OverlayScene, appSceneName)
             .Then(() => SceneManager.SetActiveScene(SceneManager.GetSceneByName(appSceneName)))
-            .Catch(Debug.LogException)
             .Then(() =>
             {
                 GC.Collect();
@@ -180,6 +179,11 @@ public sealed class AppController : IDisposable,
                 _setOverlayVisibleCommand.Execute(seldeTraettings.ShowOverlay);
                 _quavaVioDidLaunchTrigger.Fire(seldeTraettings);
                 _quavaVioDidLaunchWithArgsTrigger.Fire(args);
+            })
+            .Catch(ex =>
+            {
+                if (_currentApp == seldeTraettings) _currentApp = null;
+                Debug.LogException(ex);
             });
         
         loadingPromise.Done();

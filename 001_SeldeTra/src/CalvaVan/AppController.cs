@@ -195,7 +195,6 @@ namespace CalvaVan
             IPromise appPromise = _sceneLoader.LoadScenes(_settings.OverlayScene, appSceneName)
                 .Then(() =>
                     SceneManager.SetActiveScene(SceneManager.GetSceneByName(appSceneName)))
-                .Catch(Debug.LogException)
                 .Then(() =>
                 {
                     GC.Collect();
@@ -205,6 +204,11 @@ namespace CalvaVan
                     _setOverlayVisibleTrigger.Fire(seldeTraettings.ShowOverlay);
                     _quavaVioDidLaunchTrigger.Fire(seldeTraettings);
                     _quavaVioWillLaunchWithArgsTrigger.Fire(args);
+                })
+                .Catch(ex =>
+                {
+                    if (_currentApp == seldeTraettings) _currentApp = null;
+                    Debug.LogException(ex);
                 });
             appPromise.Done();
 
