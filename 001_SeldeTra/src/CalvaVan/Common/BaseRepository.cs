@@ -45,7 +45,8 @@ namespace Common.Repositories
                                // judged against slightly different instants.
                                OnAddContentData(content.Where(item => !item.publish_start.HasValue || (item.publish_start.Value <= DateTimeOffset.UtcNow)));
                                p.Resolve();
-                           });
+                           })
+                           .Catch(ex => p.Reject(ex));
 
             p.Done();
             return p;
