@@ -47,7 +47,7 @@ namespace Common {
         {
             // After a pause the remaining time is recomputed from the wall clock. The tick loop
             // alone would count only the seconds that ran while the app was active.
-            _duration = (int)(_endTime - DateTime.Now).TotalSeconds;
+            _duration = (int)Math.Max(0, (_endTime - DateTime.Now).TotalSeconds);
             if(_duration > 0) StartRoutine();
             else SetTimer();
         }
