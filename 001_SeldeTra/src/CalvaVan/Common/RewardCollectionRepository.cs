@@ -27,10 +27,11 @@ namespace Common.Repositories
         public RewardCollection GetRewardCollectionWithId(uint id) => _chests.FirstOrDefault(c => c.Id == id);
 
         /// <summary>
-        /// The set is not cleared first, so a repeat sync adds to the entries from earlier syncs.
+        /// The set is cleared first, so a repeat sync replaces the entries from earlier syncs.
         /// </summary>
         protected override void OnAddContentData(System.Collections.Generic.IEnumerable<RewardCollectionVO> content)
         {
+            _chests.Clear();
             foreach (RewardCollectionVO vo in content)
             {
                 _chests.Add(new RewardCollection(vo));
