@@ -102,9 +102,27 @@ namespace CalvaVan.HomeOverlay
             }
         }
 
+        private void OnEnable()
+        {
+            if (_historyController == null)
+            {
+                return;
+            }
+            _historyUpdatedSignal.Event -= UpdateHistoryState;
+            _playerUpdatedSignal.Event -= UpdateState;
+            _setOverlayVisibleSignal.Event -= SetVisible;
+            _backButton.onClick.RemoveListener(_historyController.GoBack);
+            UpdateState();
+            UpdateHistoryState();
+            _historyUpdatedSignal.Event += UpdateHistoryState;
+            _playerUpdatedSignal.Event += UpdateState;
+            _setOverlayVisibleSignal.Event += SetVisible;
+            _backButton.onClick.AddListener(_historyController.GoBack);
+        }
+
         /// <summary>
-        /// Unsubscribes in OnDisable but subscribes in Construct, so a view that is disabled and
-        /// re-enabled stays unsubscribed.
+        /// Unsubscribes in OnDisable; OnEnable subscribes again and refreshes the texts, so a view
+        /// that is disabled and re-enabled stays in sync.
         /// </summary>
         private void OnDisable()
         {
