@@ -88,6 +88,7 @@ namespace CalvaVan.SeldeTra.Achievements
 
         private void EpisodeDetected(AcrEpisode acrEpisode)
         {
+            SetAchievementLists();
             var achievement = GetAchievementWithArcEpisode(acrEpisode.Id);
             if (achievement != null)
             {
