@@ -60,6 +60,7 @@ namespace CalvaVan.SeldeTra.EpisodeListenerApp
 
 		public IPromise<ListeningResult> StartListening()
 		{
+			var promise = new Promise<ListeningResult>();
 			if (!_isProcessing && _acrCloudRecorder != null)
 			{
 				if (!_acrCloudRecorder.StartRecord())
@@ -84,14 +85,19 @@ namespace CalvaVan.SeldeTra.EpisodeListenerApp
 						_acrCloudWorker.Start();
 						
 						_isProcessing = true;
+					}, exception =>
+					{
+						Debug.LogException(exception);
+						_acrCloudRecorder.StopRecord();
+						promise.Resolve(new ListeningResult { IsSucces = false, Result = "None" });
 					});
 				
 				
 			}
 			
-			// A new promise is returned even when listening could not start, and that promise is
-			// resolved only by OnResult.
-			_detectingPromise = new Promise<ListeningResult>();
+			// A new promise is returned even when listening could not start; apart from a failed
+			// market lookup that promise is resolved only by OnResult.
+			_detectingPromise = promise;
 			return _detectingPromise;
 		}
 		
