@@ -78,12 +78,18 @@ namespace SeldeTra.EpisodeListenerApp
 
         /// <summary>
         /// Clears the detected episode straight away, so HasResult is false even before the backend
-        /// call finishes; the returned promise resolves only on success.
+        /// call finishes; the returned promise resolves only on success, and a failed call puts the
+        /// episode back.
         /// </summary>
         public IPromise CollectRewardFromDetectedVideo()
         {
             var p = new Promise();
-            _backendService.EpisodeIdentify(_detectedEpisode.Id).Done(vo => p.Resolve());
+            var episode = _detectedEpisode;
+            _backendService.EpisodeIdentify(episode.Id).Done(vo => p.Resolve(), ex =>
+            {
+                if (_detectedEpisode == null) _detectedEpisode = episode;
+                p.Reject(ex);
+            });
             _detectedEpisode = null;
             p.Done();
             return p;

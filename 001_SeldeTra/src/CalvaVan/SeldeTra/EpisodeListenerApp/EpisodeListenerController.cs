@@ -99,16 +99,26 @@ namespace CalvaVan.SeldeTra.EpisodeListenerApp
         public IPromise CollectRewardFromDetectedVideo()
         {
             var promise = new Promise();
+            var episode = _detectedEpisode;
 
             _backendService
-                .EpisodeIdentify(_detectedEpisode.Id)
+                .EpisodeIdentify(episode.Id)
                 .Done(vo =>
                       {
                           promise.Resolve();
+                      },
+                      ex =>
+                      {
+                          if (_detectedEpisode == null)
+                          {
+                              _detectedEpisode = episode;
+                          }
+                          promise.Reject(ex);
                       });
 
             // The episode is cleared as soon as the request is sent, so HasResult turns false at
-            // once and a second collect or the destroy path cannot claim the same episode again.
+            // once and a second collect or the destroy path cannot claim the same episode again
+            // while it is pending; it is put back if the request fails.
             _detectedEpisode = null;
             promise.Done();
             return promise;
