@@ -48,6 +48,7 @@ namespace SeldeTra.EpisodeListenerApp
         private void OnDisable()
         {
             StopListening();
+            Microphone.End(null);
         }
 
         private IEnumerator ListeningRoutine()

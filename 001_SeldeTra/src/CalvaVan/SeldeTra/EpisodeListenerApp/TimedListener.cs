@@ -48,6 +48,7 @@ namespace CalvaVan.SeldeTra.EpisodeListenerApp
         private void OnDisable()
         {
             StopListening();
+            Microphone.End(null);
         }
 
         /// <summary>
