@@ -56,7 +56,7 @@ namespace CalvaVan.SeldeTra.ForHireApp
         {
             return _backendService.TimeGameStart(job.Id, swords)
                 .Then(r => SetSwordsToActiveJob(job, swords))
-                .Then(r => Promise.Resolved());
+                .Then(() => Promise.Resolved());
         }
 
         public IPromise CompleteJob(AdventureJob job)
