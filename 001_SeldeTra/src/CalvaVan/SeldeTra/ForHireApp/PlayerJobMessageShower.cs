@@ -39,9 +39,22 @@ namespace SeldeTra.ForHireApp
             _jobStartedSignal.Event += HandleJobStarted;
         }
 
+        void OnEnable()
+        {
+            if (_completedTaskSignal == null || _jobStartedSignal == null)
+            {
+                return;
+            }
+
+            // Removing first keeps a single subscription when injection already subscribed.
+            _completedTaskSignal.Event -= HandleTaskComplete;
+            _jobStartedSignal.Event -= HandleJobStarted;
+            _completedTaskSignal.Event += HandleTaskComplete;
+            _jobStartedSignal.Event += HandleJobStarted;
+        }
+
         /// <summary>
-        /// Unsubscribes on disable while subscribing only at injection, so a re-enabled object no
-        /// longer receives these events.
+        /// Unsubscribes on disable; OnEnable subscribes again when the object is re-enabled.
         /// </summary>
         void OnDisable()
         {
