@@ -118,7 +118,13 @@ namespace SeldeTra.MapApp {
 			if(scale > .85f){
 				if (!IsActive || _shouldFocus) {
 					_shouldFocus = false;
-					SetAsActive(true);
+					// An already active card would make SetAsActive return early, so it is
+					// focused here.
+					if (IsActive) {
+						_locationFocusSignal.Fire(_location);
+					} else {
+						SetAsActive(true);
+					}
 				}
 			} else {
 				if (IsActive) {

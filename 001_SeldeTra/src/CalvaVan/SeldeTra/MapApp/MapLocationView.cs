@@ -133,12 +133,19 @@ namespace CalvaVan.SeldeTra.MapApp
             // Above 0.85 the card counts as centred; the value depends on the curve shape.
             if (scale > 0.85f)
             {
-                // When already active with _shouldFocus set, SetAsActive returns early and sends
-                // no signal.
+                // When already active with _shouldFocus set, SetAsActive would return early, so
+                // the signal is fired directly.
                 if (!IsActive || _shouldFocus)
                 {
                     _shouldFocus = false;
-                    SetAsActive(true);
+                    if (IsActive)
+                    {
+                        _locationFocusSignal.Fire(_location);
+                    }
+                    else
+                    {
+                        SetAsActive(true);
+                    }
                 }
             }
             else
