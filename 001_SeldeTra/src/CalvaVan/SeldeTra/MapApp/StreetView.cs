@@ -24,6 +24,7 @@ namespace CalvaVan.SeldeTra.MapApp
         private MapLocationExploredSignal.Trigger _exploredTrigger;
         private ContentUpdatedSignal _contentUpdatedSignal;
         private MapLocation _location;
+        private RectTransform _jobItem;
 
         [Inject]
         private void Construct(PlayerJobController playerJobController,
@@ -61,6 +62,10 @@ namespace CalvaVan.SeldeTra.MapApp
             // Only content updates for the currently active job re-place the job item.
             if (job != null && id == job.Id)
             {
+                if (_jobItem != null)
+                {
+                    Destroy(_jobItem.gameObject);
+                }
                 SetJobLocation();
             }
         }
@@ -111,6 +116,7 @@ namespace CalvaVan.SeldeTra.MapApp
                 var image = locationItem.Image;
                 var streetItem = _streetViewItemFactory.Create(image, task.content_item_id, task.static_item);
                 var rect = streetItem.GetComponent<RectTransform>();
+                _jobItem = rect;
                 rect.SetParent(_streetViewScrollRect.content, false);
 
                 // Task y is negated because anchored positions go downward as negative y in the
