@@ -116,8 +116,9 @@ namespace SeldeTra.ShopApp
         {
             _button.gameObject.SetActive(false);
             _carousel.Initialize(_swords);
-            // Each successful ad adds another listener, so repeated ads would call OnSwordSelected
-            // more than once per pick.
+            // The listener is removed before adding, so repeated ads call OnSwordSelected once
+            // per pick.
+            _carousel.OnSwordSelected.RemoveListener(OnSwordSelected);
             _carousel.OnSwordSelected.AddListener(OnSwordSelected);
         }
 
