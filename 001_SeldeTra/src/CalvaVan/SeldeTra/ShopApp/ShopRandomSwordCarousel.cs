@@ -49,6 +49,7 @@ namespace SeldeTra.ShopApp
         public void Initialize(IEnumerable<Sword> swords)
         {
             _ClaimPage.SetActive(true);
+            _claimButton.interactable = true;
             Sword[] swordCollection = swords.ToArray();
             for (int i = 0; i < _children.Count; i++)
             {
