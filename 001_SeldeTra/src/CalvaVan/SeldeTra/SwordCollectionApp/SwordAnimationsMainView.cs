@@ -94,7 +94,7 @@ namespace CalvaVan.SeldeTra.SwordCollectionApp
                 SetSwordImages(tex);
 
                 p.Resolve();
-            });
+            }, ex => p.Reject(ex));
 
             return p;
         }
