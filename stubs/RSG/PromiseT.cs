@@ -20,6 +20,8 @@ namespace RSG
 
         void Done(Action<T> onResolved);
 
+        void Done(Action<T> onResolved, Action<Exception> onRejected);
+
         IPromise<T> Catch(Action<Exception> onRejected);
 
         IPromise Then(Action<T> onResolved);
@@ -126,6 +128,24 @@ namespace RSG
         public void Done(Action<T> onResolved)
         {
             Then(onResolved).Catch(ex => Promise.PropagateUnhandledException(this, ex));
+        }
+
+        // The rejection is handled by onRejected; only exceptions thrown by the handlers count as unhandled.
+        public void Done(Action<T> onResolved, Action<Exception> onRejected)
+        {
+            Subscribe(value => Report(() => onResolved(value)), ex => Report(() => onRejected(ex)));
+        }
+
+        private void Report(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception ex)
+            {
+                Promise.PropagateUnhandledException(this, ex);
+            }
         }
 
         // Like the library (before 3.0): the handler observes the rejection, which then passes on.

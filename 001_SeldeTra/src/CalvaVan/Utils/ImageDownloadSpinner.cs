@@ -48,6 +48,17 @@ namespace Common.Download
                                                             {
                                                                 Object.Destroy(spinner.gameObject);
                                                             }
+                                                        },
+                                                        ex =>
+                                                        {
+                                                            if (image != null)
+                                                            {
+                                                                image.enabled = true;
+                                                            }
+                                                            if (spinner != null)
+                                                            {
+                                                                Object.Destroy(spinner.gameObject);
+                                                            }
                                                         });
         }
     }
