@@ -25,6 +25,7 @@ namespace CalvaVan.Utils {
 		private readonly Dictionary<int, Stack<GameObject>> _instanceIdToPool = new Dictionary<int, Stack<GameObject>>();
 		private readonly Dictionary<int, bool> _isInstanceIdParticle = new Dictionary<int, bool>();
 		private readonly Dictionary<int, bool> _isInstanceIdRecyclingParticle = new Dictionary<int, bool>();
+		private readonly Dictionary<int, GameObject> _instanceIdToPrefab = new Dictionary<int, GameObject>();
 		/// <summary>
 		/// Caches one WaitForSeconds per duration, so repeated delayed despawns do not allocate a
 		/// new one each time.
@@ -145,6 +146,7 @@ namespace CalvaVan.Utils {
 
 			_instanceIdToPool.Add(objectInstanceId, new Stack<GameObject>());
 			_stringToInstanceId.Add(prefab.name, objectInstanceId);
+			_instanceIdToPrefab.Add(objectInstanceId, prefab);
 
 			// Only is going to auto play the particle effect if it has a particle inside and if the developer wants it
 			bool hasParticle = autoPlayParticle && prefab.GetComponentInChildren<ParticleSystem>() != null;
@@ -178,8 +180,8 @@ namespace CalvaVan.Utils {
 				Stack<GameObject> stack = _instanceIdToPool[objectInstanceId];
 				GameObject spawnedObject;
 
-				// With an empty stack the pool grows by one. GetObjectFromPool searches only the
-				// inspector Pools list.
+				// With an empty stack the pool grows by one. GetObjectFromPool searches the
+				// inspector Pools list, then the prefabs registered in code.
 				if (stack.Count > 0) {
 					spawnedObject = stack.Pop();
 				} else {
@@ -200,6 +202,10 @@ namespace CalvaVan.Utils {
 				spawnedObject.transform.rotation = rotation;
 				// Unparents from the pool and keeps the world position just assigned.
 				spawnedObject.transform.SetParent(null, true);
+
+				// Activated after the transform setup and before the particle setup, so Play
+				// runs on an active object.
+				spawnedObject.SetActive(true);
 
 				if (_isInstanceIdParticle[objectInstanceId]) {
 					ParticleSystem pSystem = spawnedObject.GetComponentInChildren<ParticleSystem>();
@@ -222,8 +228,6 @@ namespace CalvaVan.Utils {
 					}
 				}
 
-				// Activated last, after the transform and particle setup are done.
-				spawnedObject.SetActive(true);
 				return spawnedObject;
 			}
 
@@ -276,11 +280,14 @@ namespace CalvaVan.Utils {
 				}
 			}
 
-			return null;
+			GameObject registeredPrefab;
+			_instanceIdToPrefab.TryGetValue(instanceId, out registeredPrefab);
+			return registeredPrefab;
 		}
 
 		private void DestroyPools() {
 			_instanceIdToPool.Clear();
+			_instanceIdToPrefab.Clear();
 			_stringToInstanceId.Clear();
 			_isInstanceIdParticle.Clear();
 			_isInstanceIdRecyclingParticle.Clear();
