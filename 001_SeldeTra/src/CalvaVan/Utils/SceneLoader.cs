@@ -179,6 +179,11 @@ namespace CalvaVan.Utils
             }
 
             asyncOp.allowSceneActivation = true;
+            while (!asyncOp.isDone)
+            {
+                yield return null;
+            }
+
             promise.Resolve();
         }
 
