@@ -30,6 +30,8 @@ namespace RSG
 
         IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved);
 
+        IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved, Func<Exception, IPromise<TConverted>> onRejected);
+
         IPromise<TConverted> Then<TConverted>(Func<T, TConverted> transform);
     }
 
@@ -223,6 +225,26 @@ namespace RSG
                     result.Reject(ex);
                 }
             }, result.Reject);
+            return result;
+        }
+
+        // The promise that onResolved or onRejected returns settles the result.
+        public IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved, Func<Exception, IPromise<TConverted>> onRejected)
+        {
+            var result = new Promise<TConverted>();
+            result.Name = Name;
+            Action<Func<IPromise<TConverted>>> settle = next =>
+            {
+                try
+                {
+                    Promise<TConverted>.Forward(next(), result);
+                }
+                catch (Exception ex)
+                {
+                    result.Reject(ex);
+                }
+            };
+            Subscribe(value => settle(() => onResolved(value)), ex => settle(() => onRejected(ex)));
             return result;
         }
 

@@ -51,6 +51,7 @@ namespace Common.Download
                     var uri = new Uri(url);
                     return Download(uri);
                 })
+                .Then(texture => Promise<Texture2D>.Resolved(texture), ex => Promise<Texture2D>.Resolved(_fallbackTexture))
                 .WithName("Download " + fileOrUrl);
         }
 
@@ -89,10 +90,6 @@ namespace Common.Download
             // The network error signal is suppressed here because a failed image load falls back
             // quietly.
             _wwwAdapter.Fetch(uri, signalOnError: false)
-                .Catch(ex =>
-                {
-                    promise.Resolve(_fallbackTexture);
-                })
                 .Then(www =>
                 {
                     _diskCache.AddItem(uri, www.bytes);
@@ -100,16 +97,16 @@ namespace Common.Download
                     texture.wrapMode = TextureWrapMode.Repeat;
                     promise.Resolve(texture);
                 })
+                .Catch(ex =>
+                {
+                    promise.Resolve(_fallbackTexture);
+                })
                 .Finally(() => _promiseCache.Invalidate(uri));
         }
 
         private void GetTextureFromDisk(Uri uri, IPendingPromise<Texture2D> promise)
         {
             _diskCache.GetItem(uri)
-                .Catch(ex =>
-                {
-                    promise.Resolve(_fallbackTexture);
-                })
                 .Then(bytes =>
                 {
                     // The 2x2 size and format are placeholders; LoadImage replaces them with the
@@ -118,6 +115,10 @@ namespace Common.Download
                     texture.LoadImage(bytes, markNonReadable: true);
                     texture.wrapMode = TextureWrapMode.Repeat;
                     promise.Resolve(texture);
+                })
+                .Catch(ex =>
+                {
+                    promise.Resolve(_fallbackTexture);
                 })
                 .Finally(() => _promiseCache.Invalidate(uri));
         }
