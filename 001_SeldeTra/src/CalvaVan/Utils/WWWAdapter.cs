@@ -88,15 +88,15 @@ namespace CalvaVan.Utils
         {
             using (var www = new WWW(url))
             {
-                // Stops as soon as the first bytes arrive or an error appears, so the whole body
-                // is not downloaded.
-                while (www.bytesDownloaded <= 0 && string.IsNullOrEmpty(www.error))
+                // Stops as soon as the first bytes arrive, an error appears or the request
+                // completes, so the whole body is not downloaded.
+                while (www.bytesDownloaded <= 0 && string.IsNullOrEmpty(www.error) && !www.isDone)
                 {
                     yield return null;
                 }
 
                 // Never rejects; any error resolves false.
-                var success = www.bytesDownloaded > 0 && string.IsNullOrEmpty(www.error);
+                var success = (www.bytesDownloaded > 0 || www.isDone) && string.IsNullOrEmpty(www.error);
                 promise.Resolve(success);
             }
         }
