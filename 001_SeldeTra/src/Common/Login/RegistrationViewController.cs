@@ -112,9 +112,9 @@ namespace Common.Login
 
         private void Restart()
         {
-            // Re-enabled here since a claim disables it; the confirm button is not re-enabled
-            // here.
+            // Re-enabled here since a claim or a confirm disables them.
             _usernameButton.interactable = true;
+            _confirmButton.interactable = true;
             // A fresh request, so validators restore empty fields on their next enable.
             _registrationRequest = new RegistrationRequest();
             _pageGroupSequence.Restart();
