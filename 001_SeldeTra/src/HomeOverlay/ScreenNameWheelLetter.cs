@@ -57,9 +57,9 @@ namespace HomeOverlay
 
         private void UpdateAppearance()
         {
-            // Compares a world-space y with a local-space y, so the result depends on how the
-            // scroll rect is placed in the world.
-            var diff = Mathf.Abs(_scrollRect.transform.position.y - _scrollRect.transform.InverseTransformPoint(transform.position).y);;
+            // Compares the cell's y with the scroll rect's centre, both in the scroll rect's local
+            // space.
+            var diff = Mathf.Abs(_scrollRect.GetComponent<RectTransform>().rect.center.y - _scrollRect.transform.InverseTransformPoint(transform.position).y);
 
             // Example: viewport height 400 gives _distance 200; a cell 100 units off gives offset
             // 0.5.
