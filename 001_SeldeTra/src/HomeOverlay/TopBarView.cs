@@ -132,13 +132,30 @@ namespace HomeOverlay
             _homeOverlayController.AddOverlayElement(this);
         }
 
+        private void OnEnable()
+        {
+            // Construct may not have run yet on the first enable; it subscribes itself then.
+            if (_historyController == null) return;
+
+            _historyUpdatedSignal.Event -= UpdateHistoryState;
+            _playerUpdatedSignal.Event -= UpdateState;
+            _backButton.onClick.RemoveListener(_historyController.GoBack);
+
+            _playerUpdatedSignal.Event += UpdateState;
+            _historyUpdatedSignal.Event += UpdateHistoryState;
+            _backButton.onClick.AddListener(_historyController.GoBack);
+
+            UpdateState();
+            UpdateHistoryState();
+        }
+
         private void OnDisable()
         {
             _historyUpdatedSignal.Event -= UpdateHistoryState;
             _playerUpdatedSignal.Event -= UpdateState;
 
-            // Listeners are added in Construct, which runs once, so after the object is disabled
-            // and enabled again these stay unsubscribed.
+            // Listeners are added in Construct and added back in OnEnable when the object is
+            // enabled again.
             _backButton.onClick.RemoveListener(_historyController.GoBack);
         }
 
