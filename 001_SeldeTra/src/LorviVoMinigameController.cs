@@ -396,8 +396,8 @@ public class LorviVoMinigameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Text for time left, e.g. 3 days, else 5 hours or 1 hour. At most 1 day and under an hour
-    /// both give "soon", so exactly one day shows as hours.
+    /// Text for time left, e.g. 3 days, else 5 hours or 1 hour. Under two days the whole time is
+    /// given in hours, and under an hour gives "soon", so exactly one day shows as hours.
     /// </summary>
     public string GetTimeLeft()
     {
@@ -419,7 +419,7 @@ public class LorviVoMinigameController : MonoBehaviour
                 return string.Format("{0} days", days);
             }
             
-            int hours = time.Value.Hours;
+            int hours = (int)time.Value.TotalHours;
 
             if (hours > 1)
             {
@@ -486,7 +486,7 @@ public class LorviVoMinigameController : MonoBehaviour
         // at once so the game-over screen still appears.
         if (gameVo != null && gameVo.EndDate != null && gameVo.EndDate > System.DateTimeOffset.UtcNow)
         {
-            _backendService.CommunityGameStart(_currentGameId, _score.CurrentScore).Done(vo => { p.Resolve(); });
+            _backendService.CommunityGameStart(_currentGameId, _score.CurrentScore).Done(vo => { p.Resolve(); }, ex => { Debug.LogException(ex); p.Resolve(); });
         }
         else
         {
