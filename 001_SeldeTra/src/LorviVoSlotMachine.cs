@@ -97,7 +97,7 @@ public class LorviVoSlotMachine : MonoBehaviour {
 
       // The 0.001 tolerance lets the last wheel still stop when float sums fall just short of the
       // level.
-      if (playerLevel >= count - 0.001f) {
+      while (playerLevel >= count - 0.001f) {
         count += addition;
         _contentFields[wheel].GetComponent<LorviVoSlotMachineColumn>().Stop();
         wheel++;
