@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 /// Handles panning with inertia, grid snapping and pinch zoom of the content by drag and touch
 /// input.
 /// </summary>
-public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDragHandler
+public class MapZoomController : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler, IEndDragHandler
 {
     public float Diameter;
 
@@ -33,8 +33,9 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandle
     private Vector3 _velocity;
     private RectTransform _canvas;
     private float _sizeFactor;
-    private int _touchZeroId;
-    private int _touchOneId;
+    private const int NoTouch = int.MinValue;
+    private int _touchZeroId = NoTouch;
+    private int _touchOneId = NoTouch;
     private float _currentZoom = 1f;
 
     void Start()
@@ -66,25 +67,39 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandle
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        int index = GetTouchByPointerID(eventData.pointerId);
+        int id = eventData.pointerId;
 
-        // Index 0 doubles as "no touch", so a first touch at index 0 does not claim slot zero.
-        if (_touchZeroId == 0)
+        // Slots hold pointer ids; NoTouch marks an empty slot.
+        if (_touchZeroId == NoTouch)
         {
-            _touchZeroId = index;
+            _touchZeroId = id;
         }
-        else if (_touchOneId == 0)
+        else if (_touchOneId == NoTouch)
         {
-            _touchOneId = index;
+            _touchOneId = id;
         }
 
         _velocity = Vector3.zero;
     }
 
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        // A tap without a drag gets no OnEndDrag, so its slot is freed here.
+        if (_touchZeroId == eventData.pointerId)
+        {
+            _touchZeroId = _touchOneId;
+            _touchOneId = NoTouch;
+        }
+        else if (_touchOneId == eventData.pointerId)
+        {
+            _touchOneId = NoTouch;
+        }
+    }
+
     public void OnDrag(PointerEventData eventData)
     {
         // Only the first touch drags the content; other pointers only contribute to pinching.
-        if (Input.GetTouch(0).fingerId != eventData.pointerId)
+        if (Input.touchCount > 0 && Input.GetTouch(0).fingerId != eventData.pointerId)
         {
             return;
         }
@@ -111,11 +126,11 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandle
         {
             // When the first touch lifts, the second touch is promoted to first.
             _touchZeroId = _touchOneId;
-            _touchOneId = 0;
+            _touchOneId = NoTouch;
         }
         else if (_touchOneId == eventData.pointerId)
         {
-            _touchOneId = 0;
+            _touchOneId = NoTouch;
         }
 
         Snap();
@@ -162,8 +177,8 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandle
 
     private void CalculateZoomFromTouch()
     {
-        Touch touchZero = Input.GetTouch(_touchZeroId);
-        Touch touchOne = Input.GetTouch(_touchOneId);
+        Touch touchZero = Input.GetTouch(GetTouchByPointerID(_touchZeroId));
+        Touch touchOne = Input.GetTouch(GetTouchByPointerID(_touchOneId));
 
         Vector2 pivot = (touchZero.position + touchOne.position) * 0.5f;
 
@@ -200,7 +215,7 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandle
             var normalCorrection = new Vector3(
                 (diff.x / _content.sizeDelta.x) * -delta,
                 (diff.y / _content.sizeDelta.y) * -delta,
-                transform.position.z);
+                0f);
 
             _content.position += normalCorrection;
         }
