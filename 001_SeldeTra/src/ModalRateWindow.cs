@@ -74,7 +74,10 @@ public class ModalRateWindow : MonoBehaviour
     void RateApp()
     {
         // _androidUrl holds the package id appended to the market details URL.
-        Application.OpenURL("market://details?id=" + _androidUrl);
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+            Application.OpenURL("itms-apps://itunes.apple.com/app/id" + _iosMarketId);
+        else
+            Application.OpenURL("market://details?id=" + _androidUrl);
         // RateButton reads this key to hide itself; both places must use the same key.
         PlayerPrefs.SetInt("calvavan.hasrated", 1);
         HideWindow();

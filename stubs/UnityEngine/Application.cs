@@ -7,6 +7,8 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+
     public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
     public class AsyncOperation : YieldInstruction
@@ -72,6 +74,8 @@ namespace UnityEngine
 
         public static string version { get; set; } = "1.0.0";
         public static bool isEditor => false;
+        // The stand-in runs as the Android player, as its Java bridge does.
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         public static void OpenURL(string url)
