@@ -44,28 +44,41 @@ public class ScreenNameWheel : MonoBehaviour, IEnhancedScrollerDelegate
     private List<string> _leftNames;
 
     private int _lastSnapIndex = -1;
+    private int _lastRightSnapIndex = -1;
+    private bool _started;
 
     [Inject]
     private void Construct(PlayerController playerController, DaltonService daltonService)
     {
         _playerController = playerController;
-        // Start and JumpToRandom index these lists, so the callback must have run before Start or
-        // they fail on null lists.
+        // Start and JumpToRandom index these lists, so Start waits for them and UpdateNames runs it
+        // when they arrive later.
         daltonService.GetAllDisplayNames().Done(UpdateNames);
     }
 
     private void OnDestroy()
     {
+        _started = false;
     }
 
     private void UpdateNames(NamesVO names)
     {
         _leftNames = names.firstNames;
         _rightNames = names.middleNames;
+        if (_started)
+        {
+            Start();
+        }
     }
 
     private void Start()
     {
+        _started = true;
+        if (_leftNames == null || _rightNames == null)
+        {
+            return;
+        }
+
         _leftEnhancedScroller.Delegate = this;
         _rightEnhancedScroller.Delegate = this;
 
@@ -95,9 +108,10 @@ public class ScreenNameWheel : MonoBehaviour, IEnhancedScrollerDelegate
         _leftEnhancedScroller.JumpToDataIndex(leftRandom, 0.5f, 0.5f, true, EnhancedScroller.TweenType.easeOutBack, 1, null);
         _rightEnhancedScroller.JumpToDataIndex(rightRandom, 0.5f, 0.5f, true, EnhancedScroller.TweenType.easeOutBack, 1, null);
 
-        // Both calls pass cell index 0, so the second is skipped by the _lastSnapIndex check
-        // whenever the first set it to 0. _rightPart is already assigned above, which keeps the
-        // name complete.
+        // Both calls pass cell index 0, so the last snap indices are cleared first and neither
+        // call is skipped.
+        _lastSnapIndex = -1;
+        _lastRightSnapIndex = -1;
         SetName(_leftEnhancedScroller, 0, leftRandom);
         SetName(_rightEnhancedScroller, 0, rightRandom);
     }
@@ -140,20 +154,21 @@ public class ScreenNameWheel : MonoBehaviour, IEnhancedScrollerDelegate
 
     private void SetName(EnhancedScroller scroller, int snapCellViewIndex, int snapDataIndex)
     {
-        // Filters repeated snap events for the same cell, whichever wheel sent them.
-        if (snapCellViewIndex == _lastSnapIndex)
+        // Filters repeated snap events for the same cell, tracked per wheel.
+        if (snapCellViewIndex == (scroller == _leftEnhancedScroller ? _lastSnapIndex : _lastRightSnapIndex))
         {
             return;
         }
 
-        _lastSnapIndex = snapCellViewIndex;
         string name = GetNames(scroller)[snapDataIndex];
         if (scroller == _leftEnhancedScroller)
         {
+            _lastSnapIndex = snapCellViewIndex;
             _leftPart = name;
         }
         else
         {
+            _lastRightSnapIndex = snapCellViewIndex;
             _rightPart = name;
         }
 
