@@ -63,7 +63,7 @@ public class ScreenNameWheelLetter : EnhancedScrollerCellView
 
     private void UpdateAppearance()
     {
-        float y = Mathf.Abs(_scrollRect.transform.position.y - _scrollRect.transform.InverseTransformPoint(transform.position).y);
+        float y = Mathf.Abs(_scrollRect.GetComponent<RectTransform>().rect.center.y - _scrollRect.transform.InverseTransformPoint(transform.position).y);
         // With a 200-high viewport, a cell 50 from centre gives d = 0.5. d can exceed 1 beyond the
         // edge.
         float d = y / _distance;
