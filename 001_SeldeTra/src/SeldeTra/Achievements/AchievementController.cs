@@ -79,6 +79,7 @@ namespace SeldeTra.Achievements
 
         private void EpisodeDetected(AcrEpisode acrEpisode)
         {
+            SetAchievementLists();
             // Only running achievements are searched, so completed ones cannot fire again.
             var unlockedAchievement = GetAchievementWithArcEpisode(acrEpisode.Id);
             if (unlockedAchievement != null)
