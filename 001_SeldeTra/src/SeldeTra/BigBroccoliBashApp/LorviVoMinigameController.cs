@@ -400,7 +400,7 @@ namespace SeldeTra.BigBroccoliBashApp
 
         /// <summary>
         /// Reports the round score only while the current event has not ended; otherwise resolves
-        /// at once. If the backend call rejects, the promise never settles and no stats are shown.
+        /// at once. If the backend call rejects, it resolves too, so the game-over stats still show.
         /// </summary>
         public IPromise EndGame()
         {
@@ -413,7 +413,7 @@ namespace SeldeTra.BigBroccoliBashApp
                     .Done(vo =>
                           {
                               promise.Resolve();
-                          });
+                          }, ex => promise.Resolve());
             }
             else
             {
