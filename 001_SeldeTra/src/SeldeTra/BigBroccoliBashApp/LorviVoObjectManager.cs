@@ -452,7 +452,7 @@ namespace SeldeTra.BigBroccoliBashApp
 		{
 			_controller.Energy.UpdateEnergy(LorviVoEnergy.Action.Bomb);
 
-			GameObject g = treeObject.gameObject;
+			GameObject g = treeObject.Parent != null ? treeObject.Parent : treeObject.gameObject;
 			// Killing the previous shake first stops shakes from stacking when several bombs go
 			// off.
 			DOTween.Kill("Shake");
