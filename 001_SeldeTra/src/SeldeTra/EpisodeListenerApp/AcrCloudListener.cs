@@ -58,6 +58,7 @@ namespace SeldeTra.EpisodeListenerApp
 
         public IPromise<ListeningResult> StartListening()
         {
+            _detectingPromise = new Promise<ListeningResult>();
             if (!_isProcessing && _acrCloudRecorder != null)
             {
                 var recordResult = _acrCloudRecorder.StartRecord();
@@ -78,6 +79,12 @@ namespace SeldeTra.EpisodeListenerApp
                             _acrCloudWorker = new ACRCloudWorker(this, _acrCloudRecorder, acrSetup);
                             _acrCloudWorker.Start();
                             _isProcessing = true;
+                        }, ex =>
+                        {
+                            Debug.LogError("[ACRCLOUDLISTENER]\tCountry config error: " + ex.Message);
+                            _acrCloudRecorder.StopRecord();
+                            if (_detectingPromise != null && _detectingPromise.CurState == PromiseState.Pending)
+                                _detectingPromise.Resolve(new ListeningResult {IsSucces = false, Result = "None"});
                         });
                 }
                 else
@@ -88,7 +95,6 @@ namespace SeldeTra.EpisodeListenerApp
 
             // A fresh promise is returned even when recording could not start, and it then stays
             // pending because OnResult never runs.
-            _detectingPromise = new Promise<ListeningResult>();
             return _detectingPromise;
         }
 
