@@ -47,6 +47,11 @@ namespace SeldeTra.ForHireApp
             foreach (MeResponseVO.State.TimeGames.ActiveTimeGame activeJob in _playerController.GetActiveTimeGames())
             {
                 AdventureJob job = _adventureJobRepository.GetAdventureJobById(activeJob.id);
+                if (job == null)
+                {
+                    continue;
+                }
+
                 // Converts the server's remaining seconds into a local Time.time deadline, e.g.
                 // time 100 plus duration 30 finishes at 130.
                 job.TimeFinished = Time.time + activeJob.duration;
