@@ -27,7 +27,10 @@ namespace SeldeTra.LaunchpadApp
 
         private void OnGotoExternal()
         {
-            HandleAndroid();
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+                Application.OpenURL(_iosUrl);
+            else
+                HandleAndroid();
         }
 
         private void HandleAndroid()
