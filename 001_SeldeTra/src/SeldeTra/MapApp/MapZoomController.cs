@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using DG.Tweening;
 
 namespace SeldeTra.MapApp {
-	public class MapZoomController : MonoBehaviour, IPointerDownHandler, IDragHandler, IEndDragHandler {
+	public class MapZoomController : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler, IEndDragHandler {
 
 		[Header("Zoom")]
 		[SerializeField]
@@ -39,7 +39,7 @@ namespace SeldeTra.MapApp {
 		float _currentZoom = 1f;
 
 		/// <summary>
-		/// Zero means no finger is tracked, so a finger stored as index 0 looks like a free slot.
+		/// Finger id plus one; zero means no finger is tracked.
 		/// </summary>
 		int _touchZeroId, _touchOneId;
 
@@ -64,7 +64,7 @@ namespace SeldeTra.MapApp {
 		}
 
 		public void OnPointerDown(PointerEventData eventData){
-			int pointerId = GetTouchByPointerID(eventData.pointerId);
+			int pointerId = eventData.pointerId + 1;
 			if(_touchZeroId == 0){
 				_touchZeroId = pointerId;
 			} else if(_touchOneId == 0){
@@ -73,8 +73,18 @@ namespace SeldeTra.MapApp {
 			_velocity = Vector3.zero;
 		}
 
+		public void OnPointerUp(PointerEventData eventData){
+			// A tap without a drag gets no OnEndDrag, so its slot is freed here.
+			if(_touchZeroId == eventData.pointerId + 1){
+				_touchZeroId = _touchOneId;
+				_touchOneId = 0;
+			} else if(_touchOneId == eventData.pointerId + 1){
+				_touchOneId = 0;
+			}
+		}
+
 		public void OnDrag(PointerEventData eventData){
-			if(Input.GetTouch(0).fingerId != eventData.pointerId){
+			if(Input.touchCount > 0 && Input.GetTouch(0).fingerId != eventData.pointerId){
 				return;
 			}
 			// Converts the screen-pixel drag delta to canvas units, so panning follows the finger
@@ -92,10 +102,10 @@ namespace SeldeTra.MapApp {
 		public void OnEndDrag(PointerEventData eventData){
 			_velocity = new Vector3(eventData.delta.x * (_canvas.sizeDelta.x / Screen.width), 
 				eventData.delta.y * (_canvas.sizeDelta.y / Screen.height));
-			if(_touchZeroId == eventData.pointerId){
+			if(_touchZeroId == eventData.pointerId + 1){
 				_touchZeroId = _touchOneId;
 				_touchOneId = 0;
-			} else if(_touchOneId == eventData.pointerId){
+			} else if(_touchOneId == eventData.pointerId + 1){
 				_touchOneId = 0;
 			}
 			Snap();
@@ -127,8 +137,8 @@ namespace SeldeTra.MapApp {
 		}
 
 		void CalculateZoomFromTouch(){
-			Touch zero = Input.GetTouch(_touchZeroId);
-			Touch one = Input.GetTouch(_touchOneId);
+			Touch zero = Input.GetTouch(GetTouchByPointerID(_touchZeroId - 1));
+			Touch one = Input.GetTouch(GetTouchByPointerID(_touchOneId - 1));
 			Vector2 midpoint = (zero.position + one.position) * 0.5f;
 			Vector2 zeroPrev = zero.position - zero.deltaPosition;
 			Vector2 onePrev = one.position - one.deltaPosition;
@@ -150,7 +160,7 @@ namespace SeldeTra.MapApp {
 			if(_content.localScale.x != newZoom){
 				// Shifts the content toward the pivot so the area under the fingers stays roughly
 				// in place.
-				Vector3 offset = new Vector3(point.x / _content.sizeDelta.x * -delta, point.y / _content.sizeDelta.y * -delta, transform.position.z);
+				Vector3 offset = new Vector3(point.x / _content.sizeDelta.x * -delta, point.y / _content.sizeDelta.y * -delta, 0f);
 				_content.position += offset;
 			}
 			Vector2 size = _content.sizeDelta;
