@@ -62,6 +62,9 @@ namespace SeldeTra.MapApp {
 			if(job != null){
 				// Only an update to the active job's content re-places its item.
 				if(id == job.Id){
+					foreach(StreetViewItem existingItem in _streetViewScrollRect.content.GetComponentsInChildren<StreetViewItem>(true)){
+						Destroy(existingItem.gameObject);
+					}
 					SetJobLocation();
 				}
 			}
