@@ -183,7 +183,7 @@ namespace SeldeTra.RewardOverlay {
 							.Then(() => _chestRewardView.UpgradeChest(_chest))
 							.Then(() => _chestRewardView.OpenChest())
 							.Done(() => {
-								_openChestPromise.Resolve();
+								Hide();
 							});
 					} else {
 						_adButton.interactable = true;
@@ -201,7 +201,7 @@ namespace SeldeTra.RewardOverlay {
 				.Then(() => _chestRewardView.UpgradeChest(_chest))
 				.Then(() => _chestRewardView.OpenChest())
 				.Done(() => {
-					_openChestPromise.Resolve();
+					Hide();
 				});
 		}
 
