@@ -64,7 +64,7 @@ namespace SeldeTra.RewardsApp.RewardViews
             // The 1.1 second wait swaps the icon to the next level partway through the particle
             // burst, so the change is hidden by the effect.
             var p = _promiseTimer.WaitFor(1.1f)
-                .Then(() => CreateIcon(chestData, chestData.level + 1))
+                .Then(() => UpdateChestGraphics(chestData, chestData.level + 1))
                 .Then(() => _promiseTimer.WaitWhile(_ => _upgradeParticles.isPlaying));
             // Particles are hidden only after playback ends, so a second upgrade re-enables them
             // from scratch.
