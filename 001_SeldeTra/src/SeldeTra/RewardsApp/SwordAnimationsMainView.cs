@@ -71,7 +71,7 @@ namespace SeldeTra.RewardsApp
             {
                 SetSwordImages(tex);
                 p.Resolve();
-            });
+            }, ex => p.Reject(ex));
             return p;
         }
 
