@@ -139,7 +139,8 @@ public class SoundManager : MonoBehaviour
     
     /// <summary>
     /// Returns when the clip is already on the active source, so repeated calls don't restart
-    /// music. Fades the old source out and the other source in from 0 to 1 over duration seconds.
+    /// music. Fades the old source out and the other source in from 0 to the current ducking level
+    /// (1 when nothing ducks music) over duration seconds.
     /// </summary>
     public void CrossFadeMusic(AudioClip clip, bool loop, float duration = 2)
     {
@@ -157,7 +158,11 @@ public class SoundManager : MonoBehaviour
         
         _musicSources[_activeMusicIndex].volume = 0;
 
-        StartCoroutine(AudioExt.FadeVolume(1, duration, _musicSources[_activeMusicIndex]));
+        float targetVolume = VideoIsPlaying ? _videoMuffleVolume
+            : ContentIsPlaying ? _contentMuffleVolume
+            : VoiceIsPlaying ? _voiceMuffleVolume
+            : 1f;
+        StartCoroutine(AudioExt.FadeVolume(targetVolume, duration, _musicSources[_activeMusicIndex]));
     }
 
     /// <summary>
