@@ -25,6 +25,7 @@ public class TimerView : MonoBehaviour
         // Uses real time since startup, so the countdown ignores Time.timeScale and pauses.
         _endTime = Time.realtimeSinceStartup + time;
         _isRunning = isRunning;
+        StopAllCoroutines();
 
         if (isRunning)
         {
@@ -62,6 +63,7 @@ public class TimerView : MonoBehaviour
             yield return wait;
         }
 
+        _isRunning = false;
         _onComplete?.Invoke();
     }
 
