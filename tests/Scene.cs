@@ -38,11 +38,11 @@ namespace SeldeTra.Tests
         // Opens the app (its scene is not written), then puts in it what the scene holds: the installer on a SceneContext
         // and the given scene views, each view field wired to a screen-sized child holding that view (a field whose view has
         // a Factory is a prefab, kept under an inactive holder out of the scene); the launch listener passes launch args on to the main view.
-        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, params Type[] views) where TInstaller : MonoInstaller =>
+        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraSettings app, params Type[] views) where TInstaller : MonoInstaller =>
             OpenApp<TInstaller>(container, app, null, views);
 
         // The same, holds (if given) putting in the prefabs' art before the context runs.
-        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
+        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraSettings app, Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
         {
             container.Resolve<LaunchAppCommand>().Execute(app, null);
             Until(() => Loaded(app.AppScene));

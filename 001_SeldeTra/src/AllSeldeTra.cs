@@ -8,16 +8,16 @@ using UnityEngine;
 /// </summary>
 [Serializable]
 public class AllSeldeTra {
-    public SeldeTraettings LaunchApp;
-    public SeldeTraettings ForHireApp;
-    public SeldeTraettings SwordCollectionApp;
-    public SeldeTraettings VideosApp;
-    public SeldeTraettings ContactsApp;
-    public SeldeTraettings CommunityChallengeApp;
-    public SeldeTraettings MapsApp;
-    public SeldeTraettings ShopApp;
-    public SeldeTraettings EpisodeListenerApp;
-    public SeldeTraettings TrophiesApp;
-    public SeldeTraettings SettingsApp;
-    public SeldeTraettings DailyRewardApp;
+    public SeldeTraSettings LaunchApp;
+    public SeldeTraSettings ForHireApp;
+    public SeldeTraSettings SwordCollectionApp;
+    public SeldeTraSettings VideosApp;
+    public SeldeTraSettings ContactsApp;
+    public SeldeTraSettings CommunityChallengeApp;
+    public SeldeTraSettings MapsApp;
+    public SeldeTraSettings ShopApp;
+    public SeldeTraSettings EpisodeListenerApp;
+    public SeldeTraSettings TrophiesApp;
+    public SeldeTraSettings SettingsApp;
+    public SeldeTraSettings DailyRewardApp;
 }

@@ -52,7 +52,7 @@ public sealed class AppController : IDisposable,
     private readonly BackendService _backendService;
     private readonly LaunchAppCommand _launchAppCommand;
 
-    private SeldeTraettings _currentApp;
+    private SeldeTraSettings _currentApp;
     private DateTimeOffset _pauseTime = DateTimeOffset.MinValue;
     private readonly DiskCache _diskCache;
 
@@ -106,7 +106,7 @@ public sealed class AppController : IDisposable,
         _diskCache = diskCache;
     }
 
-    public SeldeTraettings CurrentApp
+    public SeldeTraSettings CurrentApp
     {
         get { return _currentApp; }
     }
@@ -149,23 +149,23 @@ public sealed class AppController : IDisposable,
         _languagePreferenceChangedSignal.Event -= HandleLanguagePreferenceChanged;
     }
 
-    public IPromise LaunchQuavaVio(SeldeTraettings seldeTraettings, QuavaVioLaunchArgs args = null)
+    public IPromise LaunchQuavaVio(SeldeTraSettings seldeTraSettings, QuavaVioLaunchArgs args = null)
     {
         // Launching the app that is already open does not reload its scene; it only sends the new
         // arguments.
-        if (_currentApp == seldeTraettings)
+        if (_currentApp == seldeTraSettings)
         {
             var promise = Promise.Resolved().Then(() => _quavaVioDidLaunchWithArgsTrigger.Fire(args));
             promise.Done();
             return promise;
         }
         
-        _quavaVioWillLaunchTrigger.Fire(seldeTraettings);
+        _quavaVioWillLaunchTrigger.Fire(seldeTraSettings);
 
-        string appSceneName = seldeTraettings.AppScene;
+        string appSceneName = seldeTraSettings.AppScene;
         // Set before the load finishes, so a second launch of this app during the load counts as
         // already open.
-        _currentApp = seldeTraettings;
+        _currentApp = seldeTraSettings;
         
         // The overlay scene is part of every load, so it stays loaded across app switches while
         // the old app scene is unloaded.
@@ -176,13 +176,13 @@ public sealed class AppController : IDisposable,
                 GC.Collect();
                 Resources.UnloadUnusedAssets();
 
-                _setOverlayVisibleCommand.Execute(seldeTraettings.ShowOverlay);
-                _quavaVioDidLaunchTrigger.Fire(seldeTraettings);
+                _setOverlayVisibleCommand.Execute(seldeTraSettings.ShowOverlay);
+                _quavaVioDidLaunchTrigger.Fire(seldeTraSettings);
                 _quavaVioDidLaunchWithArgsTrigger.Fire(args);
             })
             .Catch(ex =>
             {
-                if (_currentApp == seldeTraettings) _currentApp = null;
+                if (_currentApp == seldeTraSettings) _currentApp = null;
                 Debug.LogException(ex);
             });
         

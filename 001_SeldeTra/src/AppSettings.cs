@@ -10,9 +10,9 @@ public class AppSettings : ScriptableObject
     /// Seconds the app must stay paused before resuming triggers a full refresh.
     /// </summary>
     [SerializeField] private float _suspendRefreshThreshold;
-    [SerializeField] private SeldeTraettings _startApp;
-    [SerializeField] private SeldeTraettings _dailyRewardApp;
-    [SerializeField] private SeldeTraettings _errorApp;
+    [SerializeField] private SeldeTraSettings _startApp;
+    [SerializeField] private SeldeTraSettings _dailyRewardApp;
+    [SerializeField] private SeldeTraSettings _errorApp;
 
     [Header("Scenes")]
     [Tooltip("The scene that is used for the \"telephone\" overlay, which includes the home button and the player info")]
@@ -38,13 +38,13 @@ public class AppSettings : ScriptableObject
     [SerializeField]
     private ThreadPriority _backgroundLoadPriority = ThreadPriority.BelowNormal;
     
-    public SeldeTraettings StartQuavaVio
+    public SeldeTraSettings StartQuavaVio
     {
         get { return _startApp; }
         set { _startApp = value; }
     }
 
-    public SeldeTraettings DailyRewardApp
+    public SeldeTraSettings DailyRewardApp
     {
         get { return _dailyRewardApp; }
     }
@@ -54,7 +54,7 @@ public class AppSettings : ScriptableObject
         get { return _backgroundLoadPriority; }
     }
 
-    public SeldeTraettings ErrorApp
+    public SeldeTraSettings ErrorApp
     {
         get { return _errorApp;}
     }

@@ -31,6 +31,6 @@ public class ObjectiveSceneButton : MonoBehaviour, IPointerClickHandler
             _topBarView.ShowInventory();
         }
 
-        _launchAppCommand.Execute(_playerJobController.GetActiveSeldeTraettings());
+        _launchAppCommand.Execute(_playerJobController.GetActiveSeldeTraSettings());
     }
 }

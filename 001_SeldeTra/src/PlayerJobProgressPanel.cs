@@ -118,7 +118,7 @@ public class PlayerJobProgressPanel : MonoBehaviour
             return;
         }
 
-        _sceneObjective.Init(_playerJobController.GetActiveSeldeTraettings().Icon, "Go To");
+        _sceneObjective.Init(_playerJobController.GetActiveSeldeTraSettings().Icon, "Go To");
 
         _actionObjective.gameObject.SetActive(showActiveTask);
 

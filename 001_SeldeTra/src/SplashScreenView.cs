@@ -37,11 +37,11 @@ public class SplashScreenView : MonoBehaviour {
         _quavaVioDidLaunchSignal.Event -= HideSplashScreen;
     }
 
-    private void ShowSplashScreen(SeldeTraettings obj) {
+    private void ShowSplashScreen(SeldeTraSettings obj) {
         _pageGroup.SetCurrentPage(_splashPage);
     }
 
-    private void HideSplashScreen(SeldeTraettings obj) {
+    private void HideSplashScreen(SeldeTraSettings obj) {
         _pageGroup.HideAll();
     }
 }

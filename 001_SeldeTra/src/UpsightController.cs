@@ -52,11 +52,11 @@ public class UpsightController : MonoBehaviour
         _quavaVioDidLaunchSignal.Event -= AppDidLaunch;
     }
 
-    private void AppDidLaunch(SeldeTraettings seldeTraettings)
+    private void AppDidLaunch(SeldeTraSettings seldeTraSettings)
     {
         // Labels missing from the table are ignored; "Daily Reward" and "Collect" both map to the
         // same milestone.
-        if (_lookup.ContainsKey(seldeTraettings.Label))
-            Upsight.recordMilestoneEvent(_lookup[seldeTraettings.Label], null);
+        if (_lookup.ContainsKey(seldeTraSettings.Label))
+            Upsight.recordMilestoneEvent(_lookup[seldeTraSettings.Label], null);
     }
 }

@@ -56,7 +56,7 @@ namespace SeldeTra.Tests.Apps
             Settle(jobs.StartJob(job));
             Assert.Equal(701u, me.jobs.active.Single().id);
             Assert.True(jobs.IsJobActive(job));
-            Assert.Same(container.Resolve<AllSeldeTra>().SwordCollectionApp, jobs.GetActiveSeldeTraettings());
+            Assert.Same(container.Resolve<AllSeldeTra>().SwordCollectionApp, jobs.GetActiveSeldeTraSettings());
 
             // Its task: viewing another sword does nothing; viewing the task's sword moves the job on.
             var swords = container.Resolve<SwordRepository>();

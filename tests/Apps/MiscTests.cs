@@ -411,7 +411,7 @@ namespace SeldeTra.Tests.Apps
         public void Launchpad_EachAppsIconShowsItsTranslatedLabel()
         {
             var container = SignedIn(_server, NewUser("icons"));
-            var apps = typeof(AllSeldeTra).GetFields().Select(f => (SeldeTraettings)f.GetValue(container.Resolve<AllSeldeTra>()));
+            var apps = typeof(AllSeldeTra).GetFields().Select(f => (SeldeTraSettings)f.GetValue(container.Resolve<AllSeldeTra>()));
             foreach (var app in apps)
             {
                 var icon = Make<AppIconView>();

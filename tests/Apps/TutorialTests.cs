@@ -93,7 +93,7 @@ namespace SeldeTra.Tests.Apps
         }
 
         // The launchpad's icon, as the player taps it, then the dialogues read and dismissed up to the one given.
-        private static void Launch(DiContainer container, SeldeTraettings app, string dialogue)
+        private static void Launch(DiContainer container, SeldeTraSettings app, string dialogue)
         {
             container.Resolve<LaunchAppCommand>().Execute(app, null);
             Read(dialogue);

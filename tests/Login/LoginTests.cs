@@ -44,7 +44,7 @@ namespace SeldeTra.Tests.Login
 
             // The next start signs in with the stored session: no login scene, the player's state synced, the start app.
             container = App.Start(_server);
-            SeldeTraettings launched = null;
+            SeldeTraSettings launched = null;
             var started = false;
             container.Resolve<QuavaVioDidLaunchSignal>().Event += app => launched = app;
             container.Resolve<AppDidStartSignal>().Event += () => started = true;

@@ -46,7 +46,7 @@ namespace CalvaVan
         private readonly BackendService _backendService;
         private readonly LaunchAppCommand _launchAppCommand;
         
-        private SeldeTraettings _currentApp;
+        private SeldeTraSettings _currentApp;
         private IPendingPromise _termsAndConditionsPromise;
 
         private ContentManager _contentManager;
@@ -108,7 +108,7 @@ namespace CalvaVan
             this._diskCache = diskCache;
         }
 
-        public SeldeTraettings CurrentApp => _currentApp;
+        public SeldeTraSettings CurrentApp => _currentApp;
 
         /// <summary>
         /// Acceptance is recorded by key presence alone, so any stored value counts as accepted.
@@ -173,10 +173,10 @@ namespace CalvaVan
 
         #endregion
 
-        public IPromise LaunchQuavaVio(SeldeTraettings seldeTraettings, QuavaVioLaunchArgs args = null)
+        public IPromise LaunchQuavaVio(SeldeTraSettings seldeTraSettings, QuavaVioLaunchArgs args = null)
         {
             // If we're launching the quavavio that's already running
-            if (_currentApp == seldeTraettings)
+            if (_currentApp == seldeTraSettings)
             {
                 // Relaunching the current app loads no scene and fires only the args signal, so
                 // listeners in the running app receive the new arguments.
@@ -185,12 +185,12 @@ namespace CalvaVan
                 return dummyPromise;
             }
 
-            _quavaVioWillLaunchTrigger.Fire(seldeTraettings);
+            _quavaVioWillLaunchTrigger.Fire(seldeTraSettings);
 
-            string appSceneName = seldeTraettings.AppScene;
+            string appSceneName = seldeTraSettings.AppScene;
             // Set before loading finishes, so a second launch of the same app during the load
             // takes the early path above.
-            _currentApp = seldeTraettings;
+            _currentApp = seldeTraSettings;
 
             IPromise appPromise = _sceneLoader.LoadScenes(_settings.OverlayScene, appSceneName)
                 .Then(() =>
@@ -201,13 +201,13 @@ namespace CalvaVan
                     // Runs after the new scene becomes active, so assets held only by the scenes
                     // being replaced can be released.
                     Resources.UnloadUnusedAssets();
-                    _setOverlayVisibleTrigger.Fire(seldeTraettings.ShowOverlay);
-                    _quavaVioDidLaunchTrigger.Fire(seldeTraettings);
+                    _setOverlayVisibleTrigger.Fire(seldeTraSettings.ShowOverlay);
+                    _quavaVioDidLaunchTrigger.Fire(seldeTraSettings);
                     _quavaVioWillLaunchWithArgsTrigger.Fire(args);
                 })
                 .Catch(ex =>
                 {
-                    if (_currentApp == seldeTraettings) _currentApp = null;
+                    if (_currentApp == seldeTraSettings) _currentApp = null;
                     Debug.LogException(ex);
                 });
             appPromise.Done();

@@ -71,7 +71,7 @@ namespace HomeOverlay {
             }
         }
 
-        private void HandleAppDidLaunch(SeldeTraettings app) {
+        private void HandleAppDidLaunch(SeldeTraSettings app) {
             // Any app launch hides the indicator.
             ShowHomeButtonIndicator(false);
         }

@@ -53,12 +53,12 @@ namespace HomeOverlay
             _quavaVioDidLaunchSignal.Event -= HideSplashScreen;
         }
 
-        private void ShowSplashScreen(SeldeTraettings obj)
+        private void ShowSplashScreen(SeldeTraSettings obj)
         {
             _pageGroup.SetCurrentPage(_splashPage);
         }
     
-        private void HideSplashScreen(SeldeTraettings obj)
+        private void HideSplashScreen(SeldeTraSettings obj)
         {
             // Hides every page in the group, not only the splash page.
             _pageGroup.HideAll();

@@ -5,7 +5,7 @@ namespace SeldeTra {
     /// <summary>
     /// Raised with the settings of the app about to launch.
     /// </summary>
-    public class QuavaVioWillLaunchSignal : Signal<SeldeTraettings> {
+    public class QuavaVioWillLaunchSignal : Signal<SeldeTraSettings> {
         public class Trigger : TriggerBase {
         }
     }
@@ -13,7 +13,7 @@ namespace SeldeTra {
     /// <summary>
     /// Raised with the settings of the app once it has launched.
     /// </summary>
-    public class QuavaVioDidLaunchSignal : Signal<SeldeTraettings> {
+    public class QuavaVioDidLaunchSignal : Signal<SeldeTraSettings> {
         public class Trigger : TriggerBase {
         }
     };

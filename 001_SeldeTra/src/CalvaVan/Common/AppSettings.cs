@@ -37,11 +37,11 @@ namespace CalvaVan.Common
         private string _loginScene;
 
         [SerializeField]
-        private SeldeTraettings _startApp;
+        private SeldeTraSettings _startApp;
         [SerializeField]
-        private SeldeTraettings _dailyRewardApp;
+        private SeldeTraSettings _dailyRewardApp;
         [SerializeField] 
-        private SeldeTraettings _errorApp;
+        private SeldeTraSettings _errorApp;
         
         [SerializeField]
         private Preloader _preloader = new Preloader();
@@ -49,15 +49,15 @@ namespace CalvaVan.Common
         [SerializeField]
         private ThreadPriority _backgroundLoadPriority = ThreadPriority.BelowNormal;
 
-        public SeldeTraettings StartQuavaVio { get { return _startApp; } set { _startApp = value; } }
+        public SeldeTraSettings StartQuavaVio { get { return _startApp; } set { _startApp = value; } }
         
-        public SeldeTraettings DailyRewardApp { get { return _dailyRewardApp; } }
+        public SeldeTraSettings DailyRewardApp { get { return _dailyRewardApp; } }
         public string TermsOfUseUrl => _termsOfUseUrl;
         public string PrivacyUrl => _privacyUrl;
         public string FaqUrl => _faqUrl;
         public ThreadPriority BackgroundLoadPriority => _backgroundLoadPriority;
 
-        public SeldeTraettings ErrorApp => _errorApp;
+        public SeldeTraSettings ErrorApp => _errorApp;
 
         public string OverlayScene => _overlayScene;
         public string BrowserScene => _browserScene;

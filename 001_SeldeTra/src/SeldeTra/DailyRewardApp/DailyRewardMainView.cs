@@ -19,7 +19,7 @@ namespace SeldeTra.DailyRewardApp
 	public class DailyRewardMainView : MonoBehaviour
 	{
 		[SerializeField]
-		private SeldeTraettings _appSettings;
+		private SeldeTraSettings _appSettings;
         [SerializeField]
         private DailyRewardProgress _dailyRewardProgress;
 

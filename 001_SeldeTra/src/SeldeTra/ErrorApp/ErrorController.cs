@@ -15,7 +15,7 @@ namespace SeldeTra.ErrorApp
         private readonly LaunchAppCommand _launchAppCommand;
         private readonly NetworkErrorSignal _networkErrorSignal;
         private readonly BackendErrorSignal _backendErrorSignal;
-        private readonly SeldeTraettings _errorApp;
+        private readonly SeldeTraSettings _errorApp;
         private readonly List<ErrorMessage> _errors;
 
         public ErrorController(LaunchAppCommand launchAppCommand, AppSettings appSettings, NetworkErrorSignal networkErrorSignal, BackendErrorSignal backendErrorSignal)

@@ -35,7 +35,7 @@ namespace SeldeTra.ForHireApp
 				_topBarView.ShowInventory(false);
 			}
 			// Passes null as the second launch argument.
-			_launchAppCommand.Execute(_playerJobController.GetActiveSeldeTraettings(),null);
+			_launchAppCommand.Execute(_playerJobController.GetActiveSeldeTraSettings(),null);
 		}
 
 		#endregion

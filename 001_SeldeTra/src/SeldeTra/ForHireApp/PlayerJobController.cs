@@ -230,7 +230,7 @@ namespace SeldeTra.ForHireApp
                 .FirstOrDefault();
         }
 
-        public SeldeTraettings GetActiveSeldeTraettings()
+        public SeldeTraSettings GetActiveSeldeTraSettings()
         {
             var activeJob = _playerController.GetActiveJobs().FirstOrDefault();
             if (activeJob == null)

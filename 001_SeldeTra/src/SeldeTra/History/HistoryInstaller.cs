@@ -10,17 +10,17 @@ namespace SeldeTra.History
     public class HistoryInstaller : ScriptableObjectInstaller
     {
         [SerializeField]
-        private SeldeTraettings _contactAppSettings;
+        private SeldeTraSettings _contactAppSettings;
 
         [SerializeField]
-        private SeldeTraettings _mapAppSettings;
+        private SeldeTraSettings _mapAppSettings;
 
         [SerializeField]
-        private SeldeTraettings _swordsAppSettings;
+        private SeldeTraSettings _swordsAppSettings;
 
         /// <summary>
         /// Each handler below gets its own app settings through WhenInjectedInto, because all three
-        /// share the SeldeTraettings type.
+        /// share the SeldeTraSettings type.
         /// </summary>
         public override void InstallBindings()
         {
@@ -33,7 +33,7 @@ namespace SeldeTra.History
             
             // Commands
             Container
-                .BindCommand<LaunchAppCommand, SeldeTraettings, QuavaVioLaunchArgs>()
+                .BindCommand<LaunchAppCommand, SeldeTraSettings, QuavaVioLaunchArgs>()
                 .To<LaunchAppCommandHandler>((h) => h.LaunchApp) // Method serves as default Execute method for this command
                 .AsSingle();
 

@@ -7,7 +7,7 @@ namespace SeldeTra.History
     /// Launching an app through this command will automatically
     /// add the request to the history stack.
     /// </summary>
-    public class LaunchAppCommand : Command<SeldeTraettings, QuavaVioLaunchArgs>
+    public class LaunchAppCommand : Command<SeldeTraSettings, QuavaVioLaunchArgs>
     {
     }
 }

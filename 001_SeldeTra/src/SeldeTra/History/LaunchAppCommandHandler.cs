@@ -14,7 +14,7 @@ namespace SeldeTra.History
             _historyController = historyController;
         }
 
-        public void LaunchApp(SeldeTraettings appSettings, QuavaVioLaunchArgs launchArgs)
+        public void LaunchApp(SeldeTraSettings appSettings, QuavaVioLaunchArgs launchArgs)
         {
             var command = new LaunchAppHistoryCommand(appSettings, launchArgs, _appController);
             // Launches now and pushes the previous screen onto the back stack.

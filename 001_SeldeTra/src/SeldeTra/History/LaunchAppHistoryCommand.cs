@@ -5,11 +5,11 @@ namespace SeldeTra.History
     /// </summary>
     public class LaunchAppHistoryCommand : IHistoryCommand
     {
-        private readonly SeldeTraettings _quavaVio;
+        private readonly SeldeTraSettings _quavaVio;
         private readonly QuavaVioLaunchArgs _launchArgs;
         private readonly AppController _appController;
 
-        public LaunchAppHistoryCommand(SeldeTraettings quavaVio, QuavaVioLaunchArgs launchArgs, AppController appController)
+        public LaunchAppHistoryCommand(SeldeTraSettings quavaVio, QuavaVioLaunchArgs launchArgs, AppController appController)
         {
             _quavaVio = quavaVio;
             _launchArgs = launchArgs;

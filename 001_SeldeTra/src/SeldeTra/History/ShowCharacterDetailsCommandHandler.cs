@@ -10,13 +10,13 @@ namespace SeldeTra.History
     public class ShowCharacterDetailsCommandHandler
     {
         private readonly LaunchAppCommand _launchAppCommand;
-        private readonly SeldeTraettings _seldeTraettings;
+        private readonly SeldeTraSettings _seldeTraSettings;
         private readonly TutorialController _tutorialController;
 
-        public ShowCharacterDetailsCommandHandler(LaunchAppCommand launchAppCommand, SeldeTraettings seldeTraettings, TutorialController tutorialController)
+        public ShowCharacterDetailsCommandHandler(LaunchAppCommand launchAppCommand, SeldeTraSettings seldeTraSettings, TutorialController tutorialController)
         {
             _launchAppCommand = launchAppCommand;
-            _seldeTraettings = seldeTraettings;
+            _seldeTraSettings = seldeTraSettings;
             _tutorialController = tutorialController;
         }
 
@@ -26,7 +26,7 @@ namespace SeldeTra.History
             if (!_tutorialController.HasCompletedTutorialJob)
                 return;
 
-            _launchAppCommand.Execute(_seldeTraettings, new ContactAppLaunchArgs(character.Id));
+            _launchAppCommand.Execute(_seldeTraSettings, new ContactAppLaunchArgs(character.Id));
         }
     }
 }

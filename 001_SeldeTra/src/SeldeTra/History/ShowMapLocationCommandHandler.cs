@@ -9,20 +9,20 @@ namespace SeldeTra.History
     public class ShowMapLocationCommandHandler
     {
         private readonly LaunchAppCommand _launchAppCommand;
-        private readonly SeldeTraettings _seldeTraettings;
+        private readonly SeldeTraSettings _seldeTraSettings;
         private readonly PlayerController _playerController;
 
-        public ShowMapLocationCommandHandler(LaunchAppCommand launchAppCommand, SeldeTraettings seldeTraettings, PlayerController playerController)
+        public ShowMapLocationCommandHandler(LaunchAppCommand launchAppCommand, SeldeTraSettings seldeTraSettings, PlayerController playerController)
         {
             _launchAppCommand = launchAppCommand;
-            _seldeTraettings = seldeTraettings;
+            _seldeTraSettings = seldeTraSettings;
             _playerController = playerController;
         }
 
         public void ShowMapLocation(MapLocation mapLocation)
         {
             // Only the location Id goes into the launch arguments, not the object.
-            _launchAppCommand.Execute(_seldeTraettings, new MapAppLaunchArgs(mapLocation.Id));
+            _launchAppCommand.Execute(_seldeTraSettings, new MapAppLaunchArgs(mapLocation.Id));
         }
     }
 }

@@ -8,18 +8,18 @@ namespace SeldeTra.History
     public class ShowSwordDetailsCommandHandler
     {
         private readonly LaunchAppCommand _launchAppCommand;
-        private readonly SeldeTraettings _seldeTraettings;
+        private readonly SeldeTraSettings _seldeTraSettings;
 
-        public ShowSwordDetailsCommandHandler(LaunchAppCommand launchAppCommand, SeldeTraettings seldeTraettings)
+        public ShowSwordDetailsCommandHandler(LaunchAppCommand launchAppCommand, SeldeTraSettings seldeTraSettings)
         {
             _launchAppCommand = launchAppCommand;
-            _seldeTraettings = seldeTraettings;
+            _seldeTraSettings = seldeTraSettings;
         }
 
         public void ShowSwordDetails(Sword sword)
         {
             // Passes the sword Id only.
-            _launchAppCommand.Execute(_seldeTraettings, new SwordAppLaunchArgs(sword.Id));
+            _launchAppCommand.Execute(_seldeTraSettings, new SwordAppLaunchArgs(sword.Id));
         }
     }
 }

@@ -13,7 +13,7 @@ namespace SeldeTra.LaunchpadApp
     public class AppIconView : MonoBehaviour
     {
         [SerializeField]
-        private SeldeTraettings _appSettings;
+        private SeldeTraSettings _appSettings;
         
         [SerializeField]
         private Button _button;
@@ -23,7 +23,7 @@ namespace SeldeTra.LaunchpadApp
 
         private LaunchAppCommand _launchAppCommand;
 
-        public SeldeTraettings AppSettings => _appSettings;
+        public SeldeTraSettings AppSettings => _appSettings;
         
         [Inject]
         private void Construct(LaunchAppCommand launchAppCommand, Localizer localizer)

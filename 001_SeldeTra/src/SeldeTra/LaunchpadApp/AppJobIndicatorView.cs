@@ -16,7 +16,7 @@ namespace SeldeTra.LaunchpadApp
         [Inject]
         private PlayerJobController _playerJobController;
 
-        private SeldeTraettings _appSettings;
+        private SeldeTraSettings _appSettings;
 
         /// <summary>
         /// Read in Awake so the settings are ready before Start compares them.
@@ -30,7 +30,7 @@ namespace SeldeTra.LaunchpadApp
         private void Start()
         {
             if (_taskIndicator != null)
-                _taskIndicator.SetActive(_playerJobController.GetActiveSeldeTraettings() == _appSettings);
+                _taskIndicator.SetActive(_playerJobController.GetActiveSeldeTraSettings() == _appSettings);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace SeldeTra.MapApp {
         [SerializeField] RawImage _mapImage;
         [SerializeField] TMP_Text _mapTitle;
         [SerializeField] TMP_Text _mapDescription;
-        [SerializeField] SeldeTraettings _mapSettings;
+        [SerializeField] SeldeTraSettings _mapSettings;
 
         private Common.Download.ImageDownloadSpinner _imageDownloader;
         private Common.Repositories.MapLocationRepository _locationRepository;

@@ -94,10 +94,10 @@ namespace SeldeTra.Tutorial
 			return p;
 		}
 
-		protected IPromise WaitForAppLaunched(SeldeTraettings app)
+		protected IPromise WaitForAppLaunched(SeldeTraSettings app)
 		{
 			var p = GetStepPromise();
-			Action<SeldeTraettings> act = launchedApp =>
+			Action<SeldeTraSettings> act = launchedApp =>
 			{
 				// Launches of other apps are ignored. The handler is detached when the step
 				// settles, including on cancellation.

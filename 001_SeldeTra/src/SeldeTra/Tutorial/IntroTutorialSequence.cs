@@ -82,7 +82,7 @@ namespace SeldeTra.Tutorial
         {
             var promise = WaitForAppLaunched(_allSeldeTra.SwordCollectionApp);
             
-            System.Action<SeldeTraettings> showHomeDialogue = (SeldeTraettings app) =>
+            System.Action<SeldeTraSettings> showHomeDialogue = (SeldeTraSettings app) =>
             {
                 if (app == _allSeldeTra.LaunchApp)
                     ShowDialogue("tutorial_1");
@@ -98,7 +98,7 @@ namespace SeldeTra.Tutorial
         {
             var promise = WaitForAppLaunched(_allSeldeTra.ForHireApp);
             
-            System.Action<SeldeTraettings> showHomeDialogue = (SeldeTraettings app) =>
+            System.Action<SeldeTraSettings> showHomeDialogue = (SeldeTraSettings app) =>
             {
                 if (app == _allSeldeTra.LaunchApp)
                     ShowDialogue("tutorial_4");

@@ -45,7 +45,7 @@ namespace SeldeTra.Tutorial
         protected IPromise WaitAppEnterWithoutSwords()
         {
             var p = GetStepPromise();
-            Action<SeldeTraettings> appLaunched = launchedApp =>
+            Action<SeldeTraSettings> appLaunched = launchedApp =>
             {
                 // Launches of any other app are ignored and leave this step pending.
                 if (launchedApp == _allApps.ForHireApp)
@@ -78,7 +78,7 @@ namespace SeldeTra.Tutorial
         protected IPromise WaitForAdventureJobsUnlock()
         {
             var p = GetStepPromise();
-            Action<SeldeTraettings> appLaunched = launchedApp =>
+            Action<SeldeTraSettings> appLaunched = launchedApp =>
             {
                 // This only resolves once the player owns at least six swords, so with fewer
                 // swords the sequence waits here across any number of launches.

@@ -22,7 +22,7 @@ namespace CalvaVan.SeldeTra.DailyReward
 	/// </summary>
 	public class DailyRewardMainView : MonoBehaviour
 	{
-		[SerializeField] private SeldeTraettings _appSettings;
+		[SerializeField] private SeldeTraSettings _appSettings;
 		[SerializeField] private DailyRewardProgress _dailyRewardProgress;
 		[SerializeField, Space(20)] private Wobble[] _wobbles;
 		[SerializeField] private DailyRewardSlot[] _rewardSlots;

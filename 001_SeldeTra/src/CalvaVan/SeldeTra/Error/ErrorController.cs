@@ -10,7 +10,7 @@ namespace CalvaVan.SeldeTra.Error
     public class ErrorController
     {
         private readonly LaunchAppCommand _launchAppCommand;
-        private readonly SeldeTraettings _errorApp;
+        private readonly SeldeTraSettings _errorApp;
 
         private readonly List<ErrorMessage> _errors;
 

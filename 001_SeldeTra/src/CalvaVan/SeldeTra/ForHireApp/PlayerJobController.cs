@@ -200,7 +200,7 @@ namespace CalvaVan.SeldeTra.ForHireApp
         /// Falls back to the job app whenever there is no active job, no matching job definition,
         /// no remaining task, or an unlisted task type.
         /// </summary>
-        public SeldeTraettings GetActiveSeldeTraettings()
+        public SeldeTraSettings GetActiveSeldeTraSettings()
         {
             var jobState = _playerController.GetActiveJobs().FirstOrDefault();
             if (jobState == null)

@@ -21,7 +21,7 @@ namespace CalvaVan.SeldeTra.MapApp
 		[SerializeField]
 		private TMP_Text _mapDescription;
 		[SerializeField]
-		private SeldeTraettings _mapSettings;
+		private SeldeTraSettings _mapSettings;
 		
 		private ImageDownloadSpinner _imageDownloader;
 		private MapLocationRepository _locationRepository;

@@ -100,7 +100,7 @@ namespace SeldeTra.Tutorial.Sequences
         {
             // Fires on every launch of the home app while this step is pending, so the hint can
             // repeat until the sword collection app is opened.
-            Action<SeldeTraettings> showHomeDialogue = app =>
+            Action<SeldeTraSettings> showHomeDialogue = app =>
             {
                 if (app == _allSeldeTra.LaunchApp)
                 {
@@ -123,7 +123,7 @@ namespace SeldeTra.Tutorial.Sequences
         {
             // Same pattern as WaitForSwords, but with a different hint and ending once the hire
             // app is launched.
-            Action<SeldeTraettings> showHomeDialogue = app =>
+            Action<SeldeTraSettings> showHomeDialogue = app =>
             {
                 if (app == _allSeldeTra.LaunchApp)
                 {

@@ -55,7 +55,7 @@ namespace SeldeTra.Tutorial.Sequences
         protected IPromise WaitAppEnterWithoutSwords()
         {
             Promise p = GetStepPromise();
-            Action<SeldeTraettings> action = launchedApp =>
+            Action<SeldeTraSettings> action = launchedApp =>
             {
                 if (launchedApp == _allApps.ForHireApp)
                 {
@@ -90,7 +90,7 @@ namespace SeldeTra.Tutorial.Sequences
         protected IPromise WaitForAdventureJobsUnlock()
         {
             Promise p = GetStepPromise();
-            Action<SeldeTraettings> action = launchedApp =>
+            Action<SeldeTraSettings> action = launchedApp =>
             {
                 if (launchedApp == _allApps.ForHireApp && _swordAppController.GetOwnedSwords().Count() >= 6)
                 {

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace SeldeTra {
 
     [CreateAssetMenu]
-    public class SeldeTraettings : ScriptableObject {
+    public class SeldeTraSettings : ScriptableObject {
         [SerializeField, SceneSelect] string _appScene;
         [SerializeField] Sprite _icon;
         [SerializeField] string _label;

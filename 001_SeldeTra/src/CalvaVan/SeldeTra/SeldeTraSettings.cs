@@ -6,7 +6,7 @@ namespace CalvaVan.SeldeTra
     /// Per-app data asset: scene to load, icon, labels and overlay choice.
     /// </summary>
     [CreateAssetMenu]
-    public class SeldeTraettings : ScriptableObject
+    public class SeldeTraSettings : ScriptableObject
     {
         [SerializeField]
         [SceneSelect]
