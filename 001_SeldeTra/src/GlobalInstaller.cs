@@ -212,7 +212,7 @@ public class GlobalInstaller : MonoInstaller, ICoroutineProvider {
     }
 
     private void InstallSignals() {
-        Container.Install<SeldeTraignalsInstaller>();
+        Container.Install<SeldeTraSignalsInstaller>();
         Container.Install<AppSignalsInstaller>();
         Container.Install<InteractionSignalsInstaller>();
         Container.Install<GalnoRexSignalsInstaller>();

@@ -1,7 +1,7 @@
 using Zenject;
 
 namespace SeldeTra {
-    public class SeldeTraignalsInstaller : Installer {
+    public class SeldeTraSignalsInstaller : Installer {
         /// <summary>
         /// Every signal listed here needs its Trigger bound too, or nothing can fire it. A signal
         /// that appears in neither list cannot be injected by listeners or raisers.
