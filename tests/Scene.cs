@@ -146,7 +146,7 @@ namespace SeldeTra.Tests
         {
             var go = Child(parent?.gameObject, type.Name);
             if (parent == null) go.SetActive(false);
-            return Fill(go.GetComponent(type) as Component ?? go.AddComponent(type), depth);
+            return Fill(go.GetComponent(type) ?? go.AddComponent(type), depth);
         }
 
         public static T Fill<T>(T component, int depth)
@@ -155,7 +155,7 @@ namespace SeldeTra.Tests
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                    .Where(f => f.GetValue(component) as object == null || f.GetValue(component) is Object o && o == null))
+                    .Where(f => f.GetValue(component) == null || f.GetValue(component) is Object o && o == null))
                 {
                     var t = field.FieldType;
                     // An abstract type (TMP_Text) is held as its first concrete kind.

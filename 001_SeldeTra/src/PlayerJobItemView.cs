@@ -134,7 +134,7 @@ public class PlayerJobItemView : MonoBehaviour
 
         foreach (RewardVO rewardVO in playerJob.Rewards)
         {
-            GameObject container = Instantiate(_rewardContainerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject container = Instantiate(_rewardContainerPrefab, Vector3.zero, Quaternion.identity);
             container.transform.SetParent(_rewardPanel, false);
 
             GameObject rewardView = rewardFactory.GetContentView(rewardVO);

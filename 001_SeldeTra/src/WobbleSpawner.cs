@@ -38,7 +38,7 @@ public class WobbleSpawner : MonoBehaviour
       Instantiate(
         _wobbles.PickElement(), 
         transform.position + new Vector3(Random.Range(-_xSpread, _xSpread), 0f, 0f), 
-        Quaternion.identity) as GameObject;
+        Quaternion.identity);
 
     newWobble.SetActive(true);
 

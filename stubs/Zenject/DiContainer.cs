@@ -469,7 +469,7 @@ namespace Zenject
             GameObject copy;
             try
             {
-                copy = (GameObject)(DefaultParent != null ? UnityEngine.Object.Instantiate(template, DefaultParent) : UnityEngine.Object.Instantiate(template));
+                copy = DefaultParent != null ? UnityEngine.Object.Instantiate(template, DefaultParent) : UnityEngine.Object.Instantiate(template);
             }
             finally
             {

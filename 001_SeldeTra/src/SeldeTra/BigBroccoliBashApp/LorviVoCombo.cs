@@ -106,7 +106,7 @@ namespace SeldeTra.BigBroccoliBashApp {
 				Vector3 endPos = _controller.Energy.BarPosition;
 				Vector3 midPos = startPos + ((endPos - startPos) / 2) + new Vector3 (Random.Range (-3.0f, 3.0f), Random.Range (-1.0f, 1.0f), 0.0f);
 
-				GameObject tmp = (GameObject) Instantiate (_energyPrefab, startPos, Quaternion.identity);
+				GameObject tmp = Instantiate (_energyPrefab, startPos, Quaternion.identity);
 				Vector3[] path = { midPos, endPos };
 				tmp.transform.localScale = Vector3.zero;
 

@@ -126,7 +126,7 @@ namespace SeldeTra.BigBroccoliBashApp {
 					DOTween.Kill ("BarFlash");
 					DOTween.Kill ("BarColor");
 
-					((Transform) _energyBarRect).DOShakePosition (1.0f, 10.0f * percentage, 50, 90, false);
+					_energyBarRect.DOShakePosition (1.0f, 10.0f * percentage, 50, 90, false);
 
 					// The flash bar starts at the old value and then shrinks to the new one,
 					// showing how much was lost.

@@ -151,7 +151,7 @@ namespace SeldeTra.DailyRewardApp
 				var contentView = _rewardViewFactory.GetContentView(rewardVo);
 
 				contentView.transform.SetParent(_rewardSlots[i].transform, false);
-				var bubble = Instantiate(_bubblePrefab, _rewardSlots[i].transform.position, _rewardSlots[i].transform.rotation) as GameObject;
+				var bubble = Instantiate(_bubblePrefab, _rewardSlots[i].transform.position, _rewardSlots[i].transform.rotation);
 				// The bubble keeps its world position when it is parented to the slot.
 				bubble.transform.SetParent(_rewardSlots[i].transform, true);
 

@@ -73,7 +73,7 @@ namespace SeldeTra.RewardsApp
             // Levels are fractional; the whole part is the level and the fraction is progress,
             // with a floor of 1.
             _previousLevel = Mathf.Max(1f, XpUtils.SwordLevelFromXp(_previousXp));
-            _currentLevel = (float) XpUtils.SwordLevelFromXp(_currentXp);
+            _currentLevel = XpUtils.SwordLevelFromXp(_currentXp);
 
             Debug.LogFormat("xp to add:{0}, currentXp:{1}, previousXp:{2}, previousLevel:{3}, currentLevel{4}",
                 xpToAdd, _currentXp, _previousXp, _previousLevel, _currentLevel);
