@@ -16,8 +16,7 @@ namespace Temple.Mobile
             AndroidJavaObject localeObject = localeClass.CallStatic<AndroidJavaObject>("getDefault");
             // toString joins language and country with an underscore, e.g. "en_US", not the
             // hyphenated "en-US" form.
-            string locale = localeObject.Call<string>("toString");
-            return locale;
+            return localeObject.Call<string>("toString");
         }
 
         /// <summary>

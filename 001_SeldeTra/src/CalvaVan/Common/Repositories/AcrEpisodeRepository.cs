@@ -54,8 +54,7 @@ namespace Common.Repositories
         /// </summary>
         public AcrEpisode GetEpisodeFromAcrCode(string acrCode)
         {
-            AcrEpisode episode = _episodes.FirstOrDefault(vo => vo.AcrCode == acrCode);
-            return episode;
+            return _episodes.FirstOrDefault(vo => vo.AcrCode == acrCode);
         }
     }
 }

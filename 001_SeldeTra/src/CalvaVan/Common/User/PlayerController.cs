@@ -183,8 +183,7 @@ namespace Common.User
 
         public int GetXpOfSword(uint id)
         {
-            List<Sword> swordList = _playerState.swords;
-            var sword = swordList.FirstOrDefault(sword2 => sword2.id == id);
+            var sword = _playerState.swords.FirstOrDefault(sword2 => sword2.id == id);
             // An unowned sword reports 1 xp rather than 0, so GetLevelOfSword returns the level
             // for 1 xp instead of the level for zero.
             return sword == null ? 1 : sword.xp;
