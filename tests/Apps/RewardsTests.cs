@@ -169,6 +169,20 @@ namespace SeldeTra.Tests.Apps
             Until(() => me.swords.Count == 2);
             Assert.Contains(me.swords.Last().id, new uint[] { 103, 104, 105, 107 });
             Assert.True(container.Resolve<CooldownController>().GetDuration(2) > 0);
+
+            // A day later the tile's button is back; a second ad's claim button takes one pick, granted once.
+            EngineHost.Tick(86400);
+            var tile = scene.GetComponentInChildren<ShopRandomSword>();
+            Until(() => Get<Button>(tile, "_button").gameObject.activeSelf);
+            tile.OnFreeSwordClick();
+            Until(() => Get<GameObject>(carousel, "_ClaimPage").activeSelf);
+            var claim = Get<Button>(carousel, "_claimButton");
+            Assert.True(claim.interactable);
+            claim.onClick.AddListener(carousel.OnClaimSword);
+            claim.OnPointerClick(new PointerEventData(null));
+            Until(() => me.swords.Sum(s => s.xp) > 2);
+            Until(() => false, 20); // time enough for another request to be answered
+            Assert.Equal(3, me.swords.Sum(s => s.xp));
         }
 
         [Fact]
