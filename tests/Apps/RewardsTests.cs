@@ -302,13 +302,13 @@ namespace SeldeTra.Tests.Apps
             Until(() => container.Resolve<RewardCollectionSkinRepository>().GetSkinWithId(1351) != null);
             // The overlay scene's chest page, and each chest and spray paint view from the rewards installer's prefabs, with
             // their parts; the chest's animator plays each state to its end at once.
-            RewardViews("_spraypaintRewardView");
+            RewardViews("_spraypaintRewardView", "_chestRewardView");
             var page = Child(null, "ChestPage").AddComponent<OpenChestPageView>();
             Wire(page, 0);
             container.Inject(page);
             var chests = container.Resolve<ChestRewardView.EventFactory>();
             var frame = 0;
-            void Show(Action choose)
+            ChestRewardView Show(Action choose)
             {
                 var data = new GalnoRex.EventsResponseVO.Event.RewardCollectionData { rewardCollectionId = 1301, level = 1, amount = 1 };
                 var view = chests.Create(data);
@@ -329,9 +329,12 @@ namespace SeldeTra.Tests.Apps
                     return done;
                 });
                 Assert.True(done);
+                return view;
             }
 
-            Show(() => Get<Button>(page, "_adButton").onClick.Invoke());
+            // The ad-upgraded chest holds its one item, not another made by the upgrade.
+            var upgraded = Show(() => Get<Button>(page, "_adButton").onClick.Invoke());
+            Assert.Equal(1, Get<Transform>(upgraded, "_rewardTransform").childCount);
             Show(() => Get<Button>(page, "_openButton").onClick.Invoke());
 
             // A held spray paint: the page offers it (its view beside the button), and the button spends it on the chest's upgrade.
