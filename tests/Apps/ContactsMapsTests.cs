@@ -202,6 +202,11 @@ namespace SeldeTra.Tests.Apps
             Assert.Contains(601u, Seen(container, "map_location"));
             Assert.Equal(2, scene.GetComponentsInChildren<StreetViewPart>().Length);
 
+            // An update of the active job's content re-places its item instead of adding a second one.
+            container.Resolve<Common.User.ContentUpdatedSignal.Trigger>().Fire(702);
+            EngineHost.Tick();
+            Assert.Single(scene.GetComponentsInChildren<StreetViewItem>());
+
             // Exploring was the job's task; the next one is the key hidden here.
             var key = scene.GetComponentsInChildren<StreetViewItem>().Single();
             Assert.Equal(new Vector2(140, -60), key.GetComponent<RectTransform>().anchoredPosition);
