@@ -11,6 +11,7 @@ using SeldeTra.MapApp;
 using SeldeTra.Stubs.GameServer;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Zenject;
@@ -168,6 +169,20 @@ namespace SeldeTra.Tests.Apps
             Until(() => viewed.Any());
             Assert.Equal(new[] { 602u }, viewed);
             Assert.Contains(scene.GetComponentsInChildren<MapLocationView>(), v => Get<TMP_Text>(v, "_locationTitle").text == "Crystal Cave");
+
+            // Dragging the map with the mouse (no touches) pans its content.
+            var canvas = Child(scene, "Canvas");
+            ((RectTransform)canvas.AddComponent<Canvas>().transform).sizeDelta = new Vector2(1080, 1920);
+            var zoom = Child(canvas, "Map").AddComponent<MapZoomController>();
+            Wire(zoom, 0);
+            zoom.Diameter = 2000;
+            EngineHost.Tick();
+            var content = Get<RectTransform>(zoom, "_content");
+            var drag = new PointerEventData(null) { pointerId = -1, delta = new Vector2(30, 0) };
+            zoom.OnPointerDown(drag);
+            zoom.OnDrag(drag);
+            zoom.OnEndDrag(drag);
+            Assert.Equal(30f, content.localPosition.x);
         }
 
         [Fact]
