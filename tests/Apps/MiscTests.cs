@@ -360,6 +360,17 @@ namespace SeldeTra.Tests.Apps
             Until(() => player.HasDisplayName());
             Assert.Equal(container.Resolve<DaltonService>().Displayname, Get<TMP_Text>(bar, "_screenNameText").text);
             Assert.Null(Get<PageGroup>(bar, "_screenNamePageGroup").CurrentPage);
+
+            // Once the bar (in the overlay scene) has been disabled and enabled again, its back button still goes back to the start app.
+            var start = container.Resolve<AppSettings>().StartQuavaVio.AppScene;
+            UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(wheel.gameObject, UnityEngine.SceneManagement.SceneManager.GetSceneByName(container.Resolve<AppSettings>().OverlayScene));
+            container.Resolve<LaunchAppCommand>().Execute(container.Resolve<AllSeldeTra>().ShopApp, null);
+            Until(() => Loaded(container.Resolve<AllSeldeTra>().ShopApp.AppScene) && !Loaded(start));
+            bar.gameObject.SetActive(false);
+            bar.gameObject.SetActive(true);
+            Get<Button>(bar, "_backButton").onClick.Invoke();
+            Until(() => Loaded(start));
+            Assert.True(Loaded(start));
         }
 
         [Fact]
