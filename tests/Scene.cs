@@ -38,11 +38,11 @@ namespace SeldeTra.Tests
         // Opens the app (its scene is not written), then puts in it what the scene holds: the installer on a SceneContext
         // and the given scene views, each view field wired to a screen-sized child holding that view (a field whose view has
         // a Factory is a prefab, kept under an inactive holder out of the scene); the launch listener passes launch args on to the main view.
-        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, params Type[] views) where TInstaller : MonoInstaller =>
+        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraSettings app, params Type[] views) where TInstaller : MonoInstaller =>
             OpenApp<TInstaller>(container, app, null, views);
 
         // The same, holds (if given) putting in the prefabs' art before the context runs.
-        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraettings app, Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
+        public static GameObject OpenApp<TInstaller>(DiContainer container, SeldeTraSettings app, Action<TInstaller> holds, params Type[] views) where TInstaller : MonoInstaller
         {
             container.Resolve<LaunchAppCommand>().Execute(app, null);
             Until(() => Loaded(app.AppScene));
@@ -146,7 +146,7 @@ namespace SeldeTra.Tests
         {
             var go = Child(parent?.gameObject, type.Name);
             if (parent == null) go.SetActive(false);
-            return Fill(go.GetComponent(type) as Component ?? go.AddComponent(type), depth);
+            return Fill(go.GetComponent(type) ?? go.AddComponent(type), depth);
         }
 
         public static T Fill<T>(T component, int depth)
@@ -155,7 +155,7 @@ namespace SeldeTra.Tests
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                    .Where(f => f.GetValue(component) as object == null || f.GetValue(component) is Object o && o == null))
+                    .Where(f => f.GetValue(component) == null || f.GetValue(component) is Object o && o == null))
                 {
                     var t = field.FieldType;
                     // An abstract type (TMP_Text) is held as its first concrete kind.

@@ -20,6 +20,8 @@ namespace RSG
 
         void Done(Action<T> onResolved);
 
+        void Done(Action<T> onResolved, Action<Exception> onRejected);
+
         IPromise<T> Catch(Action<Exception> onRejected);
 
         IPromise Then(Action<T> onResolved);
@@ -27,6 +29,8 @@ namespace RSG
         IPromise Then(Func<T, IPromise> onResolved);
 
         IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved);
+
+        IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved, Func<Exception, IPromise<TConverted>> onRejected);
 
         IPromise<TConverted> Then<TConverted>(Func<T, TConverted> transform);
     }
@@ -128,6 +132,24 @@ namespace RSG
             Then(onResolved).Catch(ex => Promise.PropagateUnhandledException(this, ex));
         }
 
+        // The rejection is handled by onRejected; only exceptions thrown by the handlers count as unhandled.
+        public void Done(Action<T> onResolved, Action<Exception> onRejected)
+        {
+            Subscribe(value => Report(() => onResolved(value)), ex => Report(() => onRejected(ex)));
+        }
+
+        private void Report(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception ex)
+            {
+                Promise.PropagateUnhandledException(this, ex);
+            }
+        }
+
         // Like the library (before 3.0): the handler observes the rejection, which then passes on.
         public IPromise<T> Catch(Action<Exception> onRejected)
         {
@@ -203,6 +225,26 @@ namespace RSG
                     result.Reject(ex);
                 }
             }, result.Reject);
+            return result;
+        }
+
+        // The promise that onResolved or onRejected returns settles the result.
+        public IPromise<TConverted> Then<TConverted>(Func<T, IPromise<TConverted>> onResolved, Func<Exception, IPromise<TConverted>> onRejected)
+        {
+            var result = new Promise<TConverted>();
+            result.Name = Name;
+            Action<Func<IPromise<TConverted>>> settle = next =>
+            {
+                try
+                {
+                    Promise<TConverted>.Forward(next(), result);
+                }
+                catch (Exception ex)
+                {
+                    result.Reject(ex);
+                }
+            };
+            Subscribe(value => settle(() => onResolved(value)), ex => settle(() => onRejected(ex)));
             return result;
         }
 

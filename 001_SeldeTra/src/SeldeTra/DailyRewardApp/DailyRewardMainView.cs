@@ -19,7 +19,7 @@ namespace SeldeTra.DailyRewardApp
 	public class DailyRewardMainView : MonoBehaviour
 	{
 		[SerializeField]
-		private SeldeTraettings _appSettings;
+		private SeldeTraSettings _appSettings;
         [SerializeField]
         private DailyRewardProgress _dailyRewardProgress;
 
@@ -151,7 +151,7 @@ namespace SeldeTra.DailyRewardApp
 				var contentView = _rewardViewFactory.GetContentView(rewardVo);
 
 				contentView.transform.SetParent(_rewardSlots[i].transform, false);
-				var bubble = Instantiate(_bubblePrefab, _rewardSlots[i].transform.position, _rewardSlots[i].transform.rotation) as GameObject;
+				var bubble = Instantiate(_bubblePrefab, _rewardSlots[i].transform.position, _rewardSlots[i].transform.rotation);
 				// The bubble keeps its world position when it is parented to the slot.
 				bubble.transform.SetParent(_rewardSlots[i].transform, true);
 
