@@ -202,10 +202,10 @@ namespace RSG
         // The rejection is handled by onRejected; only exceptions thrown by the handlers count as unhandled.
         public void Done(Action onResolved, Action<Exception> onRejected)
         {
-            Subscribe(() => Report(onResolved), ex => Report(() => onRejected(ex)));
+            Subscribe(() => Report(this, onResolved), ex => Report(this, () => onRejected(ex)));
         }
 
-        private void Report(Action handler)
+        internal static void Report(object sender, Action handler)
         {
             try
             {
@@ -213,7 +213,7 @@ namespace RSG
             }
             catch (Exception ex)
             {
-                PropagateUnhandledException(this, ex);
+                PropagateUnhandledException(sender, ex);
             }
         }
 

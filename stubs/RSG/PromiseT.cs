@@ -59,6 +59,19 @@ namespace RSG
             source.Then(value => target.Resolve(value)).Catch(target.Reject);
         }
 
+        // The promise that next returns settles target; a throw in next rejects it.
+        internal static void Forward(Func<IPromise<T>> next, Promise<T> target)
+        {
+            try
+            {
+                Forward(next(), target);
+            }
+            catch (Exception ex)
+            {
+                target.Reject(ex);
+            }
+        }
+
         public void Resolve(T value)
         {
             if (CurState != PromiseState.Pending)
@@ -135,19 +148,7 @@ namespace RSG
         // The rejection is handled by onRejected; only exceptions thrown by the handlers count as unhandled.
         public void Done(Action<T> onResolved, Action<Exception> onRejected)
         {
-            Subscribe(value => Report(() => onResolved(value)), ex => Report(() => onRejected(ex)));
-        }
-
-        private void Report(Action handler)
-        {
-            try
-            {
-                handler();
-            }
-            catch (Exception ex)
-            {
-                Promise.PropagateUnhandledException(this, ex);
-            }
+            Subscribe(value => Promise.Report(this, () => onResolved(value)), ex => Promise.Report(this, () => onRejected(ex)));
         }
 
         // Like the library (before 3.0): the handler observes the rejection, which then passes on.
@@ -214,17 +215,7 @@ namespace RSG
         {
             var result = new Promise<TConverted>();
             result.Name = Name;
-            Subscribe(value =>
-            {
-                try
-                {
-                    Promise<TConverted>.Forward(onResolved(value), result);
-                }
-                catch (Exception ex)
-                {
-                    result.Reject(ex);
-                }
-            }, result.Reject);
+            Subscribe(value => Promise<TConverted>.Forward(() => onResolved(value), result), result.Reject);
             return result;
         }
 
@@ -233,18 +224,8 @@ namespace RSG
         {
             var result = new Promise<TConverted>();
             result.Name = Name;
-            Action<Func<IPromise<TConverted>>> settle = next =>
-            {
-                try
-                {
-                    Promise<TConverted>.Forward(next(), result);
-                }
-                catch (Exception ex)
-                {
-                    result.Reject(ex);
-                }
-            };
-            Subscribe(value => settle(() => onResolved(value)), ex => settle(() => onRejected(ex)));
+            Subscribe(value => Promise<TConverted>.Forward(() => onResolved(value), result),
+                ex => Promise<TConverted>.Forward(() => onRejected(ex), result));
             return result;
         }
 
