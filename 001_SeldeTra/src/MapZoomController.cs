@@ -85,15 +85,7 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IPointerUpH
     public void OnPointerUp(PointerEventData eventData)
     {
         // A tap without a drag gets no OnEndDrag, so its slot is freed here.
-        if (_touchZeroId == eventData.pointerId)
-        {
-            _touchZeroId = _touchOneId;
-            _touchOneId = NoTouch;
-        }
-        else if (_touchOneId == eventData.pointerId)
-        {
-            _touchOneId = NoTouch;
-        }
+        ReleaseTouch(eventData.pointerId);
     }
 
     public void OnDrag(PointerEventData eventData)
@@ -122,18 +114,23 @@ public class MapZoomController : MonoBehaviour, IPointerDownHandler, IPointerUpH
         // The last drag delta becomes the release velocity used for inertia.
         _velocity = new Vector3(eventData.delta.x * (_canvas.sizeDelta.x / Screen.width), eventData.delta.y * (_canvas.sizeDelta.y / Screen.height));
 
-        if (_touchZeroId == eventData.pointerId)
+        ReleaseTouch(eventData.pointerId);
+
+        Snap();
+    }
+
+    private void ReleaseTouch(int pointerId)
+    {
+        if (_touchZeroId == pointerId)
         {
             // When the first touch lifts, the second touch is promoted to first.
             _touchZeroId = _touchOneId;
             _touchOneId = NoTouch;
         }
-        else if (_touchOneId == eventData.pointerId)
+        else if (_touchOneId == pointerId)
         {
             _touchOneId = NoTouch;
         }
-
-        Snap();
     }
 
     /// <summary>

@@ -75,12 +75,7 @@ namespace SeldeTra.MapApp {
 
 		public void OnPointerUp(PointerEventData eventData){
 			// A tap without a drag gets no OnEndDrag, so its slot is freed here.
-			if(_touchZeroId == eventData.pointerId + 1){
-				_touchZeroId = _touchOneId;
-				_touchOneId = 0;
-			} else if(_touchOneId == eventData.pointerId + 1){
-				_touchOneId = 0;
-			}
+			ReleaseTouch(eventData.pointerId);
 		}
 
 		public void OnDrag(PointerEventData eventData){
@@ -102,13 +97,17 @@ namespace SeldeTra.MapApp {
 		public void OnEndDrag(PointerEventData eventData){
 			_velocity = new Vector3(eventData.delta.x * (_canvas.sizeDelta.x / Screen.width), 
 				eventData.delta.y * (_canvas.sizeDelta.y / Screen.height));
-			if(_touchZeroId == eventData.pointerId + 1){
+			ReleaseTouch(eventData.pointerId);
+			Snap();
+		}
+
+		void ReleaseTouch(int pointerId){
+			if(_touchZeroId == pointerId + 1){
 				_touchZeroId = _touchOneId;
 				_touchOneId = 0;
-			} else if(_touchOneId == eventData.pointerId + 1){
+			} else if(_touchOneId == pointerId + 1){
 				_touchOneId = 0;
 			}
-			Snap();
 		}
 
 		void Snap(){
