@@ -100,6 +100,7 @@ namespace SeldeTra.Tests.Data
             var translations = container.Resolve<LanguageDataRepository>();
             Assert.Equal("Premio del episodio", translations["banked_reward_acr"]);
             Assert.Equal("1 day left", translations["broccolibash_label_day_left"]);
+            Assert.Equal("no_such_key", translations["no_such_key"]);
         }
     }
 }

@@ -16,9 +16,9 @@ namespace Localization
         #region Properties
 
         /// <summary>
-        /// Throws on a missing key; callers can check ContainsKey first.
+        /// A missing key returns the key itself.
         /// </summary>
-        public string this[string key] { get { return _data[key]; } }
+        public string this[string key] { get { return _data.ContainsKey(key) ? _data[key] : key; } }
 
         #endregion
 

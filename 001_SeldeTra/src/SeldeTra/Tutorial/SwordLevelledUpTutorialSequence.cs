@@ -16,10 +16,17 @@ namespace SeldeTra.Tutorial
 		{
 			_swordLevelledUpSignal = swordLevelledUpSignal;
 
-			// This waits on sword details being viewed rather than on the levelled-up signal
-			// stored above.
 			_sequenceSteps = new List<Func<IPromise>>();
-			_sequenceSteps.Add(() => WaitForSwordDetailsViewed().Then(sword => ShowDialogue("magiswords_levelup")));
+			_sequenceSteps.Add(() => WaitForSwordLevelledUp().Then(sword => ShowDialogue("magiswords_levelup")));
+		}
+
+		private IPromise<Sword> WaitForSwordLevelledUp()
+		{
+			var p = GetStepPromise<Sword>();
+			Action<Sword> act = sword => p.Resolve(sword);
+			_swordLevelledUpSignal.Event += act;
+			p.Finally(() => _swordLevelledUpSignal.Event -= act);
+			return p;
 		}
 		
 		public class Factory : Factory<SwordLevelledUpTutorialSequence>
